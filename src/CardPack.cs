@@ -1,0 +1,20 @@
+using OBDALIA.Data;
+using OBDALIA.Renrevel.Pack;
+
+public class CardPack : BaseCardPack
+{
+	public string PackType
+	{
+		get
+		{
+			var series = DataCache.Find<CardSeries>(CardSeriesId);
+
+			if (series != null)
+			{
+				return series.PackType;
+			}
+			// Fallback used when the pack's series is not in the data cache.
+			return "pack_unknown";
+		}
+	}
+}

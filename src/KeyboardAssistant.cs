@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members, so it provides no behaviour.
+/// </summary>
+public class KeyboardAssistant
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Left empty so offers parse with no custom fields.
+/// </summary>
+public class MarketOfferData
+{
+}
