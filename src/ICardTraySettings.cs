@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the settings a card tray is set up with.
+/// </summary>
+public interface ICardTraySettings
+{
+}

@@ -1,0 +1,3 @@
+public interface IDailyChallengeService : IDailyChallengeService<ServerMessage, DailyChallenge>
+{
+}

@@ -1,0 +1,3 @@
+public interface IInventoryService : IInventoryService<CardPack, CardCollection, CardCollectionProps, CardReference>
+{
+}

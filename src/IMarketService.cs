@@ -1,0 +1,5 @@
+using OBDALIA.Renrevel.Market;
+
+public interface IMarketService : IMarketService<MarketOffer, MarketOfferData>
+{
+}

@@ -1,0 +1,5 @@
+using OBDALIA.Renrevel.Multiplayer;
+
+public interface IMatchService : IMatchService<Match, MatchAccountData>
+{
+}

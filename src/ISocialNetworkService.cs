@@ -1,0 +1,5 @@
+using OBDALIA.Social;
+
+public interface ISocialNetworkService : ISocialNetworkService<Account>
+{
+}

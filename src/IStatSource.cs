@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an object that reports game stats through IncrementStat.
+/// </summary>
+public interface IStatSource
+{
+}

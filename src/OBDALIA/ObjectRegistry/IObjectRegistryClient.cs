@@ -1,0 +1,9 @@
+namespace OBDALIA.ObjectRegistry
+{
+    /// <summary>
+    /// Marks an object whose [ObjectRegistryDependency] members the Registry fills.
+    /// </summary>
+    public interface IObjectRegistryClient
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace TC
+{
+    public static class Util
+    {
+        public static Color ColorWithAlpha(Color color, float alpha)
+        {
+            color.a = alpha;
+            return color;
+        }
+    }
+}
