@@ -1,0 +1,177 @@
+// Stand-in for the Unity engine: Time, Debug, Application, Screen, Input, PlayerPrefs and other runtime services.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; internal set; }
+        public static float deltaTime { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float realtimeSinceStartup => unscaledTime;
+        public static float timeScale { get; set; } = 1;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount { get; internal set; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+    }
+
+    public static class Debug
+    {
+        static readonly object gate = new object();
+        static void Write(string line) { lock (gate) Engine.Out.WriteLine(line); }
+        public static void Log(object message) => Write(message?.ToString() ?? "Null");
+        public static void Log(object message, Object context) => Log(message);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => Write("Warning: " + message);
+        public static void LogWarning(object message, Object context) => LogWarning(message);
+        public static void LogError(object message) => Write("Error: " + message);
+        public static void LogError(object message, Object context) => LogError(message);
+        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
+        public static void LogException(Exception exception) => Write("Exception: " + exception);
+        public static void LogException(Exception exception, Object context) => LogException(exception);
+    }
+
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
+        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool CanStreamedLevelBeLoaded(string levelName) => Engine.Scenes.ContainsKey(levelName);
+        public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Screen
+    {
+        public static int width { get; internal set; } = 1920;
+        public static int height { get; internal set; } = 1080;
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+
+    public static class SystemInfo
+    {
+        public static bool supportsGyroscope => false;
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public struct Touch
+    {
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+        public int fingerId { get; set; }
+    }
+
+    public class Gyroscope
+    {
+        public bool enabled { get; set; }
+        public Vector3 rotationRateUnbiased => Vector3.zero;
+    }
+
+    public static class Input
+    {
+        static HashSet<KeyCode> pending = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
+        internal static void Press(KeyCode k) => pending.Add(k);
+        internal static void NextFrame() { down = pending; pending = new HashSet<KeyCode>(); }
+        internal static void Reset() { pending.Clear(); down.Clear(); }
+
+        public static bool GetKeyDown(KeyCode key) => down.Contains(key);
+        public static bool GetKey(KeyCode key) => down.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButton(int button) => false;
+        public static Vector3 mousePosition => Engine.pointer;
+        public static Touch[] touches => new Touch[0];
+        public static int touchCount => 0;
+        public static Touch GetTouch(int index) => touches[index];
+        public static bool touchSupported => false;
+        public static bool multiTouchEnabled { get; set; }
+        public static Gyroscope gyro { get; } = new Gyroscope();
+    }
+
+    // Kept as one JSON file in Application.persistentDataPath, written on every change.
+    public static class PlayerPrefs
+    {
+        internal static Dictionary<string, object> prefs;
+        static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        static Dictionary<string, object> P => prefs ??= System.IO.File.Exists(File)
+            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, object>();
+        static void Set(string key, object value) { P[key] = value; Save(); }
+
+        public static bool HasKey(string key) => P.ContainsKey(key);
+        public static void SetString(string key, string value) => Set(key, value);
+        public static void SetInt(string key, int value) => Set(key, (long)value);
+        public static void SetFloat(string key, float value) => Set(key, (double)value);
+        public static string GetString(string key, string defaultValue = "") => P.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => P.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => P.TryGetValue(key, out var v) && v is double d ? (float)d : defaultValue;
+        public static void DeleteKey(string key) { P.Remove(key); Save(); }
+        public static void DeleteAll() { P.Clear(); Save(); }
+        public static void Save() => System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(P));
+    }
+
+    public struct LayerMask
+    {
+        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+        public static int NameToLayer(string layerName)
+        {
+            if (!names.Contains(layerName)) names.Add(layerName);
+            return names.IndexOf(layerName);
+        }
+    }
+
+    public static class Caching
+    {
+        public static bool CleanCache() => true;
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+
+    // Java calls do nothing here.
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public void Call(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args) => default;
+        public void CallStatic(string methodName, params object[] args) { }
+        public T CallStatic<T>(string methodName, params object[] args) => default;
+        public T GetStatic<T>(string fieldName) => default;
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}

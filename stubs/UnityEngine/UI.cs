@@ -1,0 +1,254 @@
+// Stand-in for the Unity engine: UnityEngine.UI components (they keep state and fire their events) and UnityEngine.Events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+        public abstract void RemoveAllListeners();
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> calls = new List<UnityAction>();
+        public void AddListener(UnityAction call) => calls.Add(call);
+        public void RemoveListener(UnityAction call) => calls.Remove(call);
+        public override void RemoveAllListeners() => calls.Clear();
+        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
+        public override void RemoveAllListeners() => calls.Clear();
+        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        Color m_Color = Color.white;
+        Material m_Material;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public virtual Material material { get => m_Material; set => m_Material = value; }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => (RectTransform)transform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get => sprite; set => sprite = value; }
+        public Type type { get; set; }
+        public float fillAmount { get; set; } = 1;
+        public bool preserveAspect { get; set; }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+        public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+    }
+
+    [Serializable]
+    public struct SpriteState
+    {
+        public Sprite highlightedSprite { get; set; }
+        public Sprite pressedSprite { get; set; }
+        public Sprite disabledSprite { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        bool m_Interactable = true;
+        public Graphic targetGraphic { get; set; }
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+        public Transition transition { get; set; } = Transition.ColorTint;
+        public SpriteState spriteState { get; set; }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+
+        protected override void Awake()
+        {
+            if (targetGraphic == null) targetGraphic = GetComponent<Graphic>();
+        }
+
+        /// <summary>Interactable itself and not blocked by a parent CanvasGroup.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (var t = transform; t != null; t = t.parent)
+            {
+                var g = t.GetComponent<CanvasGroup>();
+                if (g != null && !g.interactable) return false;
+                if (g != null && g.ignoreParentGroups) break;
+            }
+            return true;
+        }
+        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onClick.Invoke();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+        bool m_IsOn;
+        ToggleGroup m_Group;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set { m_Group?.toggles.Remove(this); m_Group = value; value?.toggles.Add(this); if (m_IsOn) value?.NotifyToggleOn(this); }
+        }
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.toggles.Any(t => t != this && t.m_IsOn)) return;
+                m_IsOn = value;
+                if (value) m_Group?.NotifyToggleOn(this);
+                onValueChanged.Invoke(value);
+            }
+        }
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
+        public bool allowSwitchOff { get; set; }
+        public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) { var a = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = a; } }
+        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
+        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
+        public void SetAllTogglesOff() { var a = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = a; }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float> { }
+        float m_Value;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1;
+        public bool wholeNumbers { get; set; }
+        public float value
+        {
+            get => m_Value;
+            set
+            {
+                var v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
+                if (v == m_Value) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
+    }
+
+    public class InputField : Selectable
+    {
+        public class SubmitEvent : UnityEvent<string> { }
+        public class OnChangeEvent : UnityEvent<string> { }
+        string m_Text = "";
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+        public string text
+        {
+            get => m_Text;
+            set
+            {
+                value ??= "";
+                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
+                if (value == m_Text) return;
+                m_Text = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+        public int characterLimit { get; set; }
+        public bool wasCanceled { get; internal set; }
+        public bool isFocused { get; private set; }
+        public float caretBlinkRate { get; set; } = 0.85f;
+        public void ActivateInputField() => isFocused = true;
+        public void DeactivateInputField() => isFocused = false;
+        public void MoveTextEnd(bool shift) { }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        Vector2 m_Position;
+        public RectTransform content { get; set; }
+        public bool horizontal { get; set; } = true;
+        public bool vertical { get; set; } = true;
+        public bool inertia { get; set; } = true;
+        public Vector2 velocity { get; set; }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public Vector2 normalizedPosition
+        {
+            get => m_Position;
+            set { if (value == m_Position) return; m_Position = value; onValueChanged.Invoke(value); }
+        }
+        public float horizontalNormalizedPosition { get => m_Position.x; set => normalizedPosition = new Vector2(value, m_Position.y); }
+        public float verticalNormalizedPosition { get => m_Position.y; set => normalizedPosition = new Vector2(m_Position.x, value); }
+        public void StopMovement() => velocity = Vector2.zero;
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public bool ignoreLayout { get; set; }
+        public float minWidth { get; set; } = -1;
+        public float minHeight { get; set; } = -1;
+        public float preferredWidth { get; set; } = -1;
+        public float preferredHeight { get; set; } = -1;
+        public float flexibleWidth { get; set; } = -1;
+        public float flexibleHeight { get; set; } = -1;
+    }
+
+    public abstract class LayoutGroup : UIBehaviour { }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+        public Vector2 spacing { get; set; }
+        public Constraint constraint { get; set; }
+        public int constraintCount { get; set; } = 2;
+    }
+}
