@@ -3,6 +3,7 @@ using OBDALIA.NBAEngine;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.Embedded;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.ObjectRegistry;
 using CoreExtensions;
 

@@ -1,4 +1,5 @@
 using OBDALIA.Analytics;
+using TC.Analytics;
 using OBDALIA.ObjectRegistry;
 
 public static class Analytics

@@ -6,6 +6,7 @@ using DG.Tweening;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.UI;
 using static ArenaSession.Draft;
 using OBDALIA.NBAEngine.Models;

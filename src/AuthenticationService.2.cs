@@ -8,7 +8,9 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 using OBDALIA.Social;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.Analytics;
+using TC.Analytics;
 using CoreExtensions;
 using Logger = OBDALIA.Utils.Logger;
 

@@ -1,4 +1,5 @@
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.Renrevel.Pack;
 
 public class CardPack : BaseCardPack

@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using OBDALIA.CCGEngine.Api;
 using OBDALIA.CCGEngine.Models;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.NBAEngine.Api;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.NBAEngine.Runtime;
@@ -17,6 +18,7 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 using TMPro;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

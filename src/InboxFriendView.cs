@@ -1,6 +1,7 @@
 using OBDALIA.Utils;
 using System;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.UI;
 using TMPro;
 

@@ -22,6 +22,7 @@ using TMPro;
 
 using DG.Tweening;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.UI;
 
 public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {

@@ -6,6 +6,7 @@ using OBDALIA.Renrevel.Market;
 using OBDALIA.Utils;
 using TMPro;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

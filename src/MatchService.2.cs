@@ -6,6 +6,7 @@ using OBDALIA.Utils;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Data;
 using OBDALIA.Serialization;
+using TC.Serialization;
 using OBDALIA.Pubsub;
 using OBDALIA.Renrevel;
 using OBDALIA.Renrevel.Goals;

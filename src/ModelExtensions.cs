@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.NBAEngine.Models;
 
 public static class ModelExtensions {

@@ -1,4 +1,5 @@
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 

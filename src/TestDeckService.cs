@@ -4,6 +4,7 @@ using System.Linq;
 using CoreExtensions;
 using OBDALIA.CCGEngine.Models;
 using OBDALIA.Data;
+using TC.Data;
 using UnityEngine;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.Utils;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using OBDALIA.Utils;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.UI;
 
 namespace CoreExtensions

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using OBDALIA.Data;
+using TC.Data;
 
 namespace JsonFx.Data {
 	

@@ -1,4 +1,5 @@
 using TC.AppConfig;
+using UnityEngine;
 
 namespace OBDALIA.AppConfig
 {

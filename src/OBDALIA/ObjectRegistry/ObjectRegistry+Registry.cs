@@ -95,7 +95,7 @@ namespace OBDALIA.ObjectRegistry {
 		#region Binding
 
 		// used to bind a provider to an interface
-		private static void BindProvider<I, T>(ObjectProvider<T> provider, string partitionName) where I : class where T : I  {
+		private static void BindProvider<I, T>(ObjectProvider<T> provider, string partitionName) where I : class where T : class, I  {
 			Type interfaceType = typeof(I);
 			Type targetType = typeof(T);
 
@@ -465,7 +465,7 @@ namespace OBDALIA.ObjectRegistry {
 			}
 
 			// bind an arbitrary provider for our target type
-			private void Bind<T>(ObjectProvider<T> provider) where T : I {
+			private void Bind<T>(ObjectProvider<T> provider) where T : class, I {
 				Type interfaceType = typeof(I);
 				Type targetType = typeof(T);
 				Type registryType = typeof(Registry);

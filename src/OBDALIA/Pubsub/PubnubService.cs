@@ -1,7 +1,9 @@
 using OBDALIA.Utils;
 using OBDALIA.AppConfig;
+using TC.AppConfig;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Serialization;
+using TC.Serialization;
 using PubNubMessaging.Core;
 
 using System;

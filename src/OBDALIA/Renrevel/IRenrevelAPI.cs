@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OBDALIA.AppConfig;
+using TC.AppConfig;
 using UnityEngine;
 
 namespace OBDALIA.Renrevel

@@ -12,8 +12,10 @@ using JsonFx.Json;
 
 using OBDALIA.Utils;
 using OBDALIA.Serialization;
+using TC.Serialization;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.AppConfig;
+using TC.AppConfig;
 using OBDALIA.Data;
 
 namespace OBDALIA.Renrevel

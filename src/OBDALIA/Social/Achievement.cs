@@ -5,7 +5,7 @@ using OBDALIA.Data;
 
 namespace OBDALIA.Social
 {
-	public class Achievement : OBDALIA.Data.IIdReferenceable, OBDALIA.Data.IDataObject
+	public class Achievement : TC.Data.IIdReferenceable, TC.Data.IDataObject
 	{
 		public string						Id { get; protected set; }
 
@@ -42,7 +42,7 @@ namespace OBDALIA.Social
 			if (_initialized)
 				return;
 
-			_goal = OBDALIA.Data.DataCache.Find<OBDALIA.Renrevel.Goals.Goal> (_goalId);
+			_goal = TC.Data.DataCache.Find<OBDALIA.Renrevel.Goals.Goal> (_goalId);
 
 			// Only the first criterion of the first milestone is read. If Milestones or Criteria
 			// are empty, the stat stays null and the requirement stays 0.

@@ -1,4 +1,5 @@
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.MELTANIAEngine.Models;
 
 namespace OBDALIA.MELTANIAEngine.Services

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JsonFx.Json;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.Renrevel.Account;
 
 namespace OBDALIA.Renrevel.Goals

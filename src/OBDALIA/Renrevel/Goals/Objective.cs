@@ -1,6 +1,7 @@
 using UnityEngine;
 using JsonFx.Json;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.ObjectRegistry;
 
 namespace OBDALIA.Renrevel.Goals

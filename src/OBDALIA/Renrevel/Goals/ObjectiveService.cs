@@ -8,6 +8,7 @@ using OBDALIA.Utils.Generic;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel.Goals;
 using OBDALIA.Data;
+using TC.Data;
 using Logger = OBDALIA.Utils.Logger;
 
 /**

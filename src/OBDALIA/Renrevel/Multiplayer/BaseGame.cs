@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using JsonFx.Json;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Serialization;
+using TC.Serialization;
 
 namespace OBDALIA.Renrevel.Multiplayer
 {

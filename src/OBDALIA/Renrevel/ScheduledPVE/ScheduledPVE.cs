@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using OBDALIA.Data;
+using TC.Data;
 
 namespace OBDALIA.Renrevel.ScheduledPVE
 {
