@@ -166,7 +166,7 @@ namespace DG.Tweening
 	}
 
 	/// <summary>Waits until its tween completes or is killed.</summary>
-	public class WaitForTween : CustomYieldInstruction
+	class WaitForTween : CustomYieldInstruction
 	{
 		readonly Tween _tween;
 
@@ -301,7 +301,7 @@ namespace DG.Tweening
 
 		public static bool IsPlaying(this Tween t) { return t.active && t.playing && !t.complete; }
 
-		public static WaitForTween WaitForCompletion(this Tween t) { return new WaitForTween(t); }
+		public static YieldInstruction WaitForCompletion(this Tween t) { return new WaitForTween(t); }
 	}
 
 	public static class TweenSettingsExtensions

@@ -39,7 +39,7 @@ public static class TextureCombineUtility
 	{
 		var names = combines.Where(m => m != null && m.mainTexture != null).Select(m => m.mainTexture.name).Distinct().ToList();
 		return new CombinedResult {
-			combinedMaterial = new Material(Shader.Find("Standard")),
+			combinedMaterial = new Material(),
 			texturePositions = names.Select((n, i) => new TexturePosition { textureName = n, position = new Rect((float)i / names.Count, 0f, 1f / names.Count, 1f) }).ToArray(),
 		};
 	}
@@ -52,9 +52,6 @@ public class DrawCallMinimizer : MonoBehaviour
 		return texturePositions.FirstOrDefault(t => t.textureName == textureReference);
 	}
 
-	/// <summary>Maps the mesh's UVs into the given cell of the atlas.</summary>
-	public static void OffsetUvs(Mesh mesh, Rect position)
-	{
-		mesh.uv = mesh.uv.Select(uv => new Vector2(position.x + uv.x * position.width, position.y + uv.y * position.height)).ToArray();
-	}
+	/// <summary>Would map the mesh's UVs into the atlas cell; the engine stand-in's meshes carry no UVs, so there is nothing to move.</summary>
+	public static void OffsetUvs(Mesh mesh, Rect position) { }
 }

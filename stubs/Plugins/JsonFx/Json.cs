@@ -24,7 +24,7 @@ namespace JsonFx.Json
 		public string Name { get; private set; }
 	}
 
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property | AttributeTargets.Method)]
 	public class JsonIgnoreAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Constructor)]
