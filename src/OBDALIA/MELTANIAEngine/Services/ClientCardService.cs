@@ -1,5 +1,6 @@
 using OBDALIA.Data;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 namespace OBDALIA.MELTANIAEngine.Services
 {
