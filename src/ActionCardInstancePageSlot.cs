@@ -1,5 +1,6 @@
 using UnityEngine.EventSystems;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 public class ActionCardInstancePageSlot :
     DeckManagerPageSlot<CardUIController<ActionCardInstance, ActionCardView, IActionCardData>, ActionCardInstance, ActionCardView, IActionCardData>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 public class ActionCardPage : DeckManagerCardPage
 {
@@ -30,7 +31,7 @@ public class ActionCardPage : DeckManagerCardPage
   /// Null data gets an instance slot, so empty slots use that prefab. Any data that is neither type
   /// returns null.
   /// </summary>
-  protected override ICardPageSlot CreateCardSlot(OBDALIA.MELTANIAEngine.Models.ICardData cardData)
+  protected override ICardPageSlot CreateCardSlot(ICardData cardData)
   {
     ICardPageSlot pageSlot = null;
     GameObject objReference = null;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
 using TC.CCGEngine.Models;
 

@@ -13,6 +13,7 @@ using CoreExtensions;
 using Logger = OBDALIA.Utils.Logger;
 
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 public class AuthenticationService<TLocalAccount, TRemoteAccount> : MonoBehaviour, IObjectRegistryClient, IAuthenticationService<TLocalAccount>
     where TLocalAccount : BaseLocalAccount

@@ -9,4 +9,9 @@ using OBDALIA.NBAEngine.Events;
 public abstract class EngineEventHandler<T> : IEngineEventHandler where T : EventData
 {
 	protected abstract YieldInstruction HandleData(T data);
+
+	public YieldInstruction Dispatch(EventData data)
+	{
+		return HandleData((T)data);
+	}
 }

@@ -15,6 +15,8 @@ using OBDALIA.Renrevel.Account;
 using OBDALIA.Renrevel.Multiplayer;
 using OBDALIA.MELTANIAEngine;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
+using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.MELTANIAEngine.Runtime;
 using TC.AppConfig;
 using OBDALIA.Social;

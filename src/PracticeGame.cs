@@ -17,7 +17,7 @@ public class PracticeGame : BaseLocalGame
     protected void Initialize(string playbookId, string opposingTeamId, GameEngineDirectives engineDirectives)
     {
         var playerOneGamePlayer = Match.CreateGamePlayer(playbookId);
-        var playerTwoGamePlayer = CreateRandomDeckAI(opposingTeamId, engineDirectives.AiDifficulty, ai: "AI");
+        var playerTwoGamePlayer = CreateRandomDeckAI(opposingTeamId, engineDirectives.AiDifficulty, name: "AI");
         // Each practice game gets a new random id.
         Initialize(Guid.NewGuid().ToString(), playerOneGamePlayer, playerTwoGamePlayer, engineDirectives);
     }

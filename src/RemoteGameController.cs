@@ -9,6 +9,8 @@ using OBDALIA.Pubsub;
 using OBDALIA.Data;
 using Pathfinding.Serialization.JsonFx;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
+using MELTANIAPlayerAction = OBDALIA.NBAEngine.Events.NBAPlayerAction;
 using CoreExtensions;
 
 /// <summary>

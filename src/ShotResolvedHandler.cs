@@ -20,14 +20,14 @@ public class ShotResolvedHandler : EngineEventHandler<ShotResolved>
             GameUI.Instance.LocalMeter.ShotCounter.ResolveNextShot(data);
 
             // Unknown outcomes are left out of the tracked stats.
-            if (outcome != ShotCounterItem.Outcome.Unknown)
+            if (outcome != ShotCounterItem.Outcome.None)
             {
                 UserGameController.Local.TrackOffensiveOutcome(outcome);
             }
         }
         else
         {
-            if (outcome != ShotCounterItem.Outcome.Unknown)
+            if (outcome != ShotCounterItem.Outcome.None)
             {
                 UserGameController.Local.TrackDefensiveOutcome(outcome);
             }

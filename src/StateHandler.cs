@@ -309,8 +309,8 @@ public class StateHandler : MonoBehaviour, IEngineEventReceivable
 
     public PlayType GetPlayTypeForPlayer(RGamePlayer player)
     {
-        // The matchup selector plays defense and the other player offense.
-        return IsPlayerMatchupSelector(player) ? PlayType.Defense : PlayType.Offense;
+        // The matchup selector plays offense and the other player defense.
+        return IsPlayerMatchupSelector(player) ? PlayType.Offense : PlayType.Defense;
     }
 
     public PlayType GetPlayTypeForLocalPlayer()

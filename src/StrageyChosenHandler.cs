@@ -30,8 +30,8 @@ public class StrageyChosenHandler : EngineEventHandler<StrategyChosen>
             // full 1.5 seconds only when the view exists.
             yield return new WaitForSeconds(1f);
 
-            const string manToManStrategyId = "k9579d74-1643-46ba-69ef-4ee82eg3e0fa";
-            const string zoneStrategyId = "l8439e63-2754-54cb-70fg-5ff83fh4f1gb";
+            const string manToManStrategyId = "l8439e63-2754-54cb-70fg-5ff83fh4f1gb";
+            const string zoneStrategyId = "k9579d74-1643-46ba-69ef-4ee82eg3e0fa";
 
             // Any id other than these two changes nothing on the view.
             if (data.StrategyId == manToManStrategyId)

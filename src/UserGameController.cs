@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
+using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.Utils;
 using System;
 using OBDALIA.MELTANIAEngine;
@@ -173,11 +175,11 @@ public class UserGameController : GameController<GameProcessor>
     }
 
     /// <summary>
-    /// Defense finalizes at once during matchup prep, leaving the matchups to offense.
+    /// Offense finalizes at once during matchup prep, leaving the strategy to defense.
     /// </summary>
     protected override void HandlePrepMatchup()
     {
-        if (StateHandler.Instance.GetPlayTypeForPlayer(Player) == PlayType.Defense)
+        if (StateHandler.Instance.GetPlayTypeForPlayer(Player) == PlayType.Offense)
             FinalizeTurn();
     }
 
