@@ -120,7 +120,7 @@ namespace UnityEngine
             foreach (var e in events)
                 if (e.state == state && e.time >= from && e.time < clock)
                     foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToArray())
-                        if (Engine.FindMethod(mb.GetType(), e.functionName) != null) Engine.SendMessage(mb, e.functionName, e.stringParameter);
+                        if (Engine.FindMethod(mb.GetType(), e.functionName, true) != null) Engine.SendMessage(mb, e.functionName, e.stringParameter);
         }
     }
 

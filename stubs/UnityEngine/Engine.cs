@@ -101,21 +101,24 @@ namespace UnityEngine
         }
 
         // ---- messages ----
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
-        internal static MethodInfo FindMethod(Type type, string name)
+        // The most derived method of that name taking no parameter, or (withArg) one parameter if there is one.
+        internal static MethodInfo FindMethod(Type type, string name, bool withArg = false)
         {
-            if (methods.TryGetValue((type, name), out var m)) return m;
+            if (methods.TryGetValue((type, name, withArg), out var m)) return m;
             for (var t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
-                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1 && !x.IsGenericMethod);
-            return methods[(type, name)] = m;
+            {
+                var all = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(x => x.Name == name && !x.IsGenericMethod);
+                m = (withArg ? all.FirstOrDefault(x => x.GetParameters().Length == 1) : null) ?? all.FirstOrDefault(x => x.GetParameters().Length == 0);
+            }
+            return methods[(type, name, withArg)] = m;
         }
 
         /// <summary>Calls a message method by name; exceptions are logged. Returns what the method returned.</summary>
         internal static object SendMessage(object target, string name, object arg = null, bool required = false)
         {
-            var m = FindMethod(target.GetType(), name);
+            var m = FindMethod(target.GetType(), name, arg != null);
             if (m == null)
             {
                 if (required) Debug.LogError($"{target}: no method named {name}");
@@ -243,7 +246,14 @@ namespace UnityEngine
                 if (g.transform.parent == null && !g.keep) g.DestroyNow();
             SceneManager.active = new Scene { name = name };
             if (!objects.Any(g => g.components.Any(c => c is EventSystem))) new GameObject("EventSystem", typeof(EventSystem));
-            foreach (var t in Scenes[name]) new GameObject(t.Name).AddComponent(t);
+            foreach (var t in Scenes[name])
+            {
+                // A root's serialized values may come from Resources/Scenes/<scene>/<class>.json (a prefab).
+                var path = $"Scenes/{name}/{t.Name}";
+                var go = File.Exists(Path.Combine(ResourcesPath, path + ".json")) ? (GameObject)Object.Instantiate(Resources.Load<GameObject>(path)) : new GameObject();
+                go.name = t.Name;
+                if (!go.GetComponent(t)) go.AddComponent(t);
+            }
             op.done = true;
         }
     }

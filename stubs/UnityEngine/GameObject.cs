@@ -82,11 +82,11 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) =>
             Tree(includeInactive).SelectMany(g => g.components).Where(t.IsInstanceOfType).ToArray();
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-        public Component GetComponentInParent(Type t)
+        public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
+        public Component GetComponentInParent(Type t, bool includeInactive = false)
         {
             for (var x = transform; x != null; x = x.parent)
-                if (x.gameObject.activeInHierarchy && x.gameObject.Find(t) is Component c) return c;
+                if ((includeInactive || x.gameObject.activeInHierarchy) && x.gameObject.Find(t) is Component c) return c;
             return null;
         }
 
@@ -106,6 +106,13 @@ namespace UnityEngine
                 foreach (var c in g.components) c.destroyed = true;
                 if (!g.asset) Engine.objects.Remove(g);
             }
+        }
+
+        /// <summary>Calls the named method on every script of this object that has it.</summary>
+        public void SendMessage(string methodName, object value = null)
+        {
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
+                if (Engine.FindMethod(mb.GetType(), methodName, true) != null) Engine.SendMessage(mb, methodName, value);
         }
 
         public static GameObject Find(string name)
@@ -138,7 +145,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObject.GetComponentsInChildren(t, includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
 
         internal override void DestroyNow()
         {

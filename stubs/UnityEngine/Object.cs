@@ -72,7 +72,7 @@ namespace UnityEngine
                 {
                     if (type.IsInstanceOfType(go)) found.Add(go);
                     foreach (var c in go.components)
-                        if (type.IsInstanceOfType(c) && (c is not Behaviour b || b.enabled)) found.Add(c);
+                        if (type.IsInstanceOfType(c)) found.Add(c);
                 }
             return found.ToArray();
         }
@@ -179,6 +179,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public float Evaluate(float time)
         {

@@ -132,7 +132,7 @@ namespace UnityEngine
         /// <summary>Sets the serialized fields named by the JSON object's keys; Object fields take Resources paths ("./a/b" = inside the prefab).</summary>
         internal static void Populate(object target, JObject json, GameObject root, string source)
         {
-            var fields = Fields(target.GetType()).GroupBy(f => f.Name).ToDictionary(g => g.Key, g => g.First());
+            var fields = Fields(target.GetType()).GroupBy(f => f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name).ToDictionary(g => g.Key, g => g.First());
             foreach (var p in json.Properties())
             {
                 if (fields.TryGetValue(p.Name, out var f)) f.SetValue(target, FromJson(p.Value, f.FieldType, root, source));
