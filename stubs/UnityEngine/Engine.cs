@@ -191,18 +191,19 @@ namespace UnityEngine
             _ => true,
         };
 
+        // Runs a coroutine up to its next wait; a finished coroutine lets those waiting on it go on at once.
         static void Step(Coroutine co)
         {
             while (!co.done)
             {
-                if (!co.owner) { co.done = true; return; }
+                if (!co.owner) { co.done = true; break; }
                 var e = co.stack.Peek();
                 try
                 {
                     if (!e.MoveNext())
                     {
                         co.stack.Pop();
-                        if (co.stack.Count == 0) co.done = true;
+                        co.done = co.stack.Count == 0;
                         continue;
                     }
                 }
@@ -210,15 +211,18 @@ namespace UnityEngine
                 {
                     Debug.LogException(ex);
                     co.done = true;
-                    return;
+                    break;
                 }
                 var y = e.Current;
                 if (y is IEnumerator sub) { co.stack.Push(sub); continue; }
+                if (y is Coroutine c && c.done) continue;
                 co.wait = y;
                 co.readyFrame = y is WaitForEndOfFrame && !endOfFrame ? Time.frameCount : Time.frameCount + 1;
                 if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
                 return;
             }
+            foreach (var w in coroutines.ToArray())
+                if (!w.done && w.wait == co) Step(w);
         }
 
         // ---- scenes ----

@@ -20,7 +20,7 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => Alive(a) || Alive(b) ? ReferenceEquals(a, b) : true;
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
-        public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
+        public override bool Equals(object o) => o is Object x ? ReferenceEquals(this, x) : o == null && destroyed;
         public override int GetHashCode() => id;
 
         public static void Destroy(Object obj) => Destroy(obj, 0);

@@ -162,15 +162,17 @@ namespace UnityEngine
         }
 
         // ---- class lookup by name (game classes live in assembly Game) ----
-        static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+        static readonly Dictionary<(string, Type), Type> types = new Dictionary<(string, Type), Type>();
+        static int assemblies;
         internal static Type FindType(string name, Type baseType)
         {
-            if (types.TryGetValue(name, out var t)) return t;
-            t = AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Game" ? 0 : 1)
+            var loaded = AppDomain.CurrentDomain.GetAssemblies();
+            if (loaded.Length != assemblies) { types.Clear(); assemblies = loaded.Length; }
+            if (types.TryGetValue((name, baseType), out var t)) return t;
+            t = loaded.Where(a => a == Own || a.GetReferencedAssemblies().Any(r => r.Name == Own.GetName().Name)).OrderBy(a => a.GetName().Name == "Game" ? 0 : 1)
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); } })
-                .FirstOrDefault(x => (x.Name == name || x.FullName == name) && !x.IsAbstract && baseType.IsAssignableFrom(x));
-            if (t != null) types[name] = t;
-            return t;
+                .FirstOrDefault(x => (x.Name == name || x.FullName == name) && !x.IsAbstract && !x.IsGenericTypeDefinition && baseType.IsAssignableFrom(x));
+            return types[(name, baseType)] = t;
         }
     }
 }
