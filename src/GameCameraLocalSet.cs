@@ -3,5 +3,5 @@
 /// </summary>
 public static class GameCameraLocalSet
 {
-    public const float FACEOFF_UNITS_PER_DEGREE = GameCameraRig.FACEOFF_SENSITIVITY;
+    public const float FACEOFF_UNITS_PER_DEGREE = 0.01f;
 }

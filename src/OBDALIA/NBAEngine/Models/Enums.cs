@@ -47,8 +47,7 @@ namespace OBDALIA.NBAEngine.Models
     public enum AbilityType { BUFF, SHOTCLOCK, SCORE }
 
     /// <summary>
-    /// SELF and OPPONENT are the two players of the current faceoff; TEAM and OPPONENT_TEAM their
-    /// sides' court players.
+    /// SELF and OPPONENT are the two players of the current faceoff, TEAM the player's court players.
     /// </summary>
-    public enum AbilityTarget { SELF, OPPONENT, TEAM, OPPONENT_TEAM }
+    public enum AbilityTarget { SELF, OPPONENT, TEAM }
 }

@@ -247,8 +247,8 @@ namespace OBDALIA.NBAEngine.Runtime
 
         string ChooseStrategy(RGamePlayer player, string strategyId)
         {
-            if (_state.Phase != GamePhase.PrepMatchup || player != _state.DefensePlayer)
-                return "only the defense picks a strategy, before the faceoffs";
+            if (_state.Phase != GamePhase.PrepMatchup || player != _state.DefensePlayer || _state.FinalizedPlayerIds.Contains(player.Id))
+                return "only the defense picks a strategy, before it is ready";
             if (strategyId != DefenseChoseStrategy.ZONE && strategyId != DefenseChoseStrategy.MAN_TO_MAN)
                 return "unknown strategy";
             _state.StrategyId = strategyId;
@@ -259,8 +259,8 @@ namespace OBDALIA.NBAEngine.Runtime
         string PlayCard(RGamePlayer player, string cardId)
         {
             var card = player.ActionCards.FirstOrDefault(x => x.Id == cardId);
-            if (_state.Phase != GamePhase.Faceoff)
-                return "action cards are played in the card phase";
+            if (_state.Phase != GamePhase.Faceoff || _state.FinalizedPlayerIds.Contains(player.Id))
+                return "action cards are played in the card phase, before the player is ready";
             if (card == null || card.Location != CardLocation.RHand)
                 return "the card is not in the player's hand";
             if (card.PlayType != SideOf(player))
@@ -294,9 +294,8 @@ namespace OBDALIA.NBAEngine.Runtime
                     effects.Add(new ScoreEffect { RGamePlayerId = player.Id, Points = ability.Amount });
                     break;
                 case AbilityType.BUFF:
-                    var side = ability.Target == AbilityTarget.SELF || ability.Target == AbilityTarget.TEAM ? player : Opponent(player);
-                    var targets = ability.Target == AbilityTarget.TEAM || ability.Target == AbilityTarget.OPPONENT_TEAM
-                        ? _state.Court.Slots.Select(x => x.Card) : _state.GetPlayersForCurrentFaceoff();
+                    var side = ability.Target == AbilityTarget.OPPONENT ? Opponent(player) : player;
+                    var targets = ability.Target == AbilityTarget.TEAM ? _state.Court.Slots.Select(x => x.Card) : _state.GetPlayersForCurrentFaceoff();
                     foreach (var target in targets.Where(x => x.Player.Id == side.Id))
                     {
                         target.Buffs.Add(new Buff { Type = ability.Stat, Amount = ability.Amount });
