@@ -20,7 +20,7 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => Alive(a) || Alive(b) ? ReferenceEquals(a, b) : true;
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
-        public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
+        public override bool Equals(object o) => o is Object x ? ReferenceEquals(this, x) : o == null && destroyed;
         public override int GetHashCode() => id;
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
@@ -72,7 +72,7 @@ namespace UnityEngine
                 {
                     if (type.IsInstanceOfType(go)) found.Add(go);
                     foreach (var c in go.components)
-                        if (type.IsInstanceOfType(c) && (c is not Behaviour b || b.enabled)) found.Add(c);
+                        if (type.IsInstanceOfType(c)) found.Add(c);
                 }
             return found.ToArray();
         }
@@ -179,6 +179,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public float Evaluate(float time)
         {

@@ -1,6 +1,7 @@
 using OBDALIA.Data;
 using TC.Data;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 namespace OBDALIA.MELTANIAEngine.Services
 {
