@@ -3,7 +3,7 @@ using Pathfinding.Serialization.JsonFx;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
 using TC.Stateful2;
-using Logger = TC.Logger.Logger;
+using Logger = OBDALIA.Utils.Logger;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,6 +3,7 @@ using DG.Tweening;
 using OBDALIA.ObjectRegistry;
 using UnityEngine;
 using UnityEngine.UI;
+using OBDALIA.Contests;
 
 public class ArenaPurchaseView : ArenaMiniView, IObjectRegistryClient
 {

@@ -17,6 +17,7 @@ using OBDALIA.Utils;
 using TC.CCGEngine.Models;
 using TC.CCGEngine.Services;
 using CoreExtensions;
+using OBDALIA.Contests;
 
 public partial class ArenaService<TLocalAccount> : AuthenticatedBaseService<TLocalAccount>, IArenaService
 	where TLocalAccount : BaseLocalAccount 

@@ -8,6 +8,7 @@ using TC.Data;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 using Object = UnityEngine.Object;
+using OBDALIA.Contests;
 
 /// <summary>
 /// Downloads asset bundles from the asset server and keeps one shared reference per URL, so

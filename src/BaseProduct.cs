@@ -1,5 +1,6 @@
 using JsonFx.Json;
 using TC.Data;
+using OBDALIA.Contests;
 
 /// <summary> Defines a product that can be purchased </summary>
 /// <typeparam name="TProductData"> Type of data that can be embedded in the product </typeparam>

@@ -1,4 +1,3 @@
-using Analytics.Events;
 using TC.Analytics;
 using TC.CCG;
 using TC.CCG.Card;

@@ -1,6 +1,7 @@
 using OBDALIA.Data;
 using TC.Data;
 using OBDALIA.Renrevel.Pack;
+using OBDALIA.Contests;
 
 public class CardPack : BaseCardPack
 {

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using TMPro;
 using DG.Tweening;
 using TC.Data;
+using OBDALIA.Contests;
 
 /// <summary>
 /// Shop for the four currency packs; each button goes through a confirmation popup, then a

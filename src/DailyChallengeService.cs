@@ -1,4 +1,3 @@
-using Analytics.Events;
 using Common.Cards;
 using JsonFx.Json;
 using System;

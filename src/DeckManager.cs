@@ -21,6 +21,7 @@ using UnityEngine;
 using Color = UnityEngine.Color;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using OBDALIA.Contests;
 
 public class DeckManager : MonoBehaviour, IObjectRegistryClient
 {

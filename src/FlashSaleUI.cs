@@ -12,6 +12,7 @@ using TC.Data;
 using Newtonsoft.Json;
 using OBDALIA.Renrevel;
 using TC.Tools;
+using OBDALIA.Contests;
 
 
 

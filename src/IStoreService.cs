@@ -1,5 +1,6 @@
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
+using OBDALIA.Contests;
 
 /// <summary>
 /// FAILED is first, so an unset status defaults to failure rather than success.

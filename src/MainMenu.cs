@@ -26,6 +26,7 @@ using DG.Tweening;
 using UnityEngine;
 using Color = UnityEngine.Color;
 using UnityEngine.UI;
+using OBDALIA.Contests;
 
 public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {
 

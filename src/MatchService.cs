@@ -6,7 +6,7 @@ using OBDALIA.Pubsub;
 /// <summary>
 /// A service which manages matches between players
 /// </summary>
-public class MatchService : OBDALIA.Renrevel.Multiplayer.MatchService<Match, MatchAccountData, Game, GameState, NBAPlayerAction, Account, Peer>, IObjectRegistryClient, IService, IMatchService, OBDALIA.Renrevel.Multiplayer.IMatchService<Match, MatchAccountData>
+public class MatchService : MatchService<Match, MatchAccountData, Game, GameState, NBAPlayerAction, Account, Peer>, IObjectRegistryClient, IService, IMatchService, OBDALIA.Renrevel.Multiplayer.IMatchService<Match, MatchAccountData>
 {
     public MatchService()
     {

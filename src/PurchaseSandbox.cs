@@ -6,6 +6,7 @@ using OBDALIA.Renrevel;
 using OBDALIA.ObjectRegistry;
 using UnityEngine;
 using UnityEngine.UI;
+using OBDALIA.Contests;
 
 public class PurchaseSandbox : MonoBehaviour, IObjectRegistryClient
 {

@@ -18,6 +18,7 @@ using OBDALIA.Pubsub;
 using TC.Analytics;
 using TC.AppConfig;
 using TC.Data;
+using OBDALIA.Renrevel.Inventory;
 
 public class RegistryInit : MonoBehaviour
 {

@@ -7,6 +7,7 @@ using TC.Data;
 using System.Collections.Generic;
 using TMPro;
 using OBDALIA.NBAEngine;
+using OBDALIA.Contests;
 
 /// <summary>
 /// Lets the player buy a season with an IAP or in-game currency. Players who have not finished the

@@ -13,6 +13,7 @@ using TC.Analytics;
 using OBDALIA.Utils;
 
 using Logger = OBDALIA.Utils.Logger;
+using OBDALIA.Contests;
 
 public interface ISeasonsService : IService, IObjectRegistryClient
 {

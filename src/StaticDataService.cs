@@ -15,6 +15,7 @@ using OBDALIA.Utils;
 using UnityEngine;
 using Achievement = OBDALIA.Social.Achievement;
 using Logger = OBDALIA.Utils.Logger;
+using OBDALIA.Contests;
 
 public class StaticDataService : BaseService, IStaticDataService
 {

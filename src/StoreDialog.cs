@@ -15,6 +15,7 @@ using OBDALIA.ObjectRegistry;
 using TMPro;
 using DG.Tweening;
 using CoreExtensions;
+using OBDALIA.Contests;
 
 public partial class StoreDialog : BaseView<StoreDialogData, bool> , IObjectRegistryClient
 {

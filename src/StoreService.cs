@@ -7,10 +7,11 @@ using OBDALIA.Renrevel.Purchase;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Social;
 using OBDALIA.Utils;
-using OBDALIA.Utils.Logger;
+using static OBDALIA.Utils.Logger;
 using UnityEngine;
 using TC.StateStack;
 using TC.Analytics;
+using OBDALIA.Contests;
 
 /// <summary>
 /// Productographicish service

@@ -11,7 +11,7 @@ namespace OBDALIA.Renrevel.Inventory
     /// Closes the generic service over this game's account and card types, adding no members.
     /// </summary>
     public class InventoryService
-        : InventoryService<Account, CardPack, CardCollection, CardCollectionProps, CardReference>,
+        : InventoryService<global::Account, CardPack, CardCollection, CardCollectionProps, CardReference>,
             ObjectRegistry.IService, IInventoryService
     {
     }
