@@ -1513,7 +1513,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
         DeckManagerTutorialReferences refs = GameObject.FindObjectOfType<DeckManagerTutorialReferences>();
         refs.ShowDragPlayerPointer();
 
-        OBDALIA.Messenger.AddListener("UserAddedPlayerToDeck", GoToPlaybookFTUEDeck1);
+        TC.Messenger.AddListener("UserAddedPlayerToDeck", GoToPlaybookFTUEDeck1);
     }
 
     private void GoToPlaybookFTUEDeck1()
@@ -1537,7 +1537,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
         TutorialManager.Instance.Clear();
         // The listener is removed here, so a second "UserAddedPlayerToDeck" message does not
         // restart this step.
-        OBDALIA.Messenger.RemoveListener("UserAddedPlayerToDeck", GoToPlaybookFTUEDeck1);
+        TC.Messenger.RemoveListener("UserAddedPlayerToDeck", GoToPlaybookFTUEDeck1);
 
         // A temporary sorting canvas lifts the top row above the tutorial overlay, so the
         // Playbooks button can be tapped. Its sorting is turned off again once the message closes.
@@ -1653,7 +1653,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
         DeckManagerTutorialReferences refs = GameObject.FindObjectOfType<DeckManagerTutorialReferences>();
         refs.ShowDragActionPointer();
 
-        OBDALIA.Messenger.AddListener("UserAddedActionsToDeck", OnActionsAddedFTUEDeck1);
+        TC.Messenger.AddListener("UserAddedActionsToDeck", OnActionsAddedFTUEDeck1);
     }
 
     private void OnActionsAddedFTUEDeck1()
@@ -1663,7 +1663,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
 
     private IEnumerator OnActionsAddedFTUEDeck1Co()
     {
-        OBDALIA.Messenger.RemoveListener("UserAddedActionsToDeck", OnActionsAddedFTUEDeck1);
+        TC.Messenger.RemoveListener("UserAddedActionsToDeck", OnActionsAddedFTUEDeck1);
         // The save starts at once and the message is shown alongside it. The save is awaited
         // before the step is marked and the scrimmage is launched.
         Coroutine saveRoutine = this.StartCoroutine(SaveModifications());

@@ -7,6 +7,7 @@ using OBDALIA.NBAEngine.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 // Handles specific implementation for Deck Manager Tutorial
 public class DeckManagerTutorialReferences : TutorialReferences

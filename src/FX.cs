@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 
 using Object = UnityEngine.Object;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 /// <summary>
 /// Ref-counted effect: the first Attach shows it, the last Dettach hides it, and calls in between

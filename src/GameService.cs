@@ -37,7 +37,7 @@ public class GameService : MonoBehaviour, IObjectRegistryClient, IGameService, O
 
     protected IEnumerator GetGameCoroutine(string id)
     {
-        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.GetGame(id);
+        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.GetGame(id, null, null);
         yield return this.WaitFor(call);
         
         // When the call has no response, the async op completes with no game.
@@ -54,7 +54,7 @@ public class GameService : MonoBehaviour, IObjectRegistryClient, IGameService, O
 
     protected IEnumerator GetGameDataCoroutine(string id)
     {
-        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.GetGameData(id);
+        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.GetGameData(id, null, null);
         yield return this.WaitFor(call);
         
         if (call.HasResponse)
@@ -70,7 +70,7 @@ public class GameService : MonoBehaviour, IObjectRegistryClient, IGameService, O
 
     protected IEnumerator GetGameActionsCoroutine(string id, int index)
     {
-        IAsyncAPICall<GetGameActionsResponse> call = _gameClient.GetGameActions(id, index);
+        IAsyncAPICall<GetGameActionsResponse> call = _gameClient.GetGameActions(id, index, null, null);
         yield return this.WaitFor(call);
 
         if (call.HasResponse)
@@ -119,7 +119,7 @@ public class GameService : MonoBehaviour, IObjectRegistryClient, IGameService, O
 
     protected IEnumerator UpdateGameCoroutine(string id, GameOperation[] ops)
     {
-        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.UpdateGame(id, ops);
+        IAsyncAPICall<GetGameResponse<Game, GameState, NBAPlayerAction>> call = _gameClient.UpdateGame(id, ops, null, null);
         yield return this.WaitFor(call);
 
         // This checks HasError while the getters check HasResponse.

@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using TC;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 
 	[RequireComponent( typeof( Selectable ) )]

@@ -270,7 +270,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
 
     protected IEnumerator RefreshPacksCoroutine()
     {
-        var packCountRequest = _packClient.GetPackCount();
+        var packCountRequest = _packClient.GetPackCount(null, null);
         while (!packCountRequest.Done)
         {
             yield return null;
@@ -281,7 +281,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
 
         // at this point of time we already get count
         // so we start pulling detail packs
-        var totalPacksCount = packCountRequest.Value.Count;
+        var totalPacksCount = packCountRequest.Response.Metadata.TotalRecords;
         // The float division makes the remainder count as a page. For example, 45 packs need
         // ceil(2.25) = 3 pages, while integer division would give 2. A count of 0 requests no
         // pages.
@@ -293,7 +293,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
         {
             var start = i == 1 ? 0 : ((i - 1) * packsPerPage) + 1;
             var option = new PacksRequestOptions {start = start, limit = packsPerPage};
-            var cardPackRequest = _packClient.GetPacks(option,
+            var cardPackRequest = _packClient.GetPacks(option.start, option.limit,
                 response =>
                 {
                     var cardPacks = response.Packs;

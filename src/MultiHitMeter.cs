@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
 using TC;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 
 	public class MultiHitMeter : MonoBehaviour

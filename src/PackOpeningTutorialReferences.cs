@@ -9,6 +9,7 @@ using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 using UnityEngine.UI;
 using ViewDynamics;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 
 public class PackOpeningTutorialReferences : TutorialReferences

@@ -12,6 +12,7 @@ using OBDALIA.MELTANIAEngine.Models;
 using OBDALIA.NBAEngine.Models;
 using MELTANIAPlayerAction = OBDALIA.NBAEngine.Events.NBAPlayerAction;
 using CoreExtensions;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 /// <summary>
 /// Acts for the remote player. It replays that player's actions, which arrive as pushed pubsub

@@ -16,6 +16,7 @@ using UnityEngine;
 using Achievement = OBDALIA.Social.Achievement;
 using Logger = OBDALIA.Utils.Logger;
 using OBDALIA.Contests;
+using OBDALIA.MELTANIAEngine.Services;
 
 public class StaticDataService : BaseService, IStaticDataService
 {

@@ -15,6 +15,7 @@ using UnityEngine;
 using TC.StateStack;
 using TC.Analytics;
 using OBDALIA.Contests;
+using CoreExtensions;
 
 /// <summary> Productographicish service </summary>
 /// <typeparam name="TLocalAccount"> Local account type </typeparam>
@@ -176,7 +177,7 @@ public abstract class StoreService<TLocalAccount, TProduct, TProductData, TCardP
 		// This id is local to the client and ties the analytics events of this attempt together.
 		var purchaseId = Guid.NewGuid().ToString();
 		// The last argument asks for a quantity of 1.
-		var call = _purchaseClient.PurchaseProduct( product.Id, productData, 1 );
+		var call = _purchaseClient.PurchaseProduct( product.Id, productData, 1, null, null );
 		yield return this.WaitFor( call );
 			
 		if ( !call.HasError ) {
@@ -211,7 +212,7 @@ public abstract class StoreService<TLocalAccount, TProduct, TProductData, TCardP
 				// Payment success is tracked before redemption, so a failed redemption still shows
 				// that the user paid.
 				TrackIAPSucceeded( purchaseId, product );
-				var call = _purchaseClient.RedeemIAP( _appStoreClient.AppStore, router.Purchase.Receipt, productData );
+				var call = _purchaseClient.RedeemIAP( _appStoreClient.AppStore, router.Purchase.Receipt, productData, null, null );
 				yield return this.WaitFor( call );
 				if ( !call.HasError ) {
 					TrackPurchaseCompleted( purchaseId, product );

@@ -12,6 +12,7 @@ using UnityEngine;
 using TC.StateStack;
 using TC.Analytics;
 using OBDALIA.Contests;
+using CoreExtensions;
 
 /// <summary>
 /// Productographicish service

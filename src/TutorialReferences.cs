@@ -9,6 +9,7 @@ using OBDALIA.NBAEngine.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 public abstract class TutorialReferences : MonoBehaviour
 {

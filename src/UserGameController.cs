@@ -13,6 +13,8 @@ using DG.Tweening;
 using OBDALIA.MELTANIAEngine.Runtime;
 using OBDALIA.CCGEngine.Runtime;
 using OBDALIA.SharedUI;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
+using TC;
 
 public class UserGameController : GameController<GameProcessor>
 {

@@ -10,7 +10,8 @@ namespace OBDALIA.Reachability
         /// </summary>
         UNKNOWN,
         OFFLINE,
-        ONLINE
+        ONLINE,
+        UNCONFIRMED = UNKNOWN, REACHABLE = ONLINE, UNREACHABLE = OFFLINE
     }
 
     public interface IReachability

@@ -23,7 +23,7 @@ namespace TC.Data
             return (List<T>)list;
         }
 
-        public static IEnumerable<T> Find<T>()
+        public static List<T> Find<T>()
         {
             return ListOf<T>();
         }

@@ -1,3 +1,4 @@
+using CoreExtensions;
 #pragma warning disable 168
 
 namespace OBDALIA.Renrevel.Goals

@@ -25,7 +25,8 @@ namespace OBDALIA.Renrevel.Goals
         ONCE,
         DAILY,
         WEEKLY,
-        MONTHLY
+        MONTHLY,
+        DAY = DAILY, WEEK = WEEKLY, MONTH = MONTHLY
     }
 
     public enum GoalType
