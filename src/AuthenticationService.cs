@@ -12,6 +12,6 @@ using UnityEngine;
 /// <summary>
 /// Closes the generic base over Account and Peer.
 /// </summary>
-public class AuthenticationService : AuthenticationService<Account, Peer>
+public class AuthenticationService : AuthenticationService<Account, Peer>, IAuthenticationService
 {
 }

@@ -38,7 +38,8 @@ public enum AuthenticationStatus
     /// This is a separate value from AUTH_FAIL and CONNECT_FAIL, so callers can tell a declined
     /// conflict apart from a failure.
     /// </summary>
-    CONFLICT_DECLINED
+    CONFLICT_DECLINED,
+    UNAUTH = NONE
 }
 
 /// <summary>

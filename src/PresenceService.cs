@@ -8,7 +8,7 @@ using OBDALIA.Pubsub;
 using OBDALIA.Utils;
 using Logger = OBDALIA.Utils.Logger;
 
-public class PresenceService : PresenceService<Account, Peer>
+public class PresenceService : PresenceService<Account, Peer>, IPresenceService
 {
 }
 

@@ -78,16 +78,16 @@ public class PushRegistrar : MonoBehaviour
 
         yield return this.WaitUntil(condition);
 
-        Account.DeviceIdType type = GetDeviceIdType();
+        OBDALIA.Renrevel.Account.DeviceIdType type = GetDeviceIdType();
 
         // Removing before adding keeps the account from holding the id twice.
         _accountService.RemoveDeviceId(type, deviceId);
         _accountService.AddDeviceId(type, deviceId);
     }
 
-    private Account.DeviceIdType GetDeviceIdType()
+    private OBDALIA.Renrevel.Account.DeviceIdType GetDeviceIdType()
     {
-        Account.DeviceIdType deviceIdType = null;
+        OBDALIA.Renrevel.Account.DeviceIdType deviceIdType = null;
 
         if (deviceIdType == null)
         {

@@ -6,4 +6,4 @@ using OBDALIA.Utils.Json;
 using OBDALIA.Utils.Threading;
 
 /// <summary> Service for interacting with accounts in the social network </summary>
-public class SocialNetworkService : SocialNetworkService<Account, Peer> {}
+public class SocialNetworkService : SocialNetworkService<Account, Peer>, ISocialNetworkService {}

@@ -17,7 +17,7 @@ using CoreExtensions;
 /// <summary>
 /// Productographicish service
 /// </summary>
-public class StoreService : StoreService<Account, Product, MiscProductData, CardPack> {
+public class StoreService : StoreService<Account, Product, MiscProductData, CardPack>, IStoreService {
 	public const string STARTER_PLAYER_PACK_ID = "86077d7c-278a-4323-bb62-ddc170962bc5";
 	public const string STARTER_ACTION_PACK_ID = "ac003eab-b46d-4b63-a3a7-610879c633dd";
 	public const string STARTER_CURRENCY_PACK_ID = "cc1aad68-cae2-465d-82af-bc6346cbcb92";

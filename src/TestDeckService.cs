@@ -9,7 +9,7 @@ using UnityEngine;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.Utils;
 
-public class TestDeckService : DeckService<CardReference> {
+public class TestDeckService : DeckService<CardReference>, IDeckService {
     #region Public Methods
     public ActionCardInstance[] GetActionCardInstances() {
         // Backed by the local test player rather than a server, so results reflect only this
