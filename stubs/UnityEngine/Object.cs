@@ -158,6 +158,7 @@ namespace UnityEngine
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Color[] colors { get; set; } = new Color[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
         public int vertexCount => vertices.Length;
         public Bounds bounds => new Bounds();
     }
