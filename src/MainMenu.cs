@@ -15,6 +15,8 @@ using OBDALIA.Renrevel.Account;
 using OBDALIA.Renrevel.Multiplayer;
 using OBDALIA.MELTANIAEngine;
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
+using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.MELTANIAEngine.Runtime;
 using TC.AppConfig;
 using OBDALIA.Social;
@@ -22,6 +24,7 @@ using TMPro;
 
 using DG.Tweening;
 using UnityEngine;
+using Color = UnityEngine.Color;
 using UnityEngine.UI;
 
 public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {
