@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class PluginRunner : MonoBehaviour
+internal class PluginRunner : MonoBehaviour
 {
 	static PluginRunner _instance;
 	static readonly List<KeyValuePair<int, Action>> _later = new List<KeyValuePair<int, Action>>();

@@ -31,7 +31,7 @@ namespace DG.Tweening
 		internal LoopType loopType;
 		internal Ease ease = Ease.OutQuad;
 		internal AnimationCurve curve;
-		internal bool speedBased, started, complete, active = true, playing = true;
+		internal bool speedBased, started, complete, active = true;
 		internal TweenCallback onComplete, onUpdate;
 
 		internal float FullDuration { get { return loops < 0 ? float.PositiveInfinity : delay + duration * loops; } }
@@ -190,7 +190,7 @@ namespace DG.Tweening
 		internal static void Step(float deltaTime)
 		{
 			foreach (var t in tweens.ToArray()) {
-				if (!t.active || !t.playing) continue;
+				if (!t.active) continue;
 				try {
 					if (t.target is UnityEngine.Object o && o == null) throw new InvalidOperationException("its target was destroyed");
 					t.Goto(t.position + deltaTime);
@@ -289,17 +289,14 @@ namespace DG.Tweening
 			t.Kill();
 		}
 
-		public static T Play<T>(this T t) where T : Tween
-		{
-			t.playing = true;
-			return t;
-		}
+		/// <summary>Tweens play from their creation on; nothing pauses them.</summary>
+		public static T Play<T>(this T t) where T : Tween { return t; }
 
 		public static bool IsActive(this Tween t) { return t.active; }
 
 		public static bool IsComplete(this Tween t) { return t.complete; }
 
-		public static bool IsPlaying(this Tween t) { return t.active && t.playing && !t.complete; }
+		public static bool IsPlaying(this Tween t) { return t.active && !t.complete; }
 
 		public static YieldInstruction WaitForCompletion(this Tween t) { return new WaitForTween(t); }
 	}

@@ -11,10 +11,7 @@ namespace TMPro
 		public Color topLeft, topRight, bottomLeft, bottomRight;
 	}
 
-	public struct Extents
-	{
-		public Vector2 min, max;
-	}
+	public struct Extents { }
 
 	public abstract class TMP_Text : MaskableGraphic
 	{
