@@ -252,6 +252,7 @@ namespace DG.Tweening
 		static int Each(object targetOrId, Action<Tween> action)
 		{
 			int n = 0;
+			if (targetOrId == null) return 0;
 			foreach (var t in tweens.ToArray())
 				if (t.active && (Equals(t.id, targetOrId) || Equals(t.target, targetOrId))) {
 					action(t);
