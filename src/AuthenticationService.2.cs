@@ -8,11 +8,14 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 using OBDALIA.Social;
 using OBDALIA.Data;
+using TC.Data;
 using OBDALIA.Analytics;
+using TC.Analytics;
 using CoreExtensions;
 using Logger = OBDALIA.Utils.Logger;
 
 using OBDALIA.MELTANIAEngine.Models;
+using OBDALIA.NBAEngine.Models;
 
 public class AuthenticationService<TLocalAccount, TRemoteAccount> : MonoBehaviour, IObjectRegistryClient, IAuthenticationService<TLocalAccount>
     where TLocalAccount : BaseLocalAccount
