@@ -565,14 +565,16 @@ sealed class Api
 
     JObject PatchMatch(Account a, Match m, JToken ops)
     {
+        string goalId = null;
         foreach (var op in ops)
         {
             var path = (string)op["path"];
             if (Is(op["op"], "AUTOMATCH")) { if ((bool)m.J["awaiting_match"]) Start(m, true); }
             else if (path == "/account_2_data") Pair(m, (string)a.J["id"], Seat(op["value"]));
             else if (path == "/winner_id") m.Winner = (string)op["value"];
-            else if (Is(op["op"], "AWARD")) Resolve(m, (string)op["value"]);
+            else if (Is(op["op"], "AWARD")) goalId = (string)op["value"];
         }
+        if (m.Winner != null) Resolve(m, goalId);
         return new JObject { ["match"] = m.J };
     }
 
