@@ -31,7 +31,7 @@ sealed class Relay
     readonly List<(long Tt, string Channel, JToken Message, DateTime At)> _log = new List<(long, string, JToken, DateTime)>();
     readonly Dictionary<string, Client> _clients = new Dictionary<string, Client>();
     TaskCompletionSource _published = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-    long _tt;
+    long _tt = (DateTime.UtcNow - DateTime.UnixEpoch).Ticks / 10;
 
     public async Task<(int, string)> Handle(string op, NameValueCollection query, string body)
     {
