@@ -45,7 +45,7 @@ sealed class Api
     const int PackSize = 5, RegularMatches = 10, PlayoffRounds = 4, PlayoffQualifying = 6, PlayoffGames = 3;
     static readonly TimeSpan MatchWait = TimeSpan.FromSeconds(10);
     static readonly HashSet<string> Words = new HashSet<string> { "authenticate", "me", "accounts", "providers", "friends", "collections", "packs", "products",
-        "purchases", "goals", "scheduled_pves", "matches", "games", "actions", "deltas", "marketplace", "offers", "stats", "weekly_sales", "messages" };
+        "purchases", "events", "goals", "scheduled_pves", "matches", "games", "actions", "deltas", "marketplace", "offers", "stats", "weekly_sales", "messages" };
 
     readonly object _gate = new object();
     readonly Random _random = new Random();
@@ -89,7 +89,7 @@ sealed class Api
             }
             lock (_gate)
             {
-                if (key != "POST authenticate") a = Caller(token);
+                if (key != "POST authenticate" && key != "POST events") a = Caller(token);
                 return (200, Envelope(a, Route(key, s, query, input, a), 200));
             }
         }
@@ -103,6 +103,7 @@ sealed class Api
     {
         "POST authenticate" => Authenticate(input),
         "GET me" => new JObject { ["account"] = a.J },
+        "POST events" => new JObject { ["received"] = input.Count() }, // analytics batches: taken and dropped, nothing here reads them
         "GET accounts/*" => new JObject { ["account"] = Remote(Find(_accounts, s[1])) },
         "PATCH accounts/*" => PatchAccount(Own(a, s[1]), input),
         "PATCH accounts/*/providers" => PatchProviders(Own(a, s[1]), input),
