@@ -1,4 +1,3 @@
-using Newtonsoft.Json;
 using UnityEngine;
 
 namespace OBDALIA.NBAEngine.Models
@@ -19,7 +18,7 @@ namespace OBDALIA.NBAEngine.Models
                 if (_player == null)
                 {
                     var json = PlayerPrefs.GetString(PREFS_KEY);
-                    _player = string.IsNullOrEmpty(json) ? new GamePlayer("test_player", "Test Player") : JsonConvert.DeserializeObject<GamePlayer>(json);
+                    _player = string.IsNullOrEmpty(json) ? new GamePlayer("test_player", "Test Player") : JsonDotNetSerializer.Instance.DeserializeFromText<GamePlayer>(json);
                 }
                 return _player;
             }
@@ -33,7 +32,7 @@ namespace OBDALIA.NBAEngine.Models
 
         public static void Save()
         {
-            PlayerPrefs.SetString(PREFS_KEY, JsonConvert.SerializeObject(Player));
+            PlayerPrefs.SetString(PREFS_KEY, JsonDotNetSerializer.Instance.SerializeToText(Player));
             PlayerPrefs.Save();
         }
     }
