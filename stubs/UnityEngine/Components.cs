@@ -60,7 +60,7 @@ namespace UnityEngine
             get
             {
                 var cams = Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled).ToList();
-                var cam = cams.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
+                var cam = cams.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? cams.FirstOrDefault();
                 if (cam != null) return cam;
                 var go = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
                 return go.GetComponent<Camera>();
@@ -68,10 +68,6 @@ namespace UnityEngine
         }
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
-        public float fieldOfView { get; set; } = 60;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5;
         public float aspect => (float)Screen.width / Screen.height;
         public Vector3 WorldToScreenPoint(Vector3 p) => p;
         public Vector3 ScreenToWorldPoint(Vector3 p) => p;
@@ -98,25 +94,20 @@ namespace UnityEngine
         [NonSerialized] string state = "";
         [NonSerialized] float clock;
         [NonSerialized] int lastFrame = -10;
-        public float speed { get; set; } = 1;
 
         void Enter(string s) { state = s; clock = 0; lastFrame = Time.frameCount; }
         public void Play(string stateName) => Enter(stateName);
         public void Play(string stateName, int layer, float normalizedTime) => Enter(stateName);
         public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0) => Enter(stateName);
         public void SetTrigger(string name) => Enter(name);
-        public void ResetTrigger(string name) { }
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetInteger(string name, int value) => parameters[name] = value;
 
         internal void Advance()
         {
             if (lastFrame < Time.frameCount - 1) Enter("");
             lastFrame = Time.frameCount;
             float from = clock;
-            clock += Time.deltaTime * speed;
+            clock += Time.deltaTime;
             foreach (var e in events)
                 if (e.state == state && e.time >= from && e.time < clock)
                     foreach (var mb in gameObject.components.OfType<MonoBehaviour>().ToArray())
@@ -130,9 +121,7 @@ namespace UnityEngine
         {
             public Vector3 position { get; set; }
             public float lifetime { get; set; }
-            public float startLifetime { get; set; }
             public Color32 color { get; set; }
-            public float size { get; set; }
         }
         [NonSerialized] Particle[] particles = new Particle[0];
         [NonSerialized] bool playing;
@@ -158,22 +147,16 @@ namespace UnityEngine
         [NonSerialized] float started = float.NaN;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
-        public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying => !float.IsNaN(started) && (loop || Time.time < started + (clip?.length ?? 0));
         public void Play() => started = Time.time;
         public void PlayDelayed(float delay) => started = Time.time + delay;
-        public void PlayOneShot(AudioClip c) { }
         public void Stop() => started = float.NaN;
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public bool overridePixelPerfect { get; set; }
@@ -186,7 +169,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }
 

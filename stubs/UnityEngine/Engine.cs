@@ -98,6 +98,8 @@ namespace UnityEngine
             PlayerPrefs.prefs = null;
             SceneManager.active = new Scene();
             pendingScene = null;
+            pointerTarget = null;
+            QuitRequested = false;
         }
 
         // ---- messages ----
@@ -268,10 +270,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {

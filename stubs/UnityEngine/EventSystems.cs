@@ -17,58 +17,40 @@ namespace UnityEngine.EventSystems
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
-        public GameObject currentSelectedGameObject { get; private set; }
         protected override void OnEnable() => current = this;
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        public bool IsPointerOverGameObject() => Engine.pointerTarget;
 
         /// <summary>The simulated pointer is over the host's current target object.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
             if (Engine.pointerTarget && Engine.pointerTarget.activeInHierarchy)
-                raycastResults.Add(new RaycastResult { gameObject = Engine.pointerTarget, screenPosition = eventData.position });
+                raycastResults.Add(new RaycastResult { gameObject = Engine.pointerTarget });
         }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public bool used { get; private set; }
-        public void Use() => used = true;
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; } = -1;
         public int clickCount { get; set; }
-        public InputButton button { get; set; }
-        public bool dragging { get; set; }
         public GameObject pointerDrag { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -81,8 +63,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick(P(d));
         public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown(P(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp(P(d));
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler => (h, d) => h.OnPointerEnter(P(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, d) => h.OnPointerExit(P(d));
         public static EventFunction<IBeginDragHandler> beginDragHandler => (h, d) => h.OnBeginDrag(P(d));
         public static EventFunction<IDragHandler> dragHandler => (h, d) => h.OnDrag(P(d));
         public static EventFunction<IEndDragHandler> endDragHandler => (h, d) => h.OnEndDrag(P(d));

@@ -34,8 +34,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent is not Transform p || p.gameObject.activeInHierarchy);
-        public bool CompareTag(string t) => tag == t;
-
         public void SetActive(bool value)
         {
             if (active == value || destroyed) return;
@@ -66,7 +64,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)FindOrGrow(typeof(T));
         public Component GetComponent(Type type) => FindOrGrow(type);
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         internal IEnumerable<GameObject> Tree(bool includeInactive)
         {
@@ -127,7 +124,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -136,12 +132,9 @@ namespace UnityEngine
         public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.tag == t;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObject.GetComponentsInChildren(t, includeInactive);

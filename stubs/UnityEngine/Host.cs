@@ -71,11 +71,9 @@ namespace UnityEngine
         {
             pointerTarget = go;
             pointer = go.transform.position;
-            data ??= new PointerEventData(EventSystem.current) { pressPosition = pointer, pointerPress = go, clickCount = 1 };
-            data.delta = (Vector2)pointer - data.position;
+            data ??= new PointerEventData(EventSystem.current) { clickCount = 1 };
             data.position = pointer;
             data.pointerEnter = go;
-            data.pointerCurrentRaycast = new RaycastResult { gameObject = go, screenPosition = pointer };
             return data;
         }
 
@@ -119,13 +117,11 @@ namespace UnityEngine
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(a) ?? ExecuteEvents.GetEventHandler<IBeginDragHandler>(a);
             if (data.pointerDrag == null) { pointerTarget = null; return Fail($"drag: '{from}' cannot be dragged"); }
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
-            data.dragging = true;
             Point(b, data);
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             ExecuteEvents.ExecuteHierarchy(a, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(b, data, ExecuteEvents.dropHandler);
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
-            data.dragging = false;
             pointerTarget = null;
             return true;
         }

@@ -25,7 +25,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.name == methodName);
         public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.owner == this && i.name == methodName);
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -83,8 +82,6 @@ namespace UnityEngine
         internal bool done;
         public bool isDone => done;
         public float progress => done ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
     public class AssetBundleCreateRequest : AsyncOperation
     {

@@ -104,17 +104,13 @@ namespace UnityEngine
     }
     public class Texture2D : Texture
     {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public bool LoadImage(byte[] data) => data != null;
     }
-    public class RenderTexture : Texture { }
 
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; } = new Texture2D();
         public Rect rect => new Rect(0, 0, texture.width, texture.height);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, name = texture?.name };
     }
 
     public class Shader : Object { }
@@ -180,8 +176,6 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0;

@@ -31,19 +31,17 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
         public static string persistentDataPath { get { Directory.CreateDirectory(Engine.PersistentDataPath); return Engine.PersistentDataPath; } }
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
         public static bool CanStreamedLevelBeLoaded(string levelName) => Engine.Scenes.ContainsKey(levelName);
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
@@ -58,7 +56,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
@@ -66,7 +63,7 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
         public static Resolution currentResolution => new Resolution { width = width, height = height };
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public static class SystemInfo
@@ -74,20 +71,13 @@ namespace UnityEngine
         public static bool supportsGyroscope => false;
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-    }
+    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
     }
 
     public class Gyroscope
@@ -105,9 +95,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButton(int button) => false;
         public static Vector3 mousePosition => Engine.pointer;
         public static Touch[] touches => new Touch[0];
         public static int touchCount => 0;
@@ -155,7 +143,6 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        public static Color color { get; set; }
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
@@ -163,8 +150,6 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) => default;
         public T GetStatic<T>(string fieldName) => default;

@@ -44,21 +44,15 @@ namespace UnityEngine.UI
         Material m_Material;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
-        public Type type { get; set; }
         public float fillAmount { get; set; } = 1;
-        public bool preserveAspect { get; set; }
     }
 
     public class RawImage : MaskableGraphic
@@ -101,14 +95,10 @@ namespace UnityEngine.UI
         {
             if (!m_Interactable) return false;
             for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && !g.interactable) return false;
-                if (g != null && g.ignoreParentGroups) break;
-            }
+                if (t.gameObject.components.OfType<CanvasGroup>().Any(g => !g.interactable)) return false;
             return true;
         }
-        public virtual void Select() => EventSystem.current?.SetSelectedGameObject(gameObject);
+        public virtual void Select() { }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -132,13 +122,13 @@ namespace UnityEngine.UI
             get => m_Group;
             set { m_Group?.toggles.Remove(this); m_Group = value; value?.toggles.Add(this); if (m_IsOn) value?.NotifyToggleOn(this); }
         }
+        // Turning a grouped toggle on turns the group's others off.
         public bool isOn
         {
             get => m_IsOn;
             set
             {
                 if (m_IsOn == value) return;
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.toggles.Any(t => t != this && t.m_IsOn)) return;
                 m_IsOn = value;
                 if (value) m_Group?.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
@@ -153,11 +143,8 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         [NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
-        public bool allowSwitchOff { get; set; }
-        public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) { var a = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = a; } }
-        public bool AnyTogglesOn() => toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-        public void SetAllTogglesOff() { var a = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = a; }
+        public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) t.isOn = false; }
+        public void SetAllTogglesOff() { foreach (var t in toggles.ToArray()) t.isOn = false; }
     }
 
     public class Slider : Selectable
@@ -165,21 +152,16 @@ namespace UnityEngine.UI
         public class SliderEvent : UnityEvent<float> { }
         float m_Value;
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1;
-        public bool wholeNumbers { get; set; }
         public float value
         {
             get => m_Value;
             set
             {
-                var v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, minValue, maxValue);
-                if (v == m_Value) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
+                if (value == m_Value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
             }
         }
-        public float normalizedValue { get => Mathf.InverseLerp(minValue, maxValue, value); set => this.value = Mathf.Lerp(minValue, maxValue, value); }
     }
 
     public class InputField : Selectable
@@ -195,60 +177,46 @@ namespace UnityEngine.UI
             set
             {
                 value ??= "";
-                if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
                 if (value == m_Text) return;
                 m_Text = value;
                 onValueChanged.Invoke(value);
             }
         }
-        public int characterLimit { get; set; }
-        public bool wasCanceled { get; internal set; }
-        public bool isFocused { get; private set; }
+        public bool wasCanceled => false;
         public float caretBlinkRate { get; set; } = 0.85f;
-        public void ActivateInputField() => isFocused = true;
-        public void DeactivateInputField() => isFocused = false;
+        public void ActivateInputField() { }
+        public void DeactivateInputField() { }
         public void MoveTextEnd(bool shift) { }
     }
 
     public class ScrollRect : UIBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
-        Vector2 m_Position;
+        float m_Position;
         public RectTransform content { get; set; }
         public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
         public bool inertia { get; set; } = true;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        public Vector2 normalizedPosition
+        public float horizontalNormalizedPosition
         {
             get => m_Position;
-            set { if (value == m_Position) return; m_Position = value; onValueChanged.Invoke(value); }
+            set { if (value == m_Position) return; m_Position = value; onValueChanged.Invoke(new Vector2(value, 0)); }
         }
-        public float horizontalNormalizedPosition { get => m_Position.x; set => normalizedPosition = new Vector2(value, m_Position.y); }
-        public float verticalNormalizedPosition { get => m_Position.y; set => normalizedPosition = new Vector2(m_Position.x, value); }
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
     public class LayoutElement : UIBehaviour
     {
-        public bool ignoreLayout { get; set; }
         public float minWidth { get; set; } = -1;
         public float minHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1;
-        public float preferredHeight { get; set; } = -1;
-        public float flexibleWidth { get; set; } = -1;
-        public float flexibleHeight { get; set; } = -1;
     }
 
     public abstract class LayoutGroup : UIBehaviour { }
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
-        public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
     }
 }
