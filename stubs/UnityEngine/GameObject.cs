@@ -53,7 +53,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
-            if (fill) Serialization.FillBlanks(c);
+            if (fill) Serialization.FillBlanks(c, this);
             if (!asset && activeInHierarchy && c is MonoBehaviour mb) Engine.Activate(mb);
             return c;
         }

@@ -46,6 +46,7 @@ namespace UnityEngine
                 var so = (ScriptableObject)Activator.CreateInstance(type, true);
                 so.name = name;
                 if (text != null) Serialization.Populate(so, JObject.Parse(text), null, path);
+                Serialization.FillBlanks(so, null);
                 Engine.SendMessage(so, "OnEnable");
                 return so;
             }
@@ -67,7 +68,7 @@ namespace UnityEngine
             var filled = new List<(Component, JObject)>();
             var root = Build(json, name, null, source, filled);
             foreach (var (c, fields) in filled) if (fields != null) Serialization.Populate(c, fields, root, source);
-            foreach (var c in root.GetComponentsInChildren<Component>(true)) Serialization.FillBlanks(c);
+            foreach (var c in root.GetComponentsInChildren<Component>(true)) Serialization.FillBlanks(c, c.gameObject);
             return root;
         }
 

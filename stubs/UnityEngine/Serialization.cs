@@ -39,30 +39,30 @@ namespace UnityEngine
             return a;
         }
 
-        /// <summary>Gives each null serialized field of a game component a blank: a child object, a blank asset or an empty list.</summary>
-        internal static void FillBlanks(Component c)
+        /// <summary>Gives null serialized fields of a game script what Unity's serializer would ("" strings, empty lists, new plain
+        /// objects) and, on a component (go set), a blank for each UnityEngine.Object field: a child object or a blank asset.</summary>
+        internal static void FillBlanks(object target, GameObject go)
         {
-            var go = c.gameObject;
-            if (c.GetType().Assembly == Own || go.depth >= MaxDepth) return;
-            foreach (var f in Fields(c.GetType()))
+            if (target.GetType().Assembly == Own) return;
+            foreach (var f in Fields(target.GetType()))
             {
                 var t = f.FieldType;
-                if (f.GetValue(c) != null || f.IsDefined(typeof(HideInInspector))) continue;
-                if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+                if (f.GetValue(target) != null) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (ListItem(t) != null) f.SetValue(target, NewList(t, new object[0]));
+                else if (IsPlainClass(t)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (go == null || go.depth >= MaxDepth || t.IsAbstract || t.IsInterface || !typeof(Object).IsAssignableFrom(t) || f.IsDefined(typeof(HideInInspector))) continue;
+                else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
-                    if (t.IsAbstract || t.IsInterface) continue;
                     var child = go.transform.Find(f.Name)?.gameObject;
                     if (child == null)
                     {
                         child = new GameObject(f.Name, go.asset) { blank = true, depth = go.depth + 1 };
                         child.transform.SetParent(go.transform, false);
                     }
-                    f.SetValue(c, t == typeof(GameObject) ? child : child.GetComponent(t) ?? child.Add(t, true));
+                    f.SetValue(target, t == typeof(GameObject) ? child : child.GetComponent(t) ?? child.Add(t, true));
                 }
-                else if (typeof(ScriptableObject).IsAssignableFrom(t)) { if (!t.IsAbstract) f.SetValue(c, ScriptableObject.CreateInstance(t)); }
-                else if (typeof(Object).IsAssignableFrom(t)) { if (!t.IsAbstract) f.SetValue(c, Blank(t, f.Name)); }
-                else if (ListItem(t) != null) f.SetValue(c, NewList(t, new object[0]));
-                else if (IsPlainClass(t)) f.SetValue(c, Activator.CreateInstance(t));
+                else f.SetValue(target, typeof(ScriptableObject).IsAssignableFrom(t) ? ScriptableObject.CreateInstance(t) : Blank(t, f.Name));
             }
         }
 
