@@ -233,7 +233,7 @@ namespace UnityEngine
 
         internal static AsyncOperation RequestScene(string name)
         {
-            if (!Scenes.ContainsKey(name))
+            if (name == null || !Scenes.ContainsKey(name))
             {
                 Debug.LogError($"Scene '{name}' is not in the scene table; staying in '{SceneManager.active.name}'.");
                 return null;

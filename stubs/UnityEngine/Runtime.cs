@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -43,7 +42,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool CanStreamedLevelBeLoaded(string levelName) => Engine.Scenes.ContainsKey(levelName);
+        public static bool CanStreamedLevelBeLoaded(string levelName) => levelName != null && Engine.Scenes.ContainsKey(levelName);
         public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
     }
 
