@@ -164,10 +164,12 @@ namespace UnityEngine
         public float length => 0;
     }
 
+    // A downloaded bundle holds blanks: its main asset is a blank texture and any named asset a blank of the asked type.
     public class AssetBundle : Object
     {
-        public Object mainAsset => null;
-        public T LoadAsset<T>(string name) where T : Object => null;
+        Object main;
+        public Object mainAsset => main ??= new Texture2D { name = name };
+        public T LoadAsset<T>(string name) where T : Object => typeof(T).IsAbstract ? null : (T)Serialization.Blank(typeof(T), name);
         public void Unload(bool unloadAllLoadedObjects) { }
         public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) => new AssetBundleCreateRequest { assetBundle = new AssetBundle() };
     }

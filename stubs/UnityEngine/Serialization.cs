@@ -67,6 +67,7 @@ namespace UnityEngine
 
         internal static Object Blank(Type t, string name)
         {
+            if (t == typeof(GameObject)) return new GameObject(name, true) { blank = true };
             var o = (Object)Activator.CreateInstance(t, true);
             o.name = name;
             return o;

@@ -61,7 +61,8 @@ namespace UnityEngine
         public string text => Encoding.UTF8.GetString(bytes);
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public Texture2D texture => isDone ? tex ??= new Texture2D { name = url } : null;
-        public AssetBundle assetBundle => null;
+        AssetBundle bundle;
+        public AssetBundle assetBundle => isDone && err == null ? bundle ??= new AssetBundle { name = url } : null;
         public void Dispose() { }
     }
 }
