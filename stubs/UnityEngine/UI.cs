@@ -115,13 +115,8 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         bool m_IsOn;
-        ToggleGroup m_Group;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set { m_Group?.toggles.Remove(this); m_Group = value; value?.toggles.Add(this); if (m_IsOn) value?.NotifyToggleOn(this); }
-        }
+        public ToggleGroup group { get; set; }
         // Turning a grouped toggle on turns the group's others off.
         public bool isOn
         {
@@ -130,7 +125,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
-                if (value) m_Group?.NotifyToggleOn(this);
+                if (value) group?.NotifyToggleOn(this);
                 onValueChanged.Invoke(value);
             }
         }
@@ -142,7 +137,7 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [NonSerialized] internal readonly List<Toggle> toggles = new List<Toggle>();
+        IEnumerable<Toggle> toggles => FindObjectsOfType<Toggle>().Where(t => t.group == this);
         public void NotifyToggleOn(Toggle toggle) { foreach (var t in toggles.ToArray()) if (t != toggle) t.isOn = false; }
         public void SetAllTogglesOff() { foreach (var t in toggles.ToArray()) t.isOn = false; }
     }
