@@ -98,6 +98,8 @@ namespace UnityEngine
             PlayerPrefs.prefs = null;
             SceneManager.active = new Scene();
             pendingScene = null;
+            pointerTarget = null;
+            QuitRequested = false;
         }
 
         // ---- messages ----
@@ -231,7 +233,7 @@ namespace UnityEngine
 
         internal static AsyncOperation RequestScene(string name)
         {
-            if (!Scenes.ContainsKey(name))
+            if (name == null || !Scenes.ContainsKey(name))
             {
                 Debug.LogError($"Scene '{name}' is not in the scene table; staying in '{SceneManager.active.name}'.");
                 return null;
@@ -268,10 +270,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => name != null;
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
