@@ -4,17 +4,6 @@ using System.Linq;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 
-public interface ICardView
-{
-    Transform transform { get; }
-}
-
-public interface ICardView<TCardData> : ICardView
-    where TCardData : ICardData
-{
-    
-}
-
 public abstract class CardView<TCardData> : MonoBehaviour, ICardView<TCardData>
     where TCardData : ICardData
 {

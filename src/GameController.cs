@@ -14,12 +14,6 @@ using TC.CCGEngine.Messages.Responses;
 using OBDALIA.NBAEngine.Messages.Commands;
 using OBDALIA.NBAEngine.Responses;
 
-public interface IGameController<TGameProcessor> where TGameProcessor : GameProcessor
-{
-    GameObject gameObject { get; }
-    void BeginGame(TGameProcessor gameProcessor, RGamePlayer player);
-}
-
 public abstract partial class GameController<TGameProcessor> : MonoBehaviour, IGameController<TGameProcessor> where TGameProcessor : GameProcessor
 {
     /// <summary>

@@ -5,7 +5,7 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 using GPSPve = OBDALIA.Renrevel.ScheduledPVE;
 
-public interface IScheduledPVEService : IObjectRegistryClient, IService
+public interface IScheduledPVEService<TLocalAccount> : IObjectRegistryClient, IService
 {
     event Action<GPSPve.ScheduledPVE> ScheduledPVEUpdated;
     event Action<GPSPve.ScheduledPVEMatch> ScheduledPVEMatchUpdated;

@@ -4,17 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shared contract for the panels SeasonInfoView switches between.
-/// </summary>
-public interface ISeasonInfoPanel
-{
-    void Configure(Season.Season season);
-
-    IEnumerator AnimateIn();
-    IEnumerator AnimateOut();
-}
-
-/// <summary>
 /// Shows exactly one panel: rewards once the season is finished, otherwise the playoff or
 /// regular-season info.
 /// </summary>

@@ -15,18 +15,6 @@ using OBDALIA.Utils;
 using Logger = OBDALIA.Utils.Logger;
 using OBDALIA.Contests;
 
-public interface ISeasonsService : IService, IObjectRegistryClient
-{
-    IAsyncOp<PurchaseStatus> PurchaseSeason(string productId, string teamId);
-    IAsyncOp<bool> UpdateMatch(Season.Match seasonMatch);
-    IAsyncOp<bool> RetireSeason();
-    IAsyncOp<Season.Rewards> RewardSeason();
-    int GetStatValue(string statId);
-    bool IsComplete(string id);
-    Season.Match[] GetMatches(string id);
-    Season ActiveSeason { get; }
-}
-
 public class SeasonsService<TLocalAccount> : AuthenticatedBaseService<TLocalAccount>, ISeasonsService
     where TLocalAccount : BaseLocalAccount
 {
