@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -146,11 +148,23 @@ namespace UnityEngine
     }
 
     // Java calls do nothing here.
+    /// <summary>Marks the replacement of a Java plug-in class: a static CallStatic(string method, object[] args) answers for it.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class JavaClassAttribute : Attribute { public readonly string Name; public JavaClassAttribute(string name) { Name = name; } }
+
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
-        public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => default;
+        static Dictionary<string, MethodInfo> plugins;
+        readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+        public void CallStatic(string methodName, params object[] args) => CallStatic<object>(methodName, args);
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            plugins ??= AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => t.GetCustomAttribute<JavaClassAttribute>() != null)
+                .ToDictionary(t => t.GetCustomAttribute<JavaClassAttribute>().Name, t => t.GetMethod("CallStatic", BindingFlags.Public | BindingFlags.Static));
+            return plugins.TryGetValue(className, out var m) && m.Invoke(null, new object[] { methodName, args }) is T r ? r : default;
+        }
         public T GetStatic<T>(string fieldName) => default;
         public void Dispose() { }
     }
