@@ -101,7 +101,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 
 		try
 		{
-			var matchCall = _matchClient.FindMatch(gameType, matchAccountData);
+			var matchCall = _matchClient.FindMatch(gameType, matchAccountData, null, null);
 
 			yield return this.WaitFor(matchCall);
 
@@ -136,7 +136,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 
 	protected System.Collections.IEnumerator GetMatchCoroutine(string id)
 	{
-		var matchCall = _matchClient.GetMatch(id);
+		var matchCall = _matchClient.GetMatch(id, null, null);
 
 		yield return this.WaitFor(matchCall);
 
@@ -156,14 +156,14 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 	protected System.Collections.IEnumerator AcceptChallengeCoroutine(Challenge challenge, TMatchAccountData matchAccountData)
 	{
 		// challenge:
-		// get match from server
+		// create the match against the challenger
 		// respond to challenger
 
 		_opCount++;
 
 		try
 		{
-			var matchCall = _matchClient.GetMatch(challenge.MatchId);
+			var matchCall = _matchClient.CreateMatch(challenge.GameType, matchAccountData, challenge.AccountId, null, null);
 	
 			yield return this.WaitFor(matchCall);
 	
@@ -174,11 +174,11 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 	
 			var match = matchCall.Response.Match;
 	
-			// The acceptance goes to the challenger's account channel and carries this account's
-			// match data.
+			// The acceptance goes to the challenger's account channel and carries the new match's
+			// id.
 			var publishOp = _pubsubService.Publish(
 				challenge.AccountId, 
-				new ChallengeAcceptMessageData(_accountService.Account.Id, challenge.MatchId, challenge.ChallengeId, matchAccountData)
+				new ChallengeAcceptMessageData(challenge.ChallengeId, match.Id)
 			);
 
 			yield return this.WaitFor(publishOp);
@@ -218,10 +218,9 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 		try
 		{
 			var challengeId = System.Guid.NewGuid().ToString();
-			var messageData = new ChallengeMessageData(gameType, challengeId);
-			var message = new Message(messageData, accountId, _accountService.Account.Id);
+			var messageData = new ChallengeMessageData(challengeId, gameType);
 
-			var publishOp = _pubsubService.Publish(message);
+			var publishOp = _pubsubService.Publish(accountId, messageData);
 
 			yield return this.WaitFor(publishOp);
 
@@ -230,15 +229,12 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 				yield break;
 			}
 
-			// Registered before CreateMatch is called, so a response that arrives while the match
-			// is being created is not missed.
+			// Registered right after publishing, so a quick response is not missed.
 			var messageWaitOp = _pubsubService.WaitForMessage<ChallengeResponseMessageData>(
 				(m) => m.SenderId == accountId && m.Channel == _accountService.Account.Id,
 				(d) => d.ChallengeId == challengeId,
 				TIMEOUT
 			);
-
-			var matchCall = _gameClient.CreateMatch(gameType, matchAccountData);
 
 			while (!messageWaitOp.Done)
 			{
@@ -248,6 +244,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 			// The cast assumes the response is an acceptance; a decline or a timeout ends in a
 			// failed cast or a null dereference here.
 			var responseData = (ChallengeAcceptMessageData)messageWaitOp.Value.Data;
+			var matchCall = _matchClient.AcceptMatch(responseData.MatchId, matchAccountData, null, null);
 
 			yield return this.WaitFor(matchCall);
 
@@ -289,7 +286,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 			var endTime = Time.unscaledTime + TIMEOUT;
 			while (Time.unscaledTime < endTime && !_cancel)
 			{
-				var matchCall = _matchClient.GetMatch(match.Id);
+				var matchCall = _matchClient.GetMatch(match.Id, null, null);
 
 				yield return this.WaitFor(matchCall);
 
@@ -313,7 +310,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 
 			// Reached on timeout or cancel; the server is asked to pair the match with an AI
 			// opponent instead.
-			var aiMatchCall = _matchClient.ForceAIMatch(match.Id);
+			var aiMatchCall = _matchClient.ForceAIMatch(match.Id, null, null);
 
 			yield return this.WaitFor(aiMatchCall);
 
@@ -342,7 +339,7 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 	{
 		// The goal id is passed along with the winner so the server can apply goal progress when
 		// it records the result.
-		var matchCall = _matchClient.UpdateWinner(matchId, winnerId, goalId);
+		var matchCall = _matchClient.UpdateWinner(matchId, winnerId, goalId, null, null);
 
 		yield return this.WaitFor(matchCall);
 

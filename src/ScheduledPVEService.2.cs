@@ -101,7 +101,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 
 	protected IEnumerator InternalUpdateScheduledPVE (string id, ScheduledPVE.StatusType status) {
         var op = new ScheduledPVEStatusOp(status);
-		var apiCall = _scheduledPVEClient.UpdateScheduledPVE(id, new ServerDataOperation[] { op });
+		var apiCall = _scheduledPVEClient.UpdateScheduledPVE(id, new ServerDataOperation[] { op }, null, null);
 		yield return this.WaitFor(apiCall);
 		if (!apiCall.HasError && apiCall.Response.Success) {
 			// The cache and listeners see the new state before the caller receives the result.
@@ -119,7 +119,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
         ops.Add(new ScheduledPVEMatchScoreOp(score));
         ops.Add(new ScheduledPVEMatchWinOp(win));
 
-		var apiCall = _scheduledPVEClient.UpdateScheduledPVEMatch(parentId, id, ops.ToArray());
+		var apiCall = _scheduledPVEClient.UpdateScheduledPVEMatch(parentId, id, ops.ToArray(), null, null);
 		yield return this.WaitFor(apiCall);
 		if (!apiCall.HasError && apiCall.Response.Success) {
 			yield return StartCoroutine(RefreshSchedulePVEMatch(parentId, id));
@@ -131,7 +131,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 
 	protected IEnumerator InternalRefresh () {
 
-		var apiCall = _scheduledPVEClient.GetScheduledPVEs();
+		var apiCall = _scheduledPVEClient.GetAllScheduledPVEs(null, null);
 		yield return this.WaitFor(apiCall);
 		// If the list call fails, the event cache is left as it was, and matches are still
 		// reloaded for whatever it holds.
@@ -148,7 +148,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 		if (_scheduledPVEs != null) {
 			foreach(var schedPVE in _scheduledPVEs.Values) {
 				var parentId = schedPVE.Id;
-				var matchesCall = _scheduledPVEClient.GetScheduledPVEMatches(parentId);
+				var matchesCall = _scheduledPVEClient.GetAllScheduledPVEMatches(parentId, null, null);
 				yield return this.WaitFor(matchesCall);
 				if (!matchesCall.HasError && matchesCall.HasResponse) {
 					foreach(var match in matchesCall.Response.ScheduledPVEMatches) {
@@ -160,7 +160,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 	}
 
 	protected IEnumerator RefreshSchedulePVE (string id) {
-		var apiCall = _scheduledPVEClient.GetScheduledPVE(id);
+		var apiCall = _scheduledPVEClient.GetScheduledPVE(id, null, null);
 		yield return this.WaitFor(apiCall);
 		if (!apiCall.HasError && apiCall.HasResponse) {
 			if(_scheduledPVEs == null) {
@@ -176,7 +176,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 	}
 
 	protected IEnumerator RefreshSchedulePVEMatch (string parentId, string id) {
-		var apiCall = _scheduledPVEClient.GetScheduledPVEMatch(parentId, id);
+		var apiCall = _scheduledPVEClient.GetScheduledPVEMatch(parentId, id, null, null);
 		yield return this.WaitFor(apiCall);
 		if (!apiCall.HasError && apiCall.HasResponse) {
 			if(_scheduledPVEMatches == null) {

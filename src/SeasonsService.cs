@@ -271,7 +271,7 @@ public class SeasonsService<TLocalAccount> : AuthenticatedBaseService<TLocalAcco
 
             // Any type other than REGULAR is treated as a playoff match. If the cast fails, only
             // the common fields are sent.
-            if(seasonMatch.Type == Season.Match.MatchType.REGULAR) {
+            if(seasonMatch.Type == Season.ModeType.REGULAR) {
                 var match = seasonMatch as Season.RegularMatch; 
                 if(match != null) {
                     data.Add("team_score", match.TeamScore());

@@ -24,7 +24,6 @@ namespace OBDALIA.Pubsub
         IAsyncOp<bool> Unsubscribe(string channel);
         IAsyncOp<bool> Presence(string channel);
         IAsyncOp<bool> RegisterDevice(string channel, string deviceId, string serviceType);
-        IAsyncOp<bool> UnregisterDevice(string channel, string deviceId, string serviceType);
         /// <summary>
         /// timeout defaults to 10 and is compiled into callers. The generic overload also takes
         /// dataFilter, a predicate over data of type D.

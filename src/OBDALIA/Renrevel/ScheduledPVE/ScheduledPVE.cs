@@ -19,7 +19,8 @@ namespace OBDALIA.Renrevel.ScheduledPVE
 	    {
             AWAITING_START,
             IN_PROGRESS,
-            COMPLETED
+            COMPLETED,
+            PENDING = AWAITING_START
 	    }
 
         public ScheduledPVE()
@@ -45,7 +46,8 @@ namespace OBDALIA.Renrevel.ScheduledPVE
         public enum StatusType
 	    {
             UPCOMING,
-            COMPLETED
+            COMPLETED,
+            INPROGRESS = UPCOMING
 	    }
 
         public ScheduledPVEMatch()
