@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using OBDALIA.ObjectRegistry;
 using TC.Data;
 using I2.Loc;
+using OBDALIA.Utils;
 
 
 /// <summary>
