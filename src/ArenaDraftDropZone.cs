@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using OBDALIA.NBAEngine.ArenaModels;
 using OBDALIA.NBAEngine.Models;
 using System;
+using CoreExtensions;
 
 /// <summary>
 /// Drop target that takes player and action card views and reports the dropped card through

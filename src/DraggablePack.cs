@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using TC;
+using CoreExtensions;
 
 /// <summary>
 /// A tray pack that follows the pointer on a plane and always returns to its origin when dropped or

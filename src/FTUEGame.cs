@@ -10,6 +10,7 @@ using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
+using CoreExtensions;
 
 /// <summary>
 /// Tutorial match against a computer opponent; the step chosen at launch decides what happens when

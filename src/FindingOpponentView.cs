@@ -11,6 +11,7 @@ using DG.Tweening;
 using TMPro;
 using OBDALIA.NBAEngine.Models;
 using Logger = OBDALIA.Utils.Logger;
+using CoreExtensions;
 
 /// <summary>
 /// Runs matchmaking and the spinning-ball animation together; the game only launches once a match

@@ -4,6 +4,7 @@ using OBDALIA.Renrevel.Purchase;
 using OBDALIA.Renrevel.Purchase.Jsonp;
 using OBDALIA.Renrevel.Purchase.Utils;
 using UnityEngine;
+using GooglePlayPurchaseProtocol = OBDALIA.Renrevel.Purchase.Jsonp.GooglePlayPurchaseProtocol;
 using OBDALIA.Utils;
 
 public class GoogleAppStoreClient : BaseAppStoreClient

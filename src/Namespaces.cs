@@ -60,3 +60,10 @@ namespace Common.Cards {}
 namespace Common.Extensions {}
 namespace SampleClassLibrary {}
 namespace Vallania.Account {}
+namespace OBDALIA.Renrevel.Multiplayer.Generated {}
+namespace OBDALIA.Renrevel.Purchase.Jsonp.GooglePlayPurchaseProtocol {}
+namespace OBDALIA.Renrevel.Util.GenericUtils {}
+namespace TC.CommonUtils {}
+namespace TC.Serialization.Dataable {}
+namespace TC.Serialization.Identifiable {}
+namespace TC.Serialization.Matchable {}

@@ -9,6 +9,7 @@ using OBDALIA.ObjectRegistry;
 using UnityEngine;
 
 using GameGen = OBDALIA.Renrevel.Multiplayer.Generated;
+using CoreExtensions;
 
 /// <summary>
 /// Pushes the local player's executed actions to the server one at a time, in order, and sends a

@@ -6,7 +6,7 @@ public static class RectTransformResizer{
     /// Stretchs the width to the parent.
     /// Assumes the pivot is set correctly.
     /// </summary>
-    public static void StretchWidthToParent(RectTransform rt){
+    public static void StretchWidthToParent(this RectTransform rt){
         // Anchors span the parent's full width at its vertical middle; height is kept from
         // sizeDelta.
         rt.anchorMin = new Vector2(0,.5f);

@@ -4,6 +4,7 @@ using DG.Tweening;
 using OBDALIA.ObjectRegistry;
 using UnityEngine.UI;
 using TC.Data;
+using CoreExtensions;
 
 /// <summary>
 /// Panel shown once a season is finished; the collect button asks the service for rewards and then

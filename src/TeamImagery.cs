@@ -8,7 +8,8 @@ public enum ImageSize
 {
 	SMALL_256,
 	MEDIUM_512,
-	LARGE_1024
+	LARGE_1024,
+	UNCACHED
 }
 
 public enum ImageType

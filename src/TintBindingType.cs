@@ -9,5 +9,6 @@ public enum TintBindingType
 	PlayType,
 	Offense,
 	Defense,
-	RarityWhiteGold
+	RarityWhiteGold,
+	Default = Rarity
 }

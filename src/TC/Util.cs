@@ -4,7 +4,7 @@ namespace TC
 {
     public static class Util
     {
-        public static Color ColorWithAlpha(Color color, float alpha)
+        public static Color ColorWithAlpha(this Color color, float alpha)
         {
             color.a = alpha;
             return color;
