@@ -67,7 +67,7 @@ namespace OBDALIA.Renrevel
 		public AppSettings Settings
 		{
 			get;
-			private set;
+			protected set;
 		}
 
 		public int Timeout
