@@ -7,7 +7,8 @@ namespace OBDALIA.Renrevel.Multiplayer
     {
         SCRIMMAGE,
         RANKED,
-        ARENA
+        ARENA,
+        CASUAL = SCRIMMAGE
     }
 
     /// <summary>
