@@ -147,7 +147,6 @@ namespace UnityEngine
         public static void DrawWireSphere(Vector3 center, float radius) { }
     }
 
-    // Java calls do nothing here.
     /// <summary>Marks the replacement of a Java plug-in class: a static CallStatic(string method, object[] args) answers for it.</summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class JavaClassAttribute : Attribute { public readonly string Name; public JavaClassAttribute(string name) { Name = name; } }
