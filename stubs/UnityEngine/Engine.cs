@@ -41,9 +41,11 @@ namespace UnityEngine
             Input.NextFrame();
             LoadPendingScene();
 
+            List<Component> live = null;
             for (int pass = 0; pass < 10; pass++)
             {
-                var fresh = Behaviours().Where(b => !b.started).ToList();
+                live = Live();
+                var fresh = live.OfType<MonoBehaviour>().Where(b => !b.started && b.enabled).ToList();
                 if (fresh.Count == 0) break;
                 foreach (var mb in fresh)
                     if (!mb.started && mb.isActiveAndEnabled && !mb.destroyed)
@@ -52,10 +54,10 @@ namespace UnityEngine
                         if (SendMessage(mb, "Start") is IEnumerator e) StartCoroutine(mb, e, null);
                     }
             }
-            Each("FixedUpdate");
-            Each("Update");
-            foreach (var a in objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Animator>().ToArray()))
-                if (a.enabled && !a.destroyed) a.Advance();
+            Each(live, "FixedUpdate");
+            Each(live, "Update");
+            foreach (var a in live.OfType<Animator>())
+                if (a.enabled && !a.destroyed && a.gameObject.activeInHierarchy) a.Advance();
             foreach (var inv in invokes.ToArray())
                 if (Time.time >= inv.at && invokes.Contains(inv))
                 {
@@ -65,7 +67,7 @@ namespace UnityEngine
                 }
             foreach (var co in coroutines.ToArray())
                 if (!co.done && co.wait is not WaitForEndOfFrame && Ready(co)) Step(co);
-            Each("LateUpdate");
+            Each(live, "LateUpdate");
             endOfFrame = true;
             foreach (var co in coroutines.ToArray())
                 if (!co.done && co.wait is WaitForEndOfFrame && Time.frameCount >= co.readyFrame) Step(co);
@@ -75,13 +77,12 @@ namespace UnityEngine
                 if (d.at <= Time.time) { pendingDestroys.Remove(d); if (d.obj) d.obj.DestroyNow(); }
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours() =>
-            objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled);
+        static List<Component> Live() => objects.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.components.ToArray()).ToList();
 
-        static void Each(string message)
+        static void Each(List<Component> live, string message)
         {
-            foreach (var mb in Behaviours().ToList())
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) SendMessage(mb, message);
+            foreach (var c in live)
+                if (c is MonoBehaviour mb && mb.started && !mb.destroyed && mb.isActiveAndEnabled) SendMessage(mb, message);
         }
 
         /// <summary>Destroys every object and resets time, input, caches and preferences (for tests).</summary>
