@@ -79,16 +79,13 @@ namespace UnityEngine.UI
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
         bool m_Interactable = true;
-        public Graphic targetGraphic { get; set; }
+        Graphic m_TargetGraphic;
+        // Like an editor-made Selectable, it shows through its object's graphic (a placeholder grows an Image).
+        public Graphic targetGraphic { get => m_TargetGraphic ??= gameObject.blank ? GetComponent<Image>() : GetComponent<Graphic>(); set => m_TargetGraphic = value; }
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public Transition transition { get; set; } = Transition.ColorTint;
         public SpriteState spriteState { get; set; }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-
-        protected override void Awake()
-        {
-            if (targetGraphic == null) targetGraphic = GetComponent<Graphic>();
-        }
 
         /// <summary>Interactable itself and not blocked by a parent CanvasGroup.</summary>
         public virtual bool IsInteractable()
