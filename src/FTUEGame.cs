@@ -33,7 +33,7 @@ public class FTUEGame : BaseLocalGame
         Step = ftueStep;
 
         GamePlayer playerOneGamePlayer = Match.CreateGamePlayer(playbookId);
-        GamePlayer playerTwoGamePlayer = CreateRandomDeckAI(opposingTeamId, 1, ai: "AI");
+        GamePlayer playerTwoGamePlayer = CreateRandomDeckAI(opposingTeamId, 1, name: "AI");
 
         // Each tutorial game gets a fresh random id, so no two launches share a match id.
         Initialize(Guid.NewGuid().ToString(), playerOneGamePlayer, playerTwoGamePlayer, engineDirectives);

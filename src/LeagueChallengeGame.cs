@@ -25,7 +25,7 @@ public class LeagueChallengeGame : BaseLocalGame
         _challengeId = challengeId;
         var playerOneGamePlayer = Match.CreateGamePlayer(playbookId);
         // The directives must be non-null here because AiDifficulty is read from them.
-        var playerTwoGamePlayer = CreateRandomDeckAI(opponentTeamId, engineDirectives.AiDifficulty, ai: "AI");
+        var playerTwoGamePlayer = CreateRandomDeckAI(opponentTeamId, engineDirectives.AiDifficulty, name: "AI");
         Initialize(Guid.NewGuid().ToString(), playerOneGamePlayer, playerTwoGamePlayer, engineDirectives);
     }
 

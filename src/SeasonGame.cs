@@ -30,7 +30,7 @@ public class SeasonGame : BaseLocalGame
 
         var playerOneGamePlayer = Match.CreateGamePlayer(playbookId);
         // Uses a fixed roster from the match, not a random deck.
-        var playerTwoGamePlayer = CreateSetDeckAI(seasonMatch.Opponent, seasonMatch.Difficulty, seasonMatch.OpponentRoster, ai: "AI");
+        var playerTwoGamePlayer = CreateSetDeckAI(seasonMatch.Opponent, seasonMatch.Difficulty, seasonMatch.OpponentRoster, name: "AI");
 
         // The match id is reused as the game id, so the game and the season entry share one
         // identifier.
