@@ -149,7 +149,7 @@ public class CurrencyPurchaseView : BaseView<bool, bool> {
   protected void ConfirmPurchase(string productId) {
     _purchasing = true;
     _selectedProduct = _storeService.GetProduct(productId);
-    PushView(PopupManagerViews.GENERIC_POPUP, new GenericPopupData { 
+    PushView<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData { 
       YesNo           = true, 
       TitleText       = "Confirm Purchase", 
       MessageText     = "Please confirm you would like to purchase: " + _selectedProduct.Name + "." 
@@ -160,18 +160,18 @@ public class CurrencyPurchaseView : BaseView<bool, bool> {
     _purchasing = true;
     // The operation is stored so OnReturn can read its status once the please-wait popup closes.
     _purchaseAttempt = _storeService.Purchase(product, null);
-    PushView(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { Title = "Please Wait", Op = (IAsyncOp)_purchaseAttempt }, false);
+    PushView<PleaseWaitView.Input, bool>(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { Title = "Please Wait", Op = (IAsyncOp)_purchaseAttempt }, false);
   }
 
   protected void HandlePurchaseSuccess() {
     var refreshOp = (IAsyncOp)Registry.Find<IAccountService>().RefreshAccount();
     // After a successful purchase the account is refreshed behind a please-wait popup so the new
     // currency balance is loaded.
-    PushView(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { Title = "Purchase Success", Op = refreshOp }, true);
+    PushView<PleaseWaitView.Input, bool>(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { Title = "Purchase Success", Op = refreshOp }, true);
   }
 
   protected void HandlePurchaseFailure() {
-    PushView(PopupManagerViews.GENERIC_POPUP, new GenericPopupData { YesNo = false, TitleText = "Purchase Failed", MessageText = "An error occurred. Please try again in a moment." }, false);
+    PushView<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData { YesNo = false, TitleText = "Purchase Failed", MessageText = "An error occurred. Please try again in a moment." }, false);
   }
 
   public void Update() {

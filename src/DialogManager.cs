@@ -10,7 +10,7 @@ public class DialogManagerViews : ViewEnum {
 	public static readonly DialogManagerViews ACHIEVEMENT_REWARD_VIEW = new DialogManagerViews("DialogManager", "ACHIEVEMENT_REWARD_VIEW");
 	public static readonly DialogManagerViews AI_GAME_RESULTS_VIEW = new DialogManagerViews("DialogManager", "AI_GAME_RESULTS_VIEW");
 	public static readonly DialogManagerViews DAILY_CHALLENGE_DIALOG = new DialogManagerViews("DialogManager", "DAILY_CHALLENGE_DIALOG");
-	public static readonly DialogManagerViews DAILY_QUEST_GAME_END_VIEW = new DialogManagerViews("DialogManager", "DAILY_QUEST_GAME_END_VIEW");
+	public static readonly DialogManagerViews DAILY_CHALLENGE_GAME_END_VIEW = new DialogManagerViews("DialogManager", "DAILY_CHALLENGE_GAME_END_VIEW");
 	public static readonly DialogManagerViews FINDING_OPPONENT_VIEW = new DialogManagerViews("DialogManager", "FINDING_OPPONENT_VIEW");
 	public static readonly DialogManagerViews GAME_RESULTS_VIEW = new DialogManagerViews("DialogManager", "GAME_RESULTS_VIEW");
 	public static readonly DialogManagerViews LEAGUE_CHALLENGE_VIEW = new DialogManagerViews("DialogManager", "LEAGUE_CHALLENGE_VIEW");

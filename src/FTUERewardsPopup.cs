@@ -7,7 +7,7 @@ using TC.Data;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 using UnityEngine.UI;
-using ViewDynamics;
+using static ViewDynamics;
 
 public class FTUERewardsData
 {

@@ -64,7 +64,7 @@ using TC;
 				// play click sound
 				if( PlayAudioOnTap )
 				{
-					ObjectRegistry.Registry.Find<AudioManager>().PlaySound( AudioSourceEnum.BUTTONCLICK );
+					OBDALIA.ObjectRegistry.Registry.Find<AudioManager>().PlaySound( AudioSourceEnum.BUTTONCLICK );
 				}
 
 				// do scale animation

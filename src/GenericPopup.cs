@@ -109,17 +109,15 @@ public class GenericPopup : BaseView<GenericPopupData, bool>
 		switch (Data.Deeplink)
 		{
 			case DeeplinkOption.PACK_OPENING:
-				// Only the pack opening shortcut loads its scene as if opened from a push
-				// notification.
-				SceneTransition.LoadScene("PackOpening", string.Empty, hideCoverAfterLoad: true, isFromPushNotification: true);
+				SceneTransition.LoadScene("PackOpening", string.Empty);
 				break;
 
 			case DeeplinkOption.TEAM_BUILDER:
-				SceneTransition.LoadScene("DeckManager", string.Empty, hideCoverAfterLoad: true);
+				SceneTransition.LoadScene("DeckManager", string.Empty);
 				break;
 
 			case DeeplinkOption.PLAYBOOK_BUILDER:
-				SceneTransition.LoadScene("PlaybookManager", string.Empty, hideCoverAfterLoad: true);
+				SceneTransition.LoadScene("PlaybookManager", string.Empty);
 				break;
 		}
 		// Close the dialog but after the scene change has begun

@@ -51,7 +51,7 @@ public class LoginController : MonoBehaviour, IObjectRegistryClient
 		Message.text = "CHECKING NETWORK STATUS";
 
 		// Wait on connection confirmation
-		while (_reachability.Status == NetworkStatus.UNCONFIRMED)
+		while (_reachability.Status == NetworkStatus.UNKNOWN)
 		{
 			yield return null;
 		}
@@ -73,9 +73,9 @@ public class LoginController : MonoBehaviour, IObjectRegistryClient
 
 		Message.text = "LOGGING IN";
 
-		// Sign-in is awaited only after static data is available; any status other than UNAUTH or
+		// Sign-in is awaited only after static data is available; any status other than NONE or
 		// AUTH_FAIL counts as success.
-		while (_authService.AuthStatus == AuthenticationStatus.UNAUTH)
+		while (_authService.AuthStatus == AuthenticationStatus.NONE)
 		{
 			yield return null;
 		}

@@ -487,11 +487,11 @@ public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {
 		}
 
 		if (matchType == MatchType.RANKED) {
-			FindOppPopupData data = new FindOppPopupData(Multiplayer.GameType.RANKED);
+			FindOppPopupData data = new FindOppPopupData(OBDALIA.Renrevel.Multiplayer.GameType.RANKED);
 			data.ActionDeck = actionDeck;
 			DialogManager.Instance.Display<FindOppPopupData, bool>(DialogManagerViews.FINDING_OPPONENT_VIEW, data);
 		} else if (matchType == MatchType.CASUAL) {
-			FindOppPopupData data = new FindOppPopupData(Multiplayer.GameType.SCRIMMAGE);
+			FindOppPopupData data = new FindOppPopupData(OBDALIA.Renrevel.Multiplayer.GameType.SCRIMMAGE);
 			data.ActionDeck = actionDeck;
 			DialogManager.Instance.Display<FindOppPopupData, bool>(DialogManagerViews.FINDING_OPPONENT_VIEW, data);
 		} else if (matchType == MatchType.AI) {
@@ -763,8 +763,8 @@ public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {
 		socialViewData.OnChallengeCallback = OnChallenging;
 		var waitForTransition = DialogManager.Instance.Display<SocialViewData, ProviderType>(DialogManagerViews.SOCIAL_VIEW, socialViewData);
 		yield return waitForTransition.DialogCoroutine;
-		// DEFAULT means the social view closed without asking to link a provider.
-		if (waitForTransition.DialogOutput != ProviderType.DEFAULT) {
+		// NONE means the social view closed without asking to link a provider.
+		if (waitForTransition.DialogOutput != ProviderType.NONE) {
 			var auth = _authService.AuthenticateNewProvider(waitForTransition.DialogOutput);
 			var waitPopupData = new WaitMessagePopup.InputData("Authenticating", "Authenticating with social network.", auth);
 			PopupManager.Instance.Display<WaitMessagePopup.InputData, bool>(PopupManagerViews.WAIT_MESSAGE_POPUP, waitPopupData);

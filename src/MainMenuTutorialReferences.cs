@@ -5,7 +5,7 @@ using TC;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 using UnityEngine.UI;
-using ViewDynamics;
+using static ViewDynamics;
 
 // Handles specific implementation for main menu tutorial references
 public class MainMenuTutorialReferences : TutorialReferences

@@ -60,3 +60,4 @@ namespace Common.Cards {}
 namespace Common.Extensions {}
 namespace SampleClassLibrary {}
 namespace Vallania.Account {}
+namespace TCGEngine {}

@@ -6,6 +6,7 @@ using CoreExtensions;
 using UnityEngine.UI;
 using OBDALIA.ObjectRegistry;
 using TC.Data;
+using OBDALIA.Utils;
 using I2.Loc;
 
 

@@ -58,7 +58,7 @@ public class SettingsDialog : BaseView<SettingsData, bool>
 	public void OnOptions() {
 		// The options view opens first and this dialog then closes, so it does not stay
 		// underneath.
-		DialogManager.Instance.Display( DialogManagerViews.OPTIONS_VIEW, true );
+		DialogManager.Instance.Display<bool, bool>( DialogManagerViews.OPTIONS_VIEW, true );
 		Close();
 	}
 

@@ -367,13 +367,13 @@ public class SceneTransition : MonoBehaviour
     {
         // Sends "outbound" for the scene being left before the load starts, and "inbound" for the
         // new scene once it has loaded.
-        OBDALIA.Messenger.Broadcast(BroadcastMessageKey(_currentScene, false));
+        TC.Messenger.Broadcast(BroadcastMessageKey(_currentScene, false));
 
         _levelLoader = SceneManager.LoadSceneAsync(_pendingScene);
 
         yield return this.WaitUntil(() => _levelLoader.isDone);
 
-        OBDALIA.Messenger.Broadcast(BroadcastMessageKey(_pendingScene, true));
+        TC.Messenger.Broadcast(BroadcastMessageKey(_pendingScene, true));
 
         _currentScene = _pendingScene;
 

@@ -117,7 +117,7 @@ public abstract class TutorialReferences : MonoBehaviour
             // Each cycle waits 0.2 seconds at the start point before the sound and the motion.
             yield return new WaitForSeconds(.2f);
 
-            ObjectRegistry.Registry.Find<AudioManager>().PlaySound(AudioSourceEnum.TUTORIALWHOOSH);
+            OBDALIA.ObjectRegistry.Registry.Find<AudioManager>().PlaySound(AudioSourceEnum.TUTORIALWHOOSH);
 
             var tweener = DOTween.To(() => {
                 return Pointer.rectTransform.anchorMin;
