@@ -9,6 +9,7 @@ using OBDALIA.NBAEngine.Models;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using ObjectRegistry = OBDALIA.ObjectRegistry;
 
 public abstract class TutorialReferences : MonoBehaviour
 {
@@ -117,7 +118,7 @@ public abstract class TutorialReferences : MonoBehaviour
             // Each cycle waits 0.2 seconds at the start point before the sound and the motion.
             yield return new WaitForSeconds(.2f);
 
-            OBDALIA.ObjectRegistry.Registry.Find<AudioManager>().PlaySound(AudioSourceEnum.TUTORIALWHOOSH);
+            ObjectRegistry.Registry.Find<AudioManager>().PlaySound(AudioSourceEnum.TUTORIALWHOOSH);
 
             var tweener = DOTween.To(() => {
                 return Pointer.rectTransform.anchorMin;
