@@ -10,7 +10,7 @@ using OBDALIA.ObjectRegistry;
 using CoreExtensions;
 using NCMB;
 using I2.Loc;
-using ViewDynamics;
+using static ViewDynamics;
 using DG.Tweening;
 using NBAActions;
 using OBDALIA.Renrevel.Market;

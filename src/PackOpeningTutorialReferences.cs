@@ -8,7 +8,7 @@ using TC;
 using OBDALIA.NBAEngine.Models;
 using UnityEngine;
 using UnityEngine.UI;
-using ViewDynamics;
+using static ViewDynamics;
 
 
 public class PackOpeningTutorialReferences : TutorialReferences

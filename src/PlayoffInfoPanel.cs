@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Season;
+using static Season;
 using System.Collections;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
@@ -27,9 +27,9 @@ public class PlayoffInfoPanel : MonoBehaviour, ISeasonInfoPanel
 
     public Button PlayoffRunButton;
 
-    protected Season.Season _season;
+    protected Season _season;
 
-    public void Configure(Season.Season season)
+    public void Configure(Season season)
     {
         _season = season;
 
@@ -81,7 +81,7 @@ public class PlayoffInfoPanel : MonoBehaviour, ISeasonInfoPanel
 
     protected void OnPlayoffRun()
     {
-        PopupManager.Instance.Display<Season.Season, bool>(PopupManagerViews.PLAYOFF_RUN_POPUP, _season);
+        PopupManager.Instance.Display<Season, bool>(PopupManagerViews.PLAYOFF_RUN_POPUP, _season);
     }
 
     protected void ConfigureTeamLogo(Team team, Image background, Image logo)

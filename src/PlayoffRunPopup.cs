@@ -1,4 +1,4 @@
-using Season;
+using static Season;
 using System.Collections;
 using System.Collections.Generic;
 using OBDALIA.NBAEngine.Models;
@@ -102,7 +102,7 @@ public class PlayoffRunMatchPanel : MonoBehaviour
 /// Bracket popup with four rounds. The schedule must hold at least four entries, each a
 /// PlayoffMatch, or the casts and indexes throw.
 /// </summary>
-public class PlayoffRunPopup : BaseView<Season.Season, bool>
+public class PlayoffRunPopup : BaseView<Season, bool>
 {
     public Button BackButton;
     public PlayoffRunMatchPanel FinalsPanel;
@@ -110,7 +110,7 @@ public class PlayoffRunPopup : BaseView<Season.Season, bool>
     public PlayoffRunMatchPanel ConferenceSemifinalsPanel;
     public PlayoffRunMatchPanel ConferenceQuarterfinalsPanel;
 
-    public override void Configure(Season.Season data)
+    public override void Configure(Season data)
     {
         var schedule = data.PlayoffSeasonSchedule;
         var scheduleIndex = data.PlayoffSeasonMatchIndex;

@@ -47,19 +47,19 @@ public class PlayoffSeasonGameEndCard : PlayoffRunMatchPanel, SeasonGameEndView.
         _match = match;
 
         // Update The Title For The Game
-        TC.SeasonPacks.Season season = Registry.Find<ISeasonsService>().ActiveSeason;
+        Season season = Registry.Find<ISeasonsService>().ActiveSeason;
         string gameTitle;
         // A finished match has already moved the playoff index on, so one is subtracted to title
         // the match just played.
         int matchIndex = season.PlayoffSeasonMatchIndex + (!match.IsComplete ? 0 : -1);
         // Preset Playoff Titles
-        if (season.Mode == TC.SeasonPacks.Season.ModeType.PLAYOFF && matchIndex == 0)
+        if (season.Mode == Season.ModeType.PLAYOFF && matchIndex == 0)
             gameTitle = "CONF. QUARTERFINALS";
-        else if (season.Mode == TC.SeasonPacks.Season.ModeType.PLAYOFF && matchIndex == 1)
+        else if (season.Mode == Season.ModeType.PLAYOFF && matchIndex == 1)
             gameTitle = "CONF. SEMIFINALS";
-        else if (season.Mode == TC.SeasonPacks.Season.ModeType.PLAYOFF && matchIndex == 2)
+        else if (season.Mode == Season.ModeType.PLAYOFF && matchIndex == 2)
             gameTitle = "CONF. FINALS";
-        else if (season.Mode == TC.SeasonPacks.Season.ModeType.PLAYOFF && matchIndex == 3)
+        else if (season.Mode == Season.ModeType.PLAYOFF && matchIndex == 3)
             gameTitle = "THE FINALS";
         else
             gameTitle = "MATCH COMPLETE";

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Season;
+using static Season;
 using System.Collections;
 using OBDALIA.ObjectRegistry;
 using TMPro;

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Season;
+using static Season;
 using System.Collections;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
@@ -26,9 +26,9 @@ public class RegularSeasonInfoPanel : MonoBehaviour, ISeasonInfoPanel
     public SeasonStatColumn GamesLost;
     public SeasonStatColumn WinPercentage;
 
-    public void Configure(Season.Season season)
+    public void Configure(Season season)
     {
-        Match match = season.RegularSeasonSchedule[season.RegularSeasonMatchIndex];
+        Season.Match match = season.RegularSeasonSchedule[season.RegularSeasonMatchIndex];
 
         IStaticDataService staticDataService = Registry.Find<IStaticDataService>();
 

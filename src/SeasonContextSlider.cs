@@ -29,7 +29,7 @@ public class SeasonContextSlider : MonoBehaviour
     protected Season _season;
 
     // Main Methods:
-    public void Configure(TC.SeasonPacks.Season season)
+    public void Configure(Season season)
     {
         // Configure must run before AnimateIn or AnimateOut, which read _season.
         _season = season;

@@ -24,10 +24,10 @@ public abstract class SeasonGameCard : UnityEngine.MonoBehaviour
         // Create a Game Card By Match
         switch (match.Type)
         {
-            case TC.SeasonPacks.Season.ModeType.REGULAR:
+            case Season.ModeType.REGULAR:
                 card = RegularSeasonGameCard.CreateClone(gameIndex, match);
                 break;
-            case TC.SeasonPacks.Season.ModeType.PLAYOFF:
+            case Season.ModeType.PLAYOFF:
                 card = PlayoffSeasonGameCard.CreateClone(gameIndex, match);
                 break;
         }

@@ -1,5 +1,5 @@
 using DG.Tweening;
-using Season;
+using static Season;
 using System.Collections;
 using TMPro;
 using UnityEngine;
@@ -8,7 +8,7 @@ using UnityEngine;
 /// Result screen shown after a game. It picks the regular or playoff panel and puts a freshly
 /// created end card on it.
 /// </summary>
-public class SeasonGameEndView : BaseView<Match, bool>
+public class SeasonGameEndView : BaseView<Season.Match, bool>
 {
     /// <summary>
     /// Lets the view animate either card type without knowing its concrete class.
@@ -29,7 +29,7 @@ public class SeasonGameEndView : BaseView<Match, bool>
     protected RectTransform _panel;
     protected IEndCard _gameCard;
 
-    public override void Configure(Match data)
+    public override void Configure(Season.Match data)
     {
         base.Configure(data);
         ClickAnywhereToClose = true;

@@ -1,4 +1,4 @@
-using Season;
+using static Season;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,10 +13,10 @@ public class SeasonInfoView : MonoBehaviour
     public PlayoffInfoPanel PlayoffInfo;
     public SeasonRewardsInfoPanel SeasonRewardsInfo;
 
-    protected Season.Season _season;
+    protected Season _season;
     protected ISeasonInfoPanel _activePanel;
 
-    public void Configure(Season.Season season)
+    public void Configure(Season season)
     {
         _season = season;
 
