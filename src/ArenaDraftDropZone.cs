@@ -1,3 +1,4 @@
+using CoreExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

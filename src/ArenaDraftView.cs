@@ -117,7 +117,7 @@ public class ArenaDraftView : ArenaMiniView
     {
         // NULL has no view entry, so backing out of the draft returns to the main menu.
         Result = ArenaMiniView.ViewType.NULL;
-        Close(playSound: true);
+        Close(true);
     }
 
     protected override void OnDisplay(bool firstAppearance)

@@ -998,7 +998,7 @@ public class DeckManagerPages : MonoBehaviour, IObjectRegistryClient {
     return DeckManager.UsingWideUI();
   }
 
-  public void BlockClicks(bool value) {
+  public void BlockClicks(bool value = true) {
     if (_page != null) {
       _page.BlockClicks(value);
     }

@@ -383,7 +383,7 @@ public class DeckManagerTray : VerticalDragDropTray<DeckMgrTrayInitSettings>, IO
             deckTraySlotObj.transform.localScale = Vector3.one;
 
             RectTransform deckTraySlotRt = deckTraySlotObj.GetComponent<RectTransform>();
-            deckTraySlotRt.StretchWidthToParent();
+            RectTransformResizer.StretchWidthToParent(deckTraySlotRt);
 
             BoxCollider bc = deckTraySlotObj.GetComponent<BoxCollider>();
             // The collider is 50 wider than the slot, which makes the drop target wider than the
@@ -422,7 +422,7 @@ public class DeckManagerTray : VerticalDragDropTray<DeckMgrTrayInitSettings>, IO
             blankSlot.ViewTransform.localScale = Vector3.one;
             blankSlot.ViewTransform.localPosition = new Vector3(0, 0, 5);
             RectTransform blankRt = blankSlot.ViewTransform.GetComponent<RectTransform>();
-            blankRt.StretchWidthToParent();
+            RectTransformResizer.StretchWidthToParent(blankRt);
             blankRt.sizeDelta = new Vector2(blankRt.sizeDelta.x, blankSlotHeight);
 
             float slotWidth = blankSlot.ViewTransform.GetComponent<RectTransform>().rect.width;

@@ -60,7 +60,7 @@ public class DeckManagerTraySlot : TraySlotDropZone<DeckManagerTray, DeckMgrTray
 
             //This creates a new view for the deck builder, we do use the deck slot action card view.
             //Interacting with either deck preview card views and deck builder card views should allow interactions with all card domino displays.
-            minCardView = CardFactory.Instance.CreateActionCard(cardData as ActionCardInstance, view: CardViewType.DeckSlot);
+            minCardView = CardFactory.Instance.CreateActionCard(cardData as ActionCardInstance, CardViewType.DeckSlot);
             minCardView.ViewTransform.SetParent(transform);
             minCardView.ViewTransform.localScale = Vector3.one;
             // The clone starts at the dragged card's world position, so the AddItem tween moves it
@@ -89,7 +89,7 @@ public class DeckManagerTraySlot : TraySlotDropZone<DeckManagerTray, DeckMgrTray
 
             //This creates a new view for the deck builder, we do use the deck slot player card view. However, it is still stored in the deck slot.
             //This will allow us to access all local min view, and display views externally, or just look through to see what we have.
-            minCardView = CardFactory.Instance.CreatePlayerCard(cardData as PlayerCardInstance, view: CardViewType.DeckSlot);
+            minCardView = CardFactory.Instance.CreatePlayerCard(cardData as PlayerCardInstance, CardViewType.DeckSlot);
             minCardView.ViewTransform.SetParent(transform);
             minCardView.ViewTransform.localScale = Vector3.one;
             minCardView.ViewTransform.localPosition = playerCardController.ViewTransform.localPosition;

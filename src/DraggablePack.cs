@@ -1,3 +1,4 @@
+using CoreExtensions;
 using UnityEngine;
 using System.Collections.Generic;
 using TC;

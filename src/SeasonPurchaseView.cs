@@ -131,7 +131,7 @@ public class SeasonPurchaseView : BaseView<bool, bool> {
 	}
 
 	protected IEnumerator ConfirmPurchase(string productId){		
-		var confirmationTracker = PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
+		var confirmationTracker = PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
             YesNo = true,
             TitleText = "Confirm Purchase",
             MessageText = "Would you like to purchase a season?"
@@ -145,7 +145,7 @@ public class SeasonPurchaseView : BaseView<bool, bool> {
 	}
 
 	protected IEnumerator FirstTime(){		
-		var confirmationTracker = PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
+		var confirmationTracker = PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
             YesNo = false,
             TitleText = "Free Pass",
             MessageText = "Your first season is on us. Good luck and enjoy!"
@@ -164,7 +164,7 @@ public class SeasonPurchaseView : BaseView<bool, bool> {
 
 		var purchaseAttempt = _seasonsService.PurchaseSeason(productId, seasonTeam.Abbreviation);
 
-		var pleaseWaitTracker = PopupManager.Instance.Display(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { 
+		var pleaseWaitTracker = PopupManager.Instance.Display<PleaseWaitView.Input, bool>(PopupManagerViews.PLEASE_WAIT_VIEW, new PleaseWaitView.Input { 
 			Title = "Please Wait",
 			Op = purchaseAttempt 
 		});
@@ -190,11 +190,11 @@ public class SeasonPurchaseView : BaseView<bool, bool> {
 		// Must be set before PushView so AnimateOut, AnimateIn and OnDisplay all skip the visuals
 		// from here on.
 		_toSeason = true;
-		PushView(DialogManagerViews.SEASON_VIEW, new SeasonView.Input(), false);
+		PushView<SeasonView.Input, bool>(DialogManagerViews.SEASON_VIEW, new SeasonView.Input(), false);
 	}
 
 	protected void HandlePurchaseFailure(){
-		PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
+		PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
             YesNo = false,
             TitleText = "Purchase Failed",
             MessageText = "An error occurred. Please try again in a moment."

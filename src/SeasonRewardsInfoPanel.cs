@@ -1,3 +1,4 @@
+using CoreExtensions;
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
@@ -78,7 +79,7 @@ public class SeasonRewardsInfoPanel : MonoBehaviour, ISeasonInfoPanel {
 			CollectButton.interactable = true;
 			Logo.rectTransform.DOScale(Vector3.one, .5f);
 			yield return CollectButton.transform.DOScale(Vector3.one, 1f).SetEase(Ease.OutBack).WaitForCompletion();
-			PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
+			PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, new GenericPopupData {
                 YesNo = false,
                 TitleText = "Reward Failed",
                 MessageText = "An error occurred. Please try again in a moment."

@@ -1,3 +1,4 @@
+using CoreExtensions;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -134,7 +135,7 @@ public class SeasonView : BaseView<SeasonView.Input, bool> {
 			}
 			
 			if (popupData != null){
-				PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, popupData);
+				PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, popupData);
 			}
 		}
 	}
@@ -189,7 +190,7 @@ public class SeasonView : BaseView<SeasonView.Input, bool> {
 		// The picker appears only when there is at least one full deck and more than one deck
 		// overall; otherwise a single full deck is chosen automatically.
 		if(fullDecks.Count > 0 && actionDecks.Length > 1) {
-			var tracker = PopupManager.Instance.Display(PopupManagerViews.PLAYBOOK_SELECT_DIALOG,
+			var tracker = PopupManager.Instance.Display<PlaybookSelectDialogData, ActionCardDeck>(PopupManagerViews.PLAYBOOK_SELECT_DIALOG,
 				new PlaybookSelectDialogData {
 					ActionCardDecks = fullDecks
 			});
@@ -211,7 +212,7 @@ public class SeasonView : BaseView<SeasonView.Input, bool> {
 			GenericPopupData popupData = new GenericPopupData();
 			popupData.TitleText = "Need a Full Playbook";
 			popupData.MessageText = "Open Roster to build a full Playbook.";
-			PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, popupData);
+			PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, popupData);
 			yield break;
 		}
 		
@@ -234,7 +235,7 @@ public class SeasonView : BaseView<SeasonView.Input, bool> {
 			YesNo = true
 		};		
 
-		var confirmationTracker = PopupManager.Instance.Display(PopupManagerViews.GENERIC_POPUP, popupData);
+		var confirmationTracker = PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, popupData);
 		yield return confirmationTracker.DialogCoroutine;
 
 		if (confirmationTracker.DialogOutput){
