@@ -65,7 +65,7 @@ using ObjectRegistry = OBDALIA.ObjectRegistry;
 				// play click sound
 				if( PlayAudioOnTap )
 				{
-					OBDALIA.ObjectRegistry.Registry.Find<AudioManager>().PlaySound( AudioSourceEnum.BUTTONCLICK );
+					ObjectRegistry.Registry.Find<AudioManager>().PlaySound( AudioSourceEnum.BUTTONCLICK );
 				}
 
 				// do scale animation
