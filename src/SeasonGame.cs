@@ -5,7 +5,6 @@ using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
 
-using Season = OBDALIA.Renrevel.Seasons.Season;
 
 using System.Collections.Generic;
 
