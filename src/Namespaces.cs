@@ -67,3 +67,4 @@ namespace TC.CommonUtils {}
 namespace TC.Serialization.Dataable {}
 namespace TC.Serialization.Identifiable {}
 namespace TC.Serialization.Matchable {}
+namespace TCGEngine {}

@@ -5,7 +5,6 @@ using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
 
-using Season = OBDALIA.Renrevel.Seasons.Season;
 
 using System.Collections.Generic;
 
@@ -30,7 +29,7 @@ public class SeasonGame : BaseLocalGame
 
         var playerOneGamePlayer = Match.CreateGamePlayer(playbookId);
         // Uses a fixed roster from the match, not a random deck.
-        var playerTwoGamePlayer = CreateSetDeckAI(seasonMatch.Opponent, seasonMatch.Difficulty, seasonMatch.OpponentRoster, ai: "AI");
+        var playerTwoGamePlayer = CreateSetDeckAI(seasonMatch.Opponent, seasonMatch.Difficulty, seasonMatch.OpponentRoster, name: "AI");
 
         // The match id is reused as the game id, so the game and the season entry share one
         // identifier.
