@@ -83,7 +83,7 @@ public class PhaseAdvancedHandler : EngineEventHandler<PhaseAdvanced>
 
 	private IEnumerator HandlePreFaceoff()
 	{
-		var view = FindObjectOfType<StrategySelectionView>();
+		var view = UnityEngine.Object.FindObjectOfType<StrategySelectionView>();
 		if (view != null)
 		{
             // Gives the strategy view a second on screen before it closes.

@@ -1,7 +1,22 @@
+using UnityEngine;
+
 /// <summary>
-/// Name behind FaceoffManager's "Animations" alias; inside FaceoffManager that name is its
-/// BallAnimations field, which plays the shot animations.
+/// The shot animations of an instantiated shot rig, a game object carrying a ShotRig.
 /// </summary>
 public static class ShotFaceoffAnimations
 {
+    public static void ShootAndScore(this GameObject rig)
+    {
+        rig.GetComponent<ShotRig>().ShootAndScore();
+    }
+
+    public static void ShootAndMiss(this GameObject rig)
+    {
+        rig.GetComponent<ShotRig>().ShootAndMiss();
+    }
+
+    public static void ShootBlocked(this GameObject rig)
+    {
+        rig.GetComponent<ShotRig>().ShootBlocked();
+    }
 }
