@@ -90,6 +90,7 @@ namespace JsonFx.Json
 				DateParseHandling = NJ.DateParseHandling.None,
 				NullValueHandling = nulls,
 				ConstructorHandling = NJ.ConstructorHandling.AllowNonPublicDefaultConstructor,
+				ObjectCreationHandling = NJ.ObjectCreationHandling.Replace,
 			});
 			s.Converters.Add(new AttributeConverter(true));
 			s.Converters.Add(new AttributeConverter(false));
