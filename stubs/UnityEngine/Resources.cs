@@ -28,6 +28,9 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)
         {
+            // A component is looked up on the prefab; an untyped load is a prefab (or a texture under Textures/).
+            if (typeof(Component).IsAssignableFrom(type)) return (Load(path, typeof(GameObject)) as GameObject)?.GetComponent(type);
+            if (type == typeof(Object)) type = !path.StartsWith("Textures/") || File.Exists(Path.Combine(Engine.ResourcesPath, path + ".json")) ? typeof(GameObject) : typeof(Texture2D);
             if (!cache.TryGetValue((path, type), out var o) || !o) cache[(path, type)] = o = Read(path, type);
             return o;
         }
@@ -50,17 +53,11 @@ namespace UnityEngine
                 Engine.SendMessage(so, "OnEnable");
                 return so;
             }
-            if (type == typeof(Object) && text == null && path.StartsWith("Textures/")) type = typeof(Texture2D);
-            if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
-                return type.IsAbstract ? null : Serialization.Blank(type, name);
-            GameObject go;
-            if (text != null) go = Prefab(JObject.Parse(text), name, path);
-            else
-            {
-                go = new GameObject(name, true) { blank = true };
-                if (Serialization.FindType(name, typeof(MonoBehaviour)) is Type t) go.AddComponent(t);
-            }
-            return type == typeof(Object) || type == typeof(GameObject) ? go : go.GetComponent(type);
+            if (type != typeof(GameObject)) return type.IsAbstract ? null : Serialization.Blank(type, name);
+            if (text != null) return Prefab(JObject.Parse(text), name, path);
+            var go = new GameObject(name, true) { blank = true };
+            if (Serialization.FindType(name, typeof(MonoBehaviour)) is Type t) go.AddComponent(t);
+            return go;
         }
 
         static GameObject Prefab(JObject json, string name, string source)
