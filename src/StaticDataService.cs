@@ -37,7 +37,7 @@ public class StaticDataService : BaseService, IStaticDataService
     {
         GameSettings = new GameSettings();
 
-        Services.Initialize(new ClientCardService());
+        OBDALIA.NBAEngine.Services.Services.Initialize(new ClientCardService());
 
         PopulateData();
 

@@ -32,3 +32,4 @@ namespace CCG.Models { }
 namespace CCGKit.NBAEngine { }
 namespace NBA.TuningData { }
 namespace NBAActions { }
+namespace Services.Clientele { }
