@@ -8,7 +8,6 @@ using OBDALIA.ObjectRegistry;
 using TC.Data;
 using OBDALIA.Utils;
 using I2.Loc;
-using OBDALIA.Utils;
 
 
 /// <summary>
