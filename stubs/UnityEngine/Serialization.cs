@@ -111,7 +111,10 @@ namespace UnityEngine
             {
                 case null: case string: case ValueType: return true;
                 case Object o: r = map.TryGetValue(o, out var m) ? m : o; return true;
-                case UnityEventBase: r = Activator.CreateInstance(v.GetType()); return true;
+                case UnityEventBase e:
+                    var copy = (UnityEventBase)Activator.CreateInstance(v.GetType());
+                    copy.persistent.AddRange(e.persistent.Select(c => (map.TryGetValue(c.target, out var to) ? (Component)to : c.target, c.method, c.arg)));
+                    r = copy; return true;
             }
             var t = v.GetType();
             if (ListItem(t) != null)
@@ -152,6 +155,20 @@ namespace UnityEngine
                 return found == null || t == typeof(GameObject) ? found : found.GetComponent(t);
             }
             if (ListItem(t) is Type item && tok is JArray a) return NewList(t, a.Select(x => FromJson(x, item, root, source)));
+            if (typeof(UnityEventBase).IsAssignableFrom(t) && tok is JArray calls)
+            {
+                var e = (UnityEventBase)Activator.CreateInstance(t);
+                foreach (JObject c in calls)
+                {
+                    var go = (GameObject)FromJson(c["target"], typeof(GameObject), root, source);
+                    var m = (string)c["method"];
+                    var target = go?.components.FirstOrDefault(x => Engine.FindMethod(x.GetType(), m, c["arg"] != null || t.IsGenericType || t.BaseType.IsGenericType) != null);
+                    var p = target == null ? null : Engine.FindMethod(target.GetType(), m, true).GetParameters();
+                    if (target == null) Debug.LogWarning($"{source}: no method '{m}' at '{c["target"]}'");
+                    else e.persistent.Add((target, m, c["arg"] == null || p.Length == 0 ? null : c["arg"].ToObject(p[0].ParameterType)));
+                }
+                return e;
+            }
             if (IsPlainClass(t) && tok is JObject o)
             {
                 var v = Activator.CreateInstance(t);

@@ -12,7 +12,10 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        // Calls set in a prefab (persistent calls): a component and a method, with a fixed argument or the event's own.
+        internal List<(Component target, string method, object arg)> persistent = new List<(Component, string, object)>();
         public abstract void RemoveAllListeners();
+        protected void InvokePersistent(object arg) { foreach (var (t, m, a) in persistent.ToArray()) if (t) Engine.SendMessage(t, m, a ?? arg, true); }
     }
 
     [Serializable]
@@ -22,7 +25,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        public void Invoke() { InvokePersistent(null); foreach (var c in calls.ToArray()) c(); }
     }
 
     [Serializable]
@@ -32,7 +35,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public override void RemoveAllListeners() => calls.Clear();
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var c in calls.ToArray()) c(arg0); }
     }
 }
 
