@@ -10,7 +10,7 @@
 //   inside this prefab ("./" is its root); lists and arrays take JSON arrays of such values; other values go through Newtonsoft.
 //   A UnityEvent field (a Button's "onClick") takes its persistent calls: [{"target": "./a", "method": "OnX", "arg": optional}], the method
 //   found on a component of that object; without "arg" the event's own argument (if any) is passed.
-//   A field left null gets a blank placeholder, and a child named after the field is used for it when there is one.
+//   A field left out gets a blank placeholder (a child named after the field is used for it when there is one); one set to null stays null.
 // Without a file: a blank of the asked type; a GameObject blank named N carries the MonoBehaviour class named N if one exists.
 // Untyped loads of a missing "Textures/..." path give a blank Texture2D. Loaded objects are assets: they get no messages and
 // are not found by Find*; Instantiate makes the scene copies.

@@ -40,13 +40,16 @@ namespace UnityEngine
 
         /// <summary>Gives null serialized fields of a game script what Unity's serializer would ("" strings, empty lists, new plain
         /// objects) and, on a component (go set), a blank for each UnityEngine.Object field: a child object or a blank asset.</summary>
+        // Fields a prefab sets to null explicitly stay null (a prefab's reference to a scene object that the code sets later).
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> nulls = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+
         internal static void FillBlanks(object target, GameObject go)
         {
             if (target.GetType().Assembly == Own) return;
             foreach (var f in Fields(target.GetType()))
             {
                 var t = f.FieldType;
-                if (f.GetValue(target) != null) continue;
+                if (f.GetValue(target) != null || nulls.TryGetValue(target, out var n) && n.Contains(f.Name)) continue;
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (ListItem(t) != null) f.SetValue(target, NewList(t, new object[0]));
                 else if (IsPlainClass(t)) f.SetValue(target, Activator.CreateInstance(t));
@@ -138,8 +141,9 @@ namespace UnityEngine
             var fields = Fields(target.GetType()).GroupBy(f => f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name).ToDictionary(g => g.Key, g => g.First());
             foreach (var p in json.Properties())
             {
-                if (fields.TryGetValue(p.Name, out var f)) f.SetValue(target, FromJson(p.Value, f.FieldType, root, source));
-                else Debug.LogWarning($"{source}: {target.GetType().Name} has no serialized field '{p.Name}'");
+                if (!fields.TryGetValue(p.Name, out var f)) Debug.LogWarning($"{source}: {target.GetType().Name} has no serialized field '{p.Name}'");
+                else if (p.Value.Type == JTokenType.Null) { f.SetValue(target, null); nulls.GetOrCreateValue(target).Add(f.Name); }
+                else f.SetValue(target, FromJson(p.Value, f.FieldType, root, source));
             }
         }
 
