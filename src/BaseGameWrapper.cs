@@ -193,13 +193,13 @@ public abstract class BaseGameWrapper : MonoBehaviour, IObjectRegistryClient, IS
 
         foreach (var c in _dailyChallengeService.CurrentChallenges)
         {
-            if (c.Rewards != null)
+            if (c.Goal.Milestones != null)
             {
-                for (int i = 0; i < c.Rewards.Length; ++i)
+                for (int i = 0; i < c.Goal.Milestones.Length; ++i)
                 {
-                    var reward = c.Rewards[i];
+                    var reward = c.Goal.Milestones[i];
                     var completeGoalMessageType = string.Format("daily_challenge:{0}:completed", i + 1);
-                    var awardRewardMessageType = string.Format("reward:{0}", reward.RewardId);
+                    var awardRewardMessageType = string.Format("reward:{0}", reward.Id);
 
                     var completeMessages = _serverMessageInbox.FindActiveMessages(x => 
                     { 
@@ -242,7 +242,7 @@ public abstract class BaseGameWrapper : MonoBehaviour, IObjectRegistryClient, IS
     /// </summary>
     protected IEnumerator NormalGameOnPhaseEnd()
     {
-        var achievementCheck = this.AsyncOp(CheckAchievements());
+        var achievementCheck = this.AsyncOp<Achievement[]>(CheckAchievements());
         var gameEndUI = this.AsyncOp(ShowGameEndUI());
         yield return this.StartAndWaitFor(CheckPendingDailyChallengeRewards());
         yield return this.WaitFor(achievementCheck);

@@ -41,13 +41,13 @@ public abstract class CardUIController<TCardData, TCardView, TViewData> : ICardU
 	
 	public virtual void Rebind ()
 	{
-		View.Bind(CardData, forced: true);
+		View.Bind(CardData, true);
 	}
 	
 	public virtual void Rebind (TCardData cardData)
 	{
         CardData = cardData;
-		View.Bind(cardData);
+		View.Bind(cardData, false);
 	}
 	
 	protected virtual TCardView CreateView (TCardData cardData, CardViewType viewType)
@@ -55,7 +55,7 @@ public abstract class CardUIController<TCardData, TCardView, TViewData> : ICardU
 		GameObject go = ObjMgr.Instance.InstantiateFromResources(GetPrefabPath(viewType));
 		TCardView cardView = go.GetComponent<TCardView>();
 		cardView.ViewType = viewType;
-        cardView.Bind(cardData);
+        cardView.Bind(cardData, false);
 		return cardView;
 	}
 	

@@ -27,13 +27,13 @@ public class FriendTest : MonoBehaviour, IObjectRegistryClient
 	public IEnumerator Start()
 	{
 		// Waits a frame at a time until login succeeds; never ends if it never does.
-		while (_authService.AuthStatus != Common.AuthenticationStatus.SUCCESS)
+		while (_authService.AuthStatus != AuthenticationStatus.SUCCESS)
 		{
 			yield return null;
 		}
 
 		// Walks every provider's peer list without acting on them.
-		foreach (KeyValuePair<ProviderType, Peer[]> kv in _accountService.ProviderPeers)
+		foreach (KeyValuePair<ProviderType, Peer[]> kv in _accountService.FriendAccounts)
 		{
 			foreach (Peer peer in kv.Value)
 			{

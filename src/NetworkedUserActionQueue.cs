@@ -10,6 +10,7 @@ using UnityEngine;
 
 using GameGen = OBDALIA.Renrevel.Multiplayer.Generated;
 using CoreExtensions;
+using OBDALIA.Utils;
 
 /// <summary>
 /// Pushes the local player's executed actions to the server one at a time, in order, and sends a

@@ -4,6 +4,7 @@ using TC.CoreExtensions;
 using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.NBAEngine.Models;
 using OBDALIA.ObjectRegistry;
+using CoreExtensions;
 
 
 using System.Collections.Generic;
@@ -67,7 +68,7 @@ public class SeasonGame : BaseLocalGame
     protected IEnumerator ShowSeasonGameEndDialog()
     {
         // Start showing the game over panel.
-        var viewTracker = DialogManager.Instance.Display<Season.Match, bool>(TC.DialogManagerViews.SEASON_GAME_END_VIEW, _seasonMatch);
+        var viewTracker = DialogManager.Instance.Display<Season.Match, bool>(DialogManagerViews.SEASON_GAME_END_VIEW, _seasonMatch);
         yield return viewTracker.DialogCoroutine;
     }
 
