@@ -9,7 +9,6 @@ using TC.AppConfig;
 /// </summary>
 public abstract class BackendTest : EngineTest, IDisposable
 {
-    static bool _registryStarted;
     protected readonly StubServer Server = StubServer.Start(0, null);
 
     protected BackendTest()
@@ -18,11 +17,9 @@ public abstract class BackendTest : EngineTest, IDisposable
         config.ApiServer = $"http://127.0.0.1:{Server.Port}/";
         config.DirectAssetServer = $"http://127.0.0.1:{Server.Port}/assets/";
         config.PubnubOrigin = $"127.0.0.1:{Server.Port}";
-        if (_registryStarted)
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Registry).TypeHandle);
+        if (UnityEngine.GameObject.Find("Initializers") == null)
             Registry.RefreshBindings();
-        else
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Registry).TypeHandle);
-        _registryStarted = true;
     }
 
     public void Dispose() => Server.Dispose();
