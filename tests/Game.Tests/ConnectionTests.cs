@@ -24,13 +24,13 @@ public class ConnectionTests : EngineTest
         using var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         listener.Start();
-        string method = null;
+        var methods = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         Task.Run(async () =>
         {
             while (listener.IsListening)
             {
                 var context = await listener.GetContextAsync();
-                method = context.Request.Headers["x-http-method-override"];
+                methods[context.Request.Url.AbsolutePath] = context.Request.Headers["x-http-method-override"];
                 var conflict = context.Request.Url.AbsolutePath.EndsWith("/authenticate");
                 context.Response.StatusCode = conflict ? 409 : 200;
                 var body = conflict
@@ -52,7 +52,7 @@ public class ConnectionTests : EngineTest
         Account account = null;
         var call = connection.GetObject<AccountResponse<Account>>("me", r => account = r.Account, e => { }, null);
         RunUntil(() => call.Done);
-        Assert.Equal("GET", method);
+        Assert.Equal("GET", methods["/api/v1/me"]);
         Assert.Equal(7, account.Currencies.Common);
 
         APIError error = null;
@@ -61,6 +61,6 @@ public class ConnectionTests : EngineTest
         Assert.True(failing.HasError);
         Assert.Equal(HttpStatusCode.Conflict, error.StatusCode);
         Assert.Equal("provider in use", error.Message);
-        Assert.Equal("POST", method);
+        Assert.Equal("POST", methods["/api/v1/authenticate"]);
     }
 }
