@@ -64,7 +64,7 @@ static class Player
 
     static void FillScenes()
     {
-        Scene("Splash", "IntroLogos");
+        Scene("Splash", "IntroLogos", "AndroidLocalNotificationManager");
         Scene("Login", "LoginController");
         Scene("MainMenu", "MainMenu", "FlashSaleUI", "MainMenuTutorialReferences");
         foreach (var name in new[] { "DeckManager", "CardCatalogView", "PlaybookManager" })
