@@ -13,7 +13,7 @@ public class ScheduledPVEService<TLocalAccount> : AuthenticatedBaseService<TLoca
 
 	[ObjectRegistryDependency] protected IScheduledPVEClient _scheduledPVEClient;
 
-	protected Dictionary<string, ScheduledPVE> _scheduledPVEs;
+	protected Dictionary<string, ScheduledPVE> _scheduledPVEs = new Dictionary<string, ScheduledPVE>();
 	protected Dictionary<string, Dictionary<string, ScheduledPVEMatch>> _scheduledPVEMatches;
     
     public event Action<ScheduledPVE> ScheduledPVEUpdated;
