@@ -27,7 +27,7 @@ namespace UnityEngine
 
         static void Describe(GameObject go, int indent, StringBuilder sb)
         {
-            if (!go.activeInHierarchy) return;
+            if (!go.activeInHierarchy || OffScreen(go)) return;
             var parts = new List<string>();
             foreach (var c in go.components)
             {
@@ -41,6 +41,14 @@ namespace UnityEngine
             }
             if (parts.Count > 0) sb.Append(' ', indent * 2).Append(go.name).Append(' ').AppendLine(string.Join(" ", parts));
             foreach (var child in go.transform.children.ToArray()) Describe(child.gameObject, parts.Count > 0 ? indent + 1 : indent, sb);
+        }
+
+        // An object whose rect lies wholly outside the screen (centred on the origin) is not seen, nor is anything under it.
+        static bool OffScreen(GameObject go)
+        {
+            var t = (RectTransform)go.transform;
+            Vector2 min = t.position + Vector3.Scale(t.lossyScale, t.rect.position), max = t.position + Vector3.Scale(t.lossyScale, t.rect.position + t.rect.size);
+            return min.x > UnityEngine.Screen.width / 2f || max.x < -UnityEngine.Screen.width / 2f || min.y > UnityEngine.Screen.height / 2f || max.y < -UnityEngine.Screen.height / 2f;
         }
 
         static readonly Dictionary<Type, PropertyInfo> textProps = new Dictionary<Type, PropertyInfo>();
