@@ -11,7 +11,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-static class Player
+public static class Player
 {
     const float Frame = 1 / 30f;
     static Type[] types;
@@ -28,9 +28,7 @@ static class Player
             else if (args[i] == "--scene") scene = value;
             else Console.WriteLine($"unknown option {args[i]}");
         }
-        var game = Assembly.Load("Game");
-        try { types = game.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-        Engine.ResourcesPath = Path.Combine(Path.GetDirectoryName(game.Location), "Resources");
+        Engine.ResourcesPath = Path.Combine(Path.GetDirectoryName(Assembly.Load("Game").Location), "Resources");
         Engine.PersistentDataPath = data;
         FillScenes();
 
@@ -62,8 +60,11 @@ static class Player
         return 0;
     }
 
-    static void FillScenes()
+    /// <summary>The scene table: scene name -> the classes at its root, found by name in the Game assembly.</summary>
+    public static void FillScenes()
     {
+        var game = Assembly.Load("Game");
+        try { types = game.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
         Scene("Splash", "IntroLogos", "AndroidLocalNotificationManager");
         Scene("Login", "LoginController");
         Scene("MainMenu", "MainMenu", "FlashSaleUI", "MainMenuTutorialReferences");
