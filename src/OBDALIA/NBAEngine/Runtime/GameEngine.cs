@@ -37,9 +37,14 @@ namespace OBDALIA.NBAEngine.Runtime
             return _state.GetMeterDataForFaceoffIndex(index, _directives.MeterDetails);
         }
 
+        /// <summary>
+        /// Waits while the receiver is still playing back earlier events, then applies the action.
+        /// </summary>
         public void ProcessAction(NBAPlayerAction action, IEngineEventReceivable receiver)
         {
             _receiver = receiver;
+            for (int wait; receiver != null && (wait = receiver.GetMillisecondsToSleep()) > 0;)
+                Thread.Sleep(wait);
             var player = _state.GetGamePlayerById(action.RGamePlayerId);
             string error;
             if (player == null)
@@ -49,8 +54,8 @@ namespace OBDALIA.NBAEngine.Runtime
             else if (action is PlayerConceded)
                 error = EndGame(Opponent(player), true);
             else if (action.Quarter != _state.Quarter || action.FaceoffIndex != _state.FaceoffIndex || action.Phase != _state.Phase)
-                // A finalize for a phase that ended without it changes nothing.
-                error = action is EndTurn ? null : "the action's phase is over";
+                // A finalize or strategy for a phase that ended without it changes nothing.
+                error = action is EndTurn || action is DefenseChoseStrategy ? null : "the action's phase is over";
             else if (action is EndTurn)
                 error = Finalize(player);
             else if (action is PlayActionCard)
@@ -247,8 +252,9 @@ namespace OBDALIA.NBAEngine.Runtime
 
         string ChooseStrategy(RGamePlayer player, string strategyId)
         {
+            // The offense's strategy view replays the defense's choice through the same call.
             if (_state.Phase != GamePhase.PrepMatchup || player != _state.DefensePlayer || _state.FinalizedPlayerIds.Contains(player.Id))
-                return "only the defense picks a strategy, before it is ready";
+                return null;
             if (strategyId != DefenseChoseStrategy.ZONE && strategyId != DefenseChoseStrategy.MAN_TO_MAN)
                 return "unknown strategy";
             _state.StrategyId = strategyId;
@@ -374,12 +380,8 @@ namespace OBDALIA.NBAEngine.Runtime
 
         void Emit(EventData data)
         {
-            if (_receiver == null)
-                return;
-            var wait = _receiver.GetMillisecondsToSleep();
-            if (wait > 0)
-                Thread.Sleep(wait);
-            _receiver.OnEngineEvent(data);
+            if (_receiver != null)
+                _receiver.OnEngineEvent(data);
         }
 
         int Random(int count)
