@@ -226,7 +226,8 @@ namespace OBDALIA.NBAEngine.Runtime
 
         /// <summary>
         /// After the quarter's last faceoff the game goes on while quarters remain, or to overtime
-        /// on a tie when allowed; otherwise the higher score wins (a tie has no winner).
+        /// on a tie when allowed; otherwise the higher score wins, and a tie goes to the jump
+        /// ball's winner (the offense of odd quarters).
         /// </summary>
         void EndFaceoff()
         {
@@ -239,7 +240,7 @@ namespace OBDALIA.NBAEngine.Runtime
             else if (_state.Quarter < _directives.Quarters || (_directives.AllowOvertime && scores[0] == scores[1]))
                 StartQuarter(_state.Quarter + 1);
             else
-                EndGame(scores[0] == scores[1] ? null : _state.Players.OrderByDescending(x => x.Score).First(), false);
+                EndGame(scores[0] != scores[1] ? _state.Players.OrderByDescending(x => x.Score).First() : _state.Quarter % 2 == 1 ? _state.OffensePlayer : _state.DefensePlayer, false);
         }
 
         string EndGame(RGamePlayer winner, bool loserConceded)
