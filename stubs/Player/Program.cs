@@ -68,7 +68,7 @@ static class Player
         Scene("Login", "LoginController");
         Scene("MainMenu", "MainMenu", "FlashSaleUI", "MainMenuTutorialReferences");
         foreach (var name in new[] { "DeckManager", "CardCatalogView", "PlaybookManager" })
-            Scene(name, "DeckManager", "DeckManagerPages", "DeckManagerTray", "DeckManagerDragLayer", "DeckManagerTutorialReferences");
+            Scene(name, "DeckManager");
         Scene("PackOpening", "PackOpening", "PackContentsAnimator", "PackOpeningTutorialReferences");
         Scene("Practice", "PracticeManager");
         Scene("Arena", "ArenaMainController", "ArenaPurchaseView", "ArenaDraftView", "ArenaStatusView", "ArenaDeckView");
