@@ -71,7 +71,7 @@ static class Player
             Scene(name, "DeckManager");
         Scene("PackOpening", "PackOpening", "PackContentsAnimator", "PackOpeningTutorialReferences");
         Scene("Practice", "PracticeManager");
-        Scene("Arena", "ArenaMainController", "ArenaPurchaseView", "ArenaDraftView", "ArenaStatusView", "ArenaDeckView");
+        Scene("Arena", "ArenaMainController");
         Scene("Game", "GameUI", "GameCameraRig", "FaceoffManager", "GameTutorialReferences");
         Scene("Restart", "RestartController");
         Scene("Loading", "LoadingSceneController");
