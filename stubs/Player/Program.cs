@@ -69,10 +69,10 @@ public static class Player
         Scene("Login", "LoginController");
         Scene("MainMenu", "MainMenu", "FlashSaleUI", "MainMenuTutorialReferences");
         foreach (var name in new[] { "DeckManager", "CardCatalogView", "PlaybookManager" })
-            Scene(name, "DeckManager", "DeckManagerPages", "DeckManagerTray", "DeckManagerDragLayer", "DeckManagerTutorialReferences");
+            Scene(name, "DeckManager");
         Scene("PackOpening", "PackOpening", "PackContentsAnimator", "PackOpeningTutorialReferences");
         Scene("Practice", "PracticeManager");
-        Scene("Arena", "ArenaMainController", "ArenaPurchaseView", "ArenaDraftView", "ArenaStatusView", "ArenaDeckView");
+        Scene("Arena", "ArenaMainController");
         Scene("Game", "GameUI", "GameCameraRig", "FaceoffManager", "GameTutorialReferences");
         Scene("Restart", "RestartController");
         Scene("Loading", "LoadingSceneController");
