@@ -100,9 +100,15 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Sets an input field's text (onValueChanged) and ends the edit (onEndEdit).</summary>
+        /// <summary>Sets an input field's text (onValueChanged) and ends the edit (onEndEdit); on a slider, sets its value (a number).</summary>
         public static bool Type(string name, string text)
         {
+            if (Match(name).SelectMany(g => g.components.OfType<Slider>()).LastOrDefault(s => s.IsInteractable()) is Slider slider)
+            {
+                if (!float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var v)) return Fail($"type: '{text}' is not a number for slider '{name}'");
+                try { slider.value = v; } catch (Exception e) { Debug.LogException(e); }
+                return true;
+            }
             var field = Match(name).SelectMany(g => g.components.OfType<InputField>()).LastOrDefault(f => f.enabled);
             if (field == null) return Fail($"type: no active input field '{name}'");
             try
