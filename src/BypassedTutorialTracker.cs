@@ -2,46 +2,37 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Utils;
 
 /// <summary>
-/// Tutorial tracker for skipping the tutorial: every step counts as seen.
+/// Tutorial tracker for skipping the tutorial: every step counts as seen, except the starter pack,
+/// which the account still gets and records.
 /// </summary>
-public class BypassedTutorialTracker : BaseService, ITutorialTracker
+public class BypassedTutorialTracker : TutorialTracker, ITutorialTracker
 {
-    public bool HasSeenStep(string step, bool orCompletedTutorial = false)
+    public new bool HasSeenStep(string step, bool orCompletedTutorial = false)
     {
         return true;
     }
 
-    public IAsyncOp<bool> MarkStepAsSeen(params string[] steps)
-    {
-        return new FailureOp<bool>(true);
-    }
-
-    public bool HasStarterPack()
+    public new bool HasCompletedTutorial()
     {
         return true;
     }
 
-    public bool HasCompletedTutorial()
+    public new bool HasSeenPlaybookPhase()
     {
         return true;
     }
 
-    public bool HasSeenPlaybookPhase()
+    public new bool HasSeenTeamPhase()
     {
         return true;
     }
 
-    public bool HasSeenTeamPhase()
-    {
-        return true;
-    }
-
-    public bool ShowStoreDialogReminder()
+    public new bool ShowStoreDialogReminder()
     {
         return false;
     }
 
-    public bool HasSeenFreeTeamChange()
+    public new bool HasSeenFreeTeamChange()
     {
         return true;
     }

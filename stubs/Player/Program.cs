@@ -94,7 +94,8 @@ public static class Player
         Engine.Scenes[name] = list.ToArray();
     }
 
-    // Runs one command; false = quit. In a script, input commands are followed by one frame and waits run frames at once.
+    // Runs one command; false = quit. In a script, input commands are followed by one frame and waits run frames at once
+    // (a millisecond of real time each, for network replies).
     static bool Command(string line, bool fast)
     {
         var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -108,7 +109,8 @@ public static class Player
                 Engine.Out.Write($"--- screen: {SceneManager.GetActiveScene().name} at {Time.time:F1} s ---\n{Engine.Screen()}");
                 return true;
             case "wait":
-                if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s)) Engine.Run(s, Frame);
+                if (float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var s))
+                    for (float t = 0; t < s - 1e-4f; t += Frame) { Engine.Tick(Frame); Thread.Sleep(1); }
                 else Engine.Out.WriteLine($"wait: not a number of seconds: '{rest}'");
                 return true;
             case "click": Engine.Click(rest); break;

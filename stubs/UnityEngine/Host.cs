@@ -87,12 +87,14 @@ namespace UnityEngine
 
         static bool Fail(string line) { Out.WriteLine(line); return false; }
 
-        /// <summary>Presses the top-most active, interactable button (or other click handler) with that name or path.</summary>
+        /// <summary>Presses the top-most active, interactable button (or other click handler) with that name or path, or else an
+        /// object with that name that takes no clicks (scripts reading Input see the press). The mouse is down during the next frame.</summary>
         public static bool Click(string name)
         {
-            var go = Match(name).LastOrDefault(Clickable);
+            var go = Match(name).LastOrDefault(Clickable) ?? Match(name).LastOrDefault(g => ExecuteEvents.GetEventHandler<IPointerClickHandler>(g) == null);
             if (go == null) return Fail($"click: no active, interactable button '{name}'");
             var data = Point(go);
+            Input.Press(KeyCode.Mouse0);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);

@@ -72,7 +72,7 @@ namespace UnityEngine
         public static bool supportsGyroscope => false;
     }
 
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
@@ -96,7 +96,7 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static Vector3 mousePosition => Engine.pointer;
         public static Touch[] touches => new Touch[0];
         public static int touchCount => 0;

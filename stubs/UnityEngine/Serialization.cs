@@ -43,16 +43,23 @@ namespace UnityEngine
         // Fields a prefab sets to null explicitly stay null (a prefab's reference to a scene object that the code sets later).
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> nulls = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
 
-        internal static void FillBlanks(object target, GameObject go)
+        // A plain [Serializable] object's fields are filled in turn (its placeholders go on the component's object), a few levels deep.
+        internal static void FillBlanks(object target, GameObject go, int level = 0)
         {
             if (target.GetType().Assembly == Own) return;
             foreach (var f in Fields(target.GetType()))
             {
                 var t = f.FieldType;
-                if (f.GetValue(target) != null || nulls.TryGetValue(target, out var n) && n.Contains(f.Name)) continue;
-                if (t == typeof(string)) f.SetValue(target, "");
+                var v = f.GetValue(target);
+                if (v == null && nulls.TryGetValue(target, out var n) && n.Contains(f.Name)) continue;
+                if (IsPlainClass(t))
+                {
+                    if (v == null) f.SetValue(target, v = Activator.CreateInstance(t));
+                    if (level < MaxDepth) FillBlanks(v, go, level + 1);
+                }
+                else if (v != null) continue;
+                else if (t == typeof(string)) f.SetValue(target, "");
                 else if (ListItem(t) != null) f.SetValue(target, NewList(t, new object[0]));
-                else if (IsPlainClass(t)) f.SetValue(target, Activator.CreateInstance(t));
                 else if (go == null || go.depth >= MaxDepth || t.IsAbstract || t.IsInterface || !typeof(Object).IsAssignableFrom(t) || f.IsDefined(typeof(HideInInspector))) continue;
                 else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
