@@ -4,7 +4,7 @@
 // - Asked for a TextAsset: the file's text and bytes (null when there is no file).
 // - Asked for a ScriptableObject type: a new instance whose serialized fields take the JSON object's keys.
 // - Asked for a GameObject, a component type or nothing: a prefab, described as
-//     {"name": "Y", "active": true, "components": [{"type": "ClassName", "fields": {"Field": value}}], "children": [ <same shape> ]}
+//     {"name": "Y", "active": true, "tag": "Untagged", "components": [{"type": "ClassName", "fields": {"Field": value}}], "children": [ <same shape> ]}
 //   every key optional; "name" defaults to the file name, "type" is a class name (game or engine) and "fields" set its
 //   serialized fields. A value for a field of a UnityEngine.Object type is a Resources path, or "./a/b" for an object
 //   inside this prefab ("./" is its root); lists and arrays take JSON arrays of such values; other values go through Newtonsoft.
@@ -73,7 +73,7 @@ namespace UnityEngine
 
         static GameObject Build(JObject json, string name, GameObject parent, string source, List<(Component, JObject)> filled)
         {
-            var go = new GameObject((string)json["name"] ?? name, true) { active = (bool?)json["active"] ?? true };
+            var go = new GameObject((string)json["name"] ?? name, true) { active = (bool?)json["active"] ?? true, tag = (string)json["tag"] ?? "Untagged" };
             go.transform.SetParent(parent?.transform, false);
             foreach (JObject c in json["components"] ?? new JArray())
             {
