@@ -1,4 +1,3 @@
-using CoreExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using CoreExtensions;
 using UnityEngine;
 using System.Collections.Generic;
 using TC;

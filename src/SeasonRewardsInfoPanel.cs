@@ -1,4 +1,3 @@
-using CoreExtensions;
 using UnityEngine;
 using System.Collections;
 using DG.Tweening;
