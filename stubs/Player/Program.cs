@@ -100,7 +100,10 @@ public static class Player
         var words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return true;
         string cmd = words[0].ToLowerInvariant(), rest = words.Length > 1 ? words[1].Trim() : "";
-        var two = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        // A name with spaces is written in double quotes.
+        var m = System.Text.RegularExpressions.Regex.Match(rest, "^(?:\"([^\"]*)\"|(\\S+))\\s*(.*)$");
+        var two = m.Success && m.Groups[3].Value != "" ? new[] { m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value, m.Groups[3].Value.Trim('"') } : new[] { rest.Trim('"') };
+        rest = rest.Trim('"');
         switch (cmd)
         {
             case "quit": return false;

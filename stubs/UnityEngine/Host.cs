@@ -63,8 +63,15 @@ namespace UnityEngine
         static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
         // Active objects whose name or path (a/b/c, or its end) is the given one, in hierarchy order.
-        static List<GameObject> Match(string name) => Roots().SelectMany(r => r.Tree(false))
-            .Where(g => g.name == name || PathOf(g) == name || PathOf(g).EndsWith("/" + name)).ToList();
+        // "NAME#n" picks the n-th of them (from 1), for objects that share a name.
+        static List<GameObject> Match(string name)
+        {
+            var hash = name.LastIndexOf('#');
+            int n = hash > 0 && int.TryParse(name.Substring(hash + 1), out var i) ? i : 0;
+            if (n > 0) name = name.Substring(0, hash);
+            var all = Roots().SelectMany(r => r.Tree(false)).Where(g => g.name == name || PathOf(g) == name || PathOf(g).EndsWith("/" + name)).ToList();
+            return n == 0 ? all : all.Skip(n - 1).Take(1).ToList();
+        }
 
         static bool Clickable(GameObject go)
         {
