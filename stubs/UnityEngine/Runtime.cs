@@ -23,8 +23,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        static readonly object gate = new object();
-        static void Write(string line) { lock (gate) Engine.Out.WriteLine(line); }
+        // The console's own writers lock Console.Out (the game sets it to a writer that calls Debug.Log), so lock that one object.
+        static void Write(string line) { lock (Console.Out) Engine.Out.WriteLine(line); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
         public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
