@@ -1,7 +1,11 @@
 using System;
 using OBDALIA.ObjectRegistry;
+using OBDALIA.Renrevel;
 using Server;
 using TC.AppConfig;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
 
 /// <summary>
 /// A test against the backend's stand-in, started on a free loopback port; the game's settings point at it and the
@@ -18,7 +22,7 @@ public abstract class BackendTest : EngineTest, IDisposable
         config.DirectAssetServer = $"http://127.0.0.1:{Server.Port}/assets/";
         config.PubnubOrigin = $"127.0.0.1:{Server.Port}";
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Registry).TypeHandle);
-        if (UnityEngine.GameObject.Find("Initializers") == null)
+        if (GameObject.Find("Initializers") == null)
             Registry.RefreshBindings();
     }
 
@@ -30,5 +34,33 @@ public abstract class BackendTest : EngineTest, IDisposable
         var auth = Registry.Find<IAuthenticationService>();
         RunUntil(() => auth.AuthStatus != AuthenticationStatus.NONE);
         return Registry.Find<IAccountService>().Account;
+    }
+
+    /// <summary>Quits the game and starts it again on the same data folder: a fresh engine and registry.</summary>
+    protected static void Restart()
+    {
+        var data = Engine.PersistentDataPath;
+        Engine.Reset();
+        Engine.PersistentDataPath = data;
+        Registry.RefreshBindings();
+    }
+
+    /// <summary>Runs the player's scenes from Splash until the main menu is up and the scene transition is over.</summary>
+    protected static void StartFromSplash()
+    {
+        Player.FillScenes();
+        SceneManager.LoadScene("Splash");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
+    }
+
+    /// <summary>Makes a call through one of the game's REST clients and returns its answer; an error fails the test.</summary>
+    protected static T Call<T>(Func<Action<T>, Action<APIError>, IAsyncAPICall<T>> start) where T : class
+    {
+        T result = null;
+        APIError error = null;
+        var call = start(r => result = r, e => error = e);
+        RunUntil(() => call.Done);
+        Assert.Null(error);
+        return result;
     }
 }

@@ -14,16 +14,6 @@ public class ClientTests : BackendTest
     const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
     const string ClassicPack = "3e2a7c51-5b0d-4c8e-9a61-2f7d0b4c9e13";
 
-    static T Call<T>(System.Func<System.Action<T>, System.Action<APIError>, IAsyncAPICall<T>> start) where T : class
-    {
-        T result = null;
-        APIError error = null;
-        var call = start(r => result = r, e => error = e);
-        RunUntil(() => call.Done);
-        Assert.Null(error);
-        return result;
-    }
-
     [Fact]
     public void GuestLogsInThenReadsItsAccountBack()
     {

@@ -2,7 +2,6 @@ using System.Linq;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel.Account;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The game's start: Splash, Login with a guest account on the backend's stand-in, the main menu.</summary>
@@ -11,15 +10,11 @@ public class LoginTests : BackendTest
     [Fact]
     public void FromSplashAGuestAccountIsMadeAndTheMainMenuShowsItsCoins()
     {
-        Player.FillScenes();
-        SceneManager.LoadScene("Splash");
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() != null && !SceneTransition.WaitForScene);
+        StartFromSplash();
 
         var account = Registry.Find<IAccountService>().Account;
-        string onServer = null;
-        var call = Registry.Find<IAccountClient<Account, Peer>>().GetAccount(account.Id, r => onServer = r.Account.Id, e => { });
-        RunUntil(() => call.Done);
-        Assert.Equal(account.Id, onServer);
+        var onServer = Call<AccountResponse<Peer>>((ok, fail) => Registry.Find<IAccountClient<Account, Peer>>().GetAccount(account.Id, ok, fail)).Account;
+        Assert.Equal(account.Id, onServer.Id);
         Assert.Equal(account.Currencies.Common.ToString(), Object.FindObjectOfType<MainMenu>().CurrencyCount.text);
         var services = Registry.Root.GetComponentsInChildren<MonoBehaviour>().OfType<IService>().ToList();
         RunUntil(() => services.All(s => s.Status != ServiceStatus.INITIALIZING), 10);
@@ -30,11 +25,7 @@ public class LoginTests : BackendTest
     public void ASecondStartLogsInWithTheStoredToken()
     {
         var first = LogIn();
-        var data = Engine.PersistentDataPath;
-
-        Engine.Reset();
-        Engine.PersistentDataPath = data;
-        Registry.RefreshBindings();
+        Restart();
         var second = LogIn();
 
         Assert.Equal(AuthenticationStatus.SUCCESS, Registry.Find<IAuthenticationService>().AuthStatus);

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using OBDALIA.ObjectRegistry;
+using OBDALIA.Renrevel.Account;
+using OBDALIA.Renrevel.Goals;
+using OBDALIA.Renrevel.Market;
+using OBDALIA.Renrevel.Message;
+using OBDALIA.Renrevel.Purchase;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The main menu's jobs, played from the game's start by a returning guest whose tutorial is done.</summary>
+public class MainMenuTests : BackendTest
+{
+    const string FirstWin = "9a3f6b2d-0001-4c8e-a1b5-3e7d9f2c4a60"; // achievement: one ranked win, 100 coins
+    const string WarmUp = "5d1e0c7a-0001-4b6e-9f2a-7c3b8d1e6f40";   // daily quest: three matches, 100 coins
+    const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
+
+    /// <summary>
+    /// A first start makes the guest account and marks its tutorial steps done through the game's account service;
+    /// the seeding runs on the server; then the game starts again from Splash to the main menu.
+    /// </summary>
+    void StartPastTheTutorial(Action seed = null)
+    {
+        LogIn();
+        var steps = Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "starter_pack", "practice", "deck1", "deck2", "first_game", "packs1", "packs3", "store_reminder" });
+        RunUntil(() => steps.Done);
+        seed?.Invoke();
+        Restart();
+        StartFromSplash();
+    }
+
+    /// <summary>Waits until the screen shows the text, then lets the views' animations end.</summary>
+    static void Shows(string text)
+    {
+        RunUntil(() => Engine.Screen().Contains(text));
+        Engine.Run(1);
+    }
+
+    static void Click(string name) => Assert.True(Engine.Click(name));
+
+    static void EarnFirstWin() => Call<GoalResponse>((ok, fail) =>
+        Registry.Find<IGoalClient>().UpdateGoalProgress(FirstWin, new Dictionary<string, int> { ["match:ranked:win"] = 1 }, true, false, ok, fail));
+
+    [Fact]
+    public void TheStoreAsksForCoinsFirstThenSellsAPackForCoinsEarned()
+    {
+        StartPastTheTutorial();
+        Click("StoreButton");
+        Shows("CLASSIC PACK");
+        Click("BuyButton");
+        Shows("NOT ENOUGH COINS");
+        Click("OKButton");
+        Shows("Button350");
+        Click("BackButton");
+        Click("ButtonDismiss");
+        RunUntil(() => !Engine.Screen().Contains("CLASSIC PACK"));
+
+        EarnFirstWin();
+        Click("StoreButton");
+        Shows("CurrencyBalanceLabel \"100\"");
+        Click("BuyButton");
+        Shows("SUCCESS");
+        Shows("PacksCount \"01\"");
+        Assert.Contains("CurrencyCount \"0\"", Engine.Screen());
+    }
+
+    [Fact]
+    public void BuyingCoinsFailsAsTheBillingServiceAnswersUnpaid()
+    {
+        StartPastTheTutorial();
+        Click("CurrencyButton");
+        Shows("Button350");
+        Click("Button350");
+        Shows("Confirm Purchase");
+        Click("YesButton");
+        Shows("Purchase Failed");
+        Assert.Contains("CurrencyCount \"0\"", Engine.Screen());
+        Assert.Equal(0, Call<AccountResponse<Account>>((ok, fail) => Registry.Find<IAccountClient<Account, Peer>>().GetAccount(ok, fail)).Account.Currencies.Common);
+    }
+
+    [Fact]
+    public void TheMusicVolumeSetInSettingsIsThereAtTheNextStart()
+    {
+        StartPastTheTutorial();
+        Click("SettingsButton");
+        Shows("MusicSlider");
+        Assert.DoesNotContain("MusicSlider [slider -10]", Engine.Screen());
+        Assert.True(Engine.Type("MusicSlider", "-10"));
+        Click("DoneButton");
+        RunUntil(() => !Engine.Screen().Contains("MusicSlider"));
+
+        Restart();
+        StartFromSplash();
+        Click("SettingsButton");
+        Shows("MusicSlider [slider -10]");
+    }
+
+    [Fact]
+    public void FacebookSignInFailsAndAQueuedInboxMessageIsAcceptedOnTheServer()
+    {
+        StartPastTheTutorial(() => Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(WelcomeCoins, null, 1, ok, fail)));
+        Shows("FriendsButton [button]");
+        Click("FriendsButton");
+        Shows("FacebookConnectButton");
+        Click("FacebookConnectButton");
+        Shows("AUTHENTICATION ERROR");
+        Click("OKButton");
+        RunUntil(() => !Engine.Screen().Contains("FacebookConnectButton"));
+
+        var market = Registry.Find<IMarketClient<MarketOffer, MarketOfferData>>();
+        var bid = Call<MarketOfferResponse<MarketOffer, MarketOfferData>>((ok, fail) => market.CreateBid("bos-01", MarketOrderType.LIMIT, 10, ok, fail)).Offer;
+        Call<MarketOfferResponse<MarketOffer, MarketOfferData>>((ok, fail) => market.CancelOffer(bid.Id, ok, fail));
+        Shows("InboxButton [button]");
+        Click("InboxButton");
+        Shows("1 MESSAGES");
+        Click("MessageSection/ClickButton");
+        Shows("Marketplace Cancellation");
+        Click("InboxMessageRow(Clone)/ClickButton");
+        Shows("Accept [button]");
+        Click("Accept");
+        Shows("CurrencyCount \"500\"");
+        Assert.Empty(Call<MessagesResponse<ServerMessage>>((ok, fail) => Registry.Find<IServerMessageClient<ServerMessage>>().GetMessages(ok, fail)).Messages);
+    }
+
+    [Fact]
+    public void TheDailyQuestButtonShowsAPendingQuestRewardThenTodaysQuest()
+    {
+        StartPastTheTutorial();
+        Shows("DailyQuestButton [button]");
+        var today = Registry.Find<IDailyChallengeService>().CurrentChallenges.Single().Name;
+        Click("DailyQuestButton");
+        Shows("CloseButton [button]");
+        Assert.Contains($"TitleText \"{today}\"", Engine.Screen());
+        Click("CloseButton");
+
+        Call<GoalResponse>((ok, fail) => Registry.Find<IGoalClient>().UpdateGoalProgress(WarmUp, new Dictionary<string, int> { ["match"] = 3 }, true, false, ok, fail));
+        Shows("DailyQuestButton [button]");
+        Click("DailyQuestButton");
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<DailyChallengeGameEndView>() != null);
+        Shows("CurrencyCount \"100\"");
+        Assert.Contains("TitleText \"Warm Up\"", Engine.Screen());
+        Assert.Contains("RewardText \"X 100\"", Engine.Screen());
+        Click("ClickCatcher");
+        Shows("CloseButton [button]");
+        Assert.Contains($"TitleText \"{today}\"", Engine.Screen());
+    }
+
+    [Fact]
+    public void AnAchievementRewardWaitingAtTheStartIsShownAndAccepted()
+    {
+        StartPastTheTutorial(EarnFirstWin);
+        Shows("ACHIEVEMENT REWARD");
+        Assert.Contains("Message \"First Win\"", Engine.Screen());
+        Shows("CurrencyCount \"100\"");
+        Assert.Empty(Call<MessagesResponse<ServerMessage>>((ok, fail) => Registry.Find<IServerMessageClient<ServerMessage>>().GetMessages(ok, fail)).Messages);
+    }
+}
