@@ -220,6 +220,9 @@ namespace UnityEngine
                 if (y is IEnumerator sub) { co.stack.Push(sub); continue; }
                 if (y is Coroutine c && c.done) continue;
                 co.wait = y;
+                // As in Unity, each wait joins the end of the frame's list: coroutines resume in the order they last yielded.
+                coroutines.Remove(co);
+                coroutines.Add(co);
                 co.readyFrame = y is WaitForEndOfFrame && !endOfFrame ? Time.frameCount : Time.frameCount + 1;
                 if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
                 return;
