@@ -225,9 +225,6 @@ namespace UnityEngine
                 coroutines.Add(co);
                 co.readyFrame = y is WaitForEndOfFrame && !endOfFrame ? Time.frameCount : Time.frameCount + 1;
                 if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
-                // As in Unity, coroutines go on in the order they began to wait.
-                coroutines.Remove(co);
-                coroutines.Add(co);
                 return;
             }
             foreach (var w in coroutines.ToArray())
