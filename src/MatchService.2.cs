@@ -184,9 +184,10 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 			yield return this.WaitFor(publishOp);
 	
 			//wait for opponent (handled by challenger still) for now.
-			yield return WaitForOpponent(match);
+			var joined = this.AsyncOp<TMatch>(WaitForOpponent(match));
+			yield return this.WaitFor(joined);
 
-			yield return match;
+			yield return joined.Value;
 		}
 		finally
 		{

@@ -94,7 +94,7 @@ namespace JsonFx.Json
 			});
 			s.Converters.Add(new AttributeConverter(true));
 			s.Converters.Add(new AttributeConverter(false));
-			s.Converters.Add(new StringEnumConverter());
+			s.Converters.Add(new EnumConverter());
 			s.Converters.Add(new DateConverter());
 			s.Converters.Add(new PlainObjectConverter());
 			return s;
@@ -235,6 +235,12 @@ namespace JsonFx.Json
 				else if (s.Value is FieldInfo vf) vf.SetValue(made, ToObject(token, vf.FieldType, serializer));
 				return made;
 			}
+		}
+
+		/// <summary>An enum is written by its ToString name (of two names for one value, e.g. GameType.CASUAL = SCRIMMAGE, the one ToString gives).</summary>
+		class EnumConverter : StringEnumConverter
+		{
+			public override void WriteJson(NJ.JsonWriter writer, object value, NJ.JsonSerializer serializer) { writer.WriteValue(value.ToString()); }
 		}
 
 		/// <summary>ISO-8601 UTC ("2016-06-01T12:00:00Z"); null or absent reads as DateTime.MinValue.</summary>

@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using OBDALIA.NBAEngine.Events;
+using OBDALIA.NBAEngine.Models;
+using OBDALIA.NBAEngine.Runtime;
+using OBDALIA.ObjectRegistry;
+using OBDALIA.Renrevel.Account;
+using OBDALIA.Renrevel.Multiplayer;
+using OBDALIA.Utils;
+using TC.Serialization;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>
+/// Ranked and casual games, the AI fallback, challenges and presence, from the main menu of a guest with its starter decks.
+/// One process runs one engine, so the second player is a rival on another device: another account speaking to the
+/// server and the relay as the game's clients do.
+/// </summary>
+public class OnlineTests : BackendTest
+{
+    /// <summary>The other player's device: its account, its requests to the server and its own channel on the relay.</summary>
+    class Rival
+    {
+        static readonly HttpClient Http = new HttpClient();
+        readonly string _host, _token;
+        public readonly string Id, Uid = Guid.NewGuid().ToString();
+
+        public Rival(int port, string provider = "RENREVEL")
+        {
+            _host = $"http://127.0.0.1:{port}/";
+            var account = Send("POST", "authenticate", new { upsert = true, providers = new[] { new { provider, uid = Uid } } })["account"];
+            (Id, _token) = ((string)account["id"], (string)account["auth_token"]);
+        }
+
+        public JToken Send(string verb, string action, object body = null)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(verb), _host + "api/v1/" + action) { Content = new StringContent(JsonConvert.SerializeObject(body ?? new { })) };
+            request.Headers.Add("x-chaos-token", _token);
+            return JObject.Parse(Http.Send(request).Content.ReadAsStringAsync().Result)["payload"];
+        }
+
+        /// <summary>The seat data the game sends for its player: a Bulls roster and playbook.</summary>
+        public object Seat()
+        {
+            var player = new GamePlayer(Id, "Rival");
+            Registry.Find<IStaticDataService>().PopulateAIPlayer(player, 2, "CHI");
+            return new { data = new MatchAccountData(player)._data };
+        }
+
+        public void Relay(string op, string channel, object message = null) =>
+            Http.PostAsync($"{_host}pubsub/{op}?uuid={Id}&channel={channel}", new StringContent(JsonConvert.SerializeObject(message))).Wait();
+
+        public void Publish(string channel, object data) =>
+            Relay("publish", channel, new { Message = new { SenderId = Id, Contents = Registry.Find<ISerializer>("JsonDotNet").SerializeToText(data) } });
+
+        /// <summary>The messages the relay holds for this device's channels since it subscribed them.</summary>
+        public IEnumerable<T> Received<T>() =>
+            JArray.Parse(Http.GetStringAsync($"{_host}pubsub/poll?uuid={Id}&tt=0").Result)[0]
+                .Select(m => Registry.Find<ISerializer>("JsonDotNet").DeserializeFromText<object>((string)m[0]["Message"]["Contents"])).OfType<T>();
+
+        /// <summary>Stores the action with the game on the server, then sends it on the game's channel, as a player's device does.</summary>
+        public void Act(string gameId, NBAPlayerAction action, bool publish = true)
+        {
+            Send("PATCH", "games/" + gameId, new[] { new { op = "add", path = "/actions", value = Registry.Find<ISerializer>("JsonDotNet").SerializeToText(action) } });
+            if (publish) Publish(gameId, new GameActionMessageData(gameId, action));
+        }
+    }
+
+    /// <summary>A first start makes the guest and its starter decks through the game's services, as the starter-team prompt does; then the game starts again.</summary>
+    void StartWithStarterDecks()
+    {
+        LogIn();
+        Done(Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "starter_pack", "practice", "deck1", "deck2", "first_game", "packs1", "packs3", "store_reminder" }));
+        var store = Registry.Find<IStoreService>();
+        var decks = Registry.Find<IDeckService>();
+        RunUntil(() => store.IsReady && decks.IsReady);
+        Done(store.PurchaseStarterActionPack());
+        Done(store.PurchaseStarterPlayerPack("BOS"));
+        var refresh = Registry.Find<IInventoryService>().RefreshCollections();
+        RunUntil(() => refresh.Done);
+        var playbook = Done(decks.CreateActionCardDeck("Playbook 1"));
+        playbook.Load(decks.GetActionCardInstances().ToList());
+        Done(decks.UpdateActionCardDeck(playbook));
+        var roster = Done(decks.CreatePlayerCardDeck("Roster 1", "BOS"));
+        roster.Load(decks.GetPlayerCardInstances().ToList());
+        Done(decks.UpdatePlayerCardDeck(roster));
+        Restart();
+        StartFromSplash();
+    }
+
+    static void Done(IAsyncOp op) => RunUntil(() => op.Done);
+
+    static T Done<T>(IAsyncOp<T> op)
+    {
+        Done((IAsyncOp)op);
+        return op.Value;
+    }
+
+    static void Shows(string text)
+    {
+        RunUntil(() => Engine.Screen().Contains(text));
+        Engine.Run(1);
+    }
+
+    /// <summary>Runs the game for that much game time, giving network replies real time as it goes.</summary>
+    static void Wait(float seconds)
+    {
+        var until = Time.time + seconds;
+        RunUntil(() => Time.time >= until);
+    }
+
+    static void Click(string name) => Assert.True(Engine.Click(name));
+
+    static void Play(string mode)
+    {
+        Click("VersusButton");
+        Engine.Run(1);
+        Click(mode);
+    }
+
+    static void Until<T>() where T : UnityEngine.Object => RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null);
+
+    /// <summary>Concedes through the game's menu once the game is on and no dialog is up.</summary>
+    static void Concede()
+    {
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && !SceneTransition.InProgress && DialogManager.Instance.CurrentView == null);
+        Assert.True(Engine.Key("escape"));
+        Shows("ConcedeButton");
+        Click("ConcedeButton");
+    }
+
+    /// <summary>
+    /// The game's request for a match waits on the server first; the rival's request pairs with it, so the game holds seat 1,
+    /// sets the game up and signals the rival; returns once the game is on.
+    /// </summary>
+    JToken JoinedByRival(Rival rival, string mode)
+    {
+        Play(mode);
+        var games = Registry.Find<IGameClient<Game, GameState, NBAPlayerAction>>();
+        RunUntil(() => Call<GetGamesResponse<Game, GameState, NBAPlayerAction>>((ok, fail) => games.GetGames(null, ok, fail)).Games.Length > 0);
+        rival.Relay("subscribe", rival.Id);
+        var match = rival.Send("POST", "matches", new { game_type = "RANKED", data = rival.Seat() })["match"];
+        rival.Relay("subscribe", (string)match["game_id"]);
+        rival.Publish((string)match["account_1_id"], new MatchJoinedMessageData((string)match["id"]));
+        RunUntil(() => rival.Received<GameReadyMessageData>().Any(x => x.MatchId == (string)match["id"]));
+        // The game's first heartbeat on the game's channel: it listens there now.
+        RunUntil(() => rival.Received<PlayerHeartbeatMessageData>().Any());
+        return match;
+    }
+
+    [Fact]
+    public void AloneInRankedTheServerSeatsAnAIAndTheConcededGameEndsInALossWithItsRewardAndRanking()
+    {
+        Server.MatchWait = TimeSpan.FromSeconds(0.2);
+        StartWithStarterDecks();
+        Play("RankedPVPButton");
+        Concede();
+        Shows("YOU  LOSE");
+        Shows("RewardLabel \"10\"");
+        Assert.Equal(1, Account.Instance.Ranking.Losses);
+        Click("ClickCatcher");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+    }
+
+    [Fact]
+    public void ARankedOpponentWhoFallsSilentConcedesAfterTheTimeoutAndTheWinIsRanked()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port);
+        var match = JoinedByRival(rival, "RankedPVPButton");
+        Assert.Equal(Account.Instance.Id, (string)match["account_1_id"]);
+        Assert.NotNull((string)rival.Send("GET", "games/" + match["game_id"])["game"]["data"]);
+        Engine.Run(12);
+        Assert.DoesNotContain("Your opponent left.", Engine.Screen());
+        Shows("Your opponent left.");
+        Click("OKButton");
+        Shows("OPPONENT CONCEDES");
+        Assert.Equal(1, Account.Instance.Ranking.Wins);
+        Assert.Equal(0, (int)rival.Send("GET", "me")["account"]["ranking"]["wins"]);
+    }
+
+    [Fact]
+    public void TheOpponentsActionsArePlayedOnceEachInTheServersOrderWhetherPushedOrFetchedAfterSilence()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port);
+        var gameId = (string)JoinedByRival(rival, "RankedPVPButton")["game_id"];
+        var played = new List<NBAPlayerAction>();
+        GameProcessor.Instance.ActionExecuted += played.Add;
+        var theirs = StateHandler.Instance.State.Players.Single(x => x.PlayerId == rival.Id).Id;
+        var turns = Enumerable.Range(0, 3).Select(i => new EndTurn { RGamePlayerId = theirs, UserActionIndex = i }).ToArray();
+        rival.Act(gameId, turns[0]);
+        rival.Act(gameId, turns[1], false);
+        rival.Act(gameId, turns[2], false);
+        RunUntil(() => played.Any(x => x.Id == turns[0].Id));
+        Engine.Run(11);
+        Assert.DoesNotContain(played, x => x.Id == turns[1].Id);
+        RunUntil(() => played.Any(x => x.Id == turns[2].Id));
+        Assert.Equal(turns.Select(x => x.Id), played.Where(x => x.RGamePlayerId == theirs).Select(x => x.Id));
+        Assert.Equal(played.Count, played.Select(x => x.Id).Distinct().Count());
+    }
+
+    [Fact]
+    public void InCasualTheGameJoinsAWaitingPlayerAndItsConcessionReachesTheWinnerWhoEndsTheMatch()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port);
+        var seat = rival.Seat();
+        var waiting = Task.Run(() => rival.Send("POST", "matches", new { game_type = "SCRIMMAGE", data = seat })["match"]);
+        RunUntil(() => rival.Send("GET", "games")["games"].Any());
+        Play("CasualPVPButton");
+        RunUntil(() => waiting.IsCompleted);
+        // Seat 1 sets the game up: both players from the match, the state on the server, then the ready signal.
+        var match = waiting.Result;
+        var players = new[] { "account_1_data", "account_2_data" }.Select(seat =>
+        {
+            var player = new RGamePlayer();
+            player.Load(new MatchAccountData((string)match[seat]).Player);
+            return player;
+        }).ToArray();
+        var state = new GameState();
+        state.Load((string)match["id"], players[0], players[1]);
+        state.Phase = GamePhase.PreGame;
+        var gameId = (string)match["game_id"];
+        rival.Send("PATCH", "games/" + gameId, new[] { new { op = "replace", path = "/data", value = Registry.Find<ISerializer>("JsonDotNet").SerializeToText(state) } });
+        rival.Publish(Account.Instance.Id, new GameReadyMessageData((string)match["id"]));
+        Until<CasualGame>();
+        Concede();
+        RunUntil(() => rival.Send("GET", $"games/{gameId}/actions")["actions"].Any(x => ((string)x).Contains(nameof(PlayerConceded))));
+        Wait(3);
+        Assert.DoesNotContain("LOSE", Engine.Screen());
+        rival.Send("PATCH", "matches/" + match["id"], new object[] { new { op = "REPLACE", path = "/winner_id", value = rival.Id }, new { op = "AWARD", path = "", value = "9299fef4-e739-41cb-b6e5-76b79a1fc3de" } });
+        Shows("YOU  LOSE");
+    }
+
+    [Fact]
+    public void AChallengeReceivedOverTheRelayIsAcceptedIntoACasualGameWithTheChallenger()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port);
+        rival.Relay("subscribe", rival.Id);
+        rival.Publish(Account.Instance.Id, new ChallengeMessageData("challenge-1", GameType.SCRIMMAGE));
+        RunUntil(() => rival.Received<ChallengeAcceptMessageData>().Any());
+        var accepted = rival.Received<ChallengeAcceptMessageData>().Single();
+        Assert.Equal("challenge-1", accepted.ChallengeId);
+        rival.Send("PATCH", "matches/" + accepted.MatchId, new[] { new { op = "replace", path = "/account_2_data", value = rival.Seat() } });
+        rival.Publish(Account.Instance.Id, new MatchJoinedMessageData(accepted.MatchId));
+        RunUntil(() => rival.Received<GameReadyMessageData>().Any(x => x.MatchId == accepted.MatchId));
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<RemoteGameController>() != null && !SceneTransition.InProgress);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CasualGame>());
+        Assert.Contains(StateHandler.Instance.State.Players, x => x.PlayerId == rival.Id);
+    }
+
+    [Fact]
+    public void AFriendsPresenceOnTheRelayMovesTheMenusOnlineCount()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port, "FACEBOOK");
+        Shows("FriendsButton [button]");
+        var friends = Registry.Find<IAccountService>().UpdateFriendProfiles(ProviderType.FACEBOOK, new ISocialNetworkFriendProfile[] { new SocialNetworkFriendProfile(rival.Uid, "Rival", (string)null) });
+        RunUntil(() => friends.Done);
+        Wait(11);
+        Assert.Contains("OnlineFriendCount \"00\"", Engine.Screen());
+        rival.Relay("subscribe", rival.Id);
+        Shows("OnlineFriendCount \"01\"");
+        rival.Relay("leave", rival.Id);
+        Shows("OnlineFriendCount \"00\"");
+    }
+}
