@@ -165,7 +165,7 @@ public class OnlineTests : BackendTest
         Shows("RewardLabel \"10\"");
         Assert.Equal(1, Account.Instance.Ranking.Losses);
         Click("ClickCatcher");
-        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
     }
 
     [Fact]
