@@ -1697,7 +1697,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
         directives.Quarters = 2;
         directives.AllowOvertime = false;
 
-        pleaseWaitTracker.View.Close();
+        PopupManager.Instance.Clear();
 
         FTUEGame.Launch("first_game", _deckService.GetActionCardDecks()[0].Id, null, directives);
     }

@@ -1079,7 +1079,7 @@ public partial class MainMenu : MonoBehaviour, IObjectRegistryClient {
 			var starterCards = deckService.GetActionCardInstances();
 			var starterActions = new List<ActionCardInstance>();
 			foreach (var item in starterCards) {
-				if (item.PlayType == PlayType.OFFENSE) starterActions.Add(item);
+				if (item.PlayType == PlayType.DEFENSE) starterActions.Add(item);
 			}
 			actionDeck.Load(starterActions);
 			yield return this.WaitFor(_deckService.UpdateActionCardDeck(actionDeck));

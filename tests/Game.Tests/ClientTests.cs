@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel;
 using OBDALIA.Renrevel.Account;
 using OBDALIA.Renrevel.Collection;
+using OBDALIA.Renrevel.Goals;
 using OBDALIA.Renrevel.Pack;
 using OBDALIA.Renrevel.Purchase;
 using Xunit;
@@ -11,7 +13,7 @@ using Xunit;
 /// <summary>The game's REST clients against the backend's stand-in.</summary>
 public class ClientTests : BackendTest
 {
-    const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
+    const string FirstWin = "9a3f6b2d-0001-4c8e-a1b5-3e7d9f2c4a60"; // achievement: one ranked win, 100 coins
     const string ClassicPack = "3e2a7c51-5b0d-4c8e-9a61-2f7d0b4c9e13";
 
     [Fact]
@@ -31,7 +33,7 @@ public class ClientTests : BackendTest
         var purchases = Registry.Find<IPurchaseClient<CardPack>>();
         var packs = Registry.Find<IPackClient<CardPack, CardReference>>();
         var accounts = Registry.Find<IAccountClient<Account, Peer>>();
-        Call<PurchaseResponse<CardPack>>((ok, fail) => purchases.PurchaseProduct(WelcomeCoins, null, 1, ok, fail));
+        Call<GoalResponse>((ok, fail) => Registry.Find<IGoalClient>().UpdateGoalProgress(FirstWin, new Dictionary<string, int> { ["match:ranked:win"] = 1 }, true, false, ok, fail));
         var coins = Call<AccountResponse<Account>>((ok, fail) => accounts.GetAccount(ok, fail)).Account.Currencies.Common;
 
         Call<PurchaseResponse<CardPack>>((ok, fail) => purchases.PurchaseProduct(ClassicPack, null, 1, ok, fail));

@@ -15,7 +15,6 @@ public class MainMenuTests : BackendTest
 {
     const string FirstWin = "9a3f6b2d-0001-4c8e-a1b5-3e7d9f2c4a60"; // achievement: one ranked win, 100 coins
     const string WarmUp = "5d1e0c7a-0001-4b6e-9f2a-7c3b8d1e6f40";   // daily quest: three matches, 100 coins
-    const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
 
     /// <summary>
     /// A first start makes the guest account and marks its tutorial steps done through the game's account service;
@@ -100,7 +99,8 @@ public class MainMenuTests : BackendTest
     [Fact]
     public void FacebookSignInFailsAndAQueuedInboxMessageIsAcceptedOnTheServer()
     {
-        StartPastTheTutorial(() => Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(WelcomeCoins, null, 1, ok, fail)));
+        var inbox = Registry.Find<IServerMessageClient<ServerMessage>>();
+        StartPastTheTutorial(() => { EarnFirstWin(); Call<MessageUpdateResponse>((ok, fail) => inbox.AcceptMessage(Call<MessagesResponse<ServerMessage>>(inbox.GetMessages).Messages.Single().Id, ok, fail)); });
         Shows("FriendsButton [button]");
         Click("FriendsButton");
         Shows("FacebookConnectButton");
@@ -120,7 +120,7 @@ public class MainMenuTests : BackendTest
         Click("InboxMessageRow(Clone)/ClickButton");
         Shows("Accept [button]");
         Click("Accept");
-        Shows("CurrencyCount \"500\"");
+        Shows("CurrencyCount \"100\"");
         Assert.Empty(Call<MessagesResponse<ServerMessage>>((ok, fail) => Registry.Find<IServerMessageClient<ServerMessage>>().GetMessages(ok, fail)).Messages);
     }
 

@@ -34,9 +34,10 @@ namespace OBDALIA.NBAEngine.Models
 
     /// <summary>
     /// Where a meter attempt landed. Normal is the 2-point zone (a block on defense), Bonus the
-    /// 3-point zone, Hit an automatic hit in the normal zone; Shoot marks a successful block.
+    /// 3-point zone, Hit an automatic hit in the normal zone; Shoot marks a successful block. The warm-ups read
+    /// the meter's own hits as Score2, Score3 and (on defense) Blocked.
     /// </summary>
-    public enum MeterHit { None, Miss, Normal, Bonus, Hit, Shoot, Score2, Score3, Blocked }
+    public enum MeterHit { None, Miss, Normal, Bonus, Hit, Shoot, Score2 = Normal, Score3 = Bonus, Blocked = Normal }
 
     public enum CardLocation { Deck, RHand, InPlay, Discard, Bench, Court }
 
