@@ -67,7 +67,7 @@ public static class Player
         try { types = game.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
         Scene("Splash", "IntroLogos", "AndroidLocalNotificationManager");
         Scene("Login", "LoginController");
-        Scene("MainMenu", "MainMenu", "FlashSaleUI", "MainMenuTutorialReferences");
+        Scene("MainMenu", "MainMenu", "FlashSaleUI");
         foreach (var name in new[] { "DeckManager", "CardCatalogView", "PlaybookManager" })
             Scene(name, "DeckManager");
         Scene("PackOpening", "PackOpening", "PackContentsAnimator", "PackOpeningTutorialReferences");
