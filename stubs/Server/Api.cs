@@ -433,7 +433,7 @@ sealed class Api
             ["id"] = NewId(), ["type"] = i < RegularMatches ? "REGULAR" : "SPECIAL", ["status"] = "UPCOMING",
             ["difficulty"] = i < RegularMatches ? 1 + 3 * i / RegularMatches : 2 + (i - RegularMatches) / 2,
             ["opponent"] = rivals[i % rivals.Count], ["opponent_roster"] = new JArray(), ["game_count"] = i < RegularMatches ? 1 : PlayoffGames,
-            ["win"] = false, ["score"] = new JObject(), ["schedule_order"] = i, ["created_at"] = Json.Now, ["updated_at"] = Json.Now,
+            ["win"] = false, ["score"] = new JObject(), ["schedule_order"] = i + 1, ["created_at"] = Json.Now, ["updated_at"] = Json.Now,
         }).ToList();
         a.Seasons.Add(season);
         return season;
