@@ -43,7 +43,7 @@ sealed class Api
     }
 
     const int PackSize = 5, RegularMatches = 10, PlayoffRounds = 4, PlayoffQualifying = 6, PlayoffGames = 3;
-    static readonly TimeSpan MatchWait = TimeSpan.FromSeconds(10);
+    public TimeSpan MatchWait = TimeSpan.FromSeconds(10);
     static readonly HashSet<string> Words = new HashSet<string> { "authenticate", "me", "accounts", "providers", "friends", "collections", "packs", "products",
         "purchases", "events", "goals", "scheduled_pves", "matches", "games", "actions", "deltas", "marketplace", "offers", "stats", "weekly_sales", "messages" };
 

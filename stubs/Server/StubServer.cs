@@ -19,6 +19,7 @@ public sealed class StubServer : IDisposable
 
     public int Port { get; }
     public string DataDir { get; }
+    public TimeSpan MatchWait { set => _api.MatchWait = value; }
 
     /// <summary>Starts serving on 127.0.0.1:port (0 = a free port); dataDir null = the repo's src/Resources/Data.</summary>
     public static StubServer Start(int port, string dataDir) => new StubServer(port == 0 ? FreePort() : port, dataDir ?? FindDataDir());

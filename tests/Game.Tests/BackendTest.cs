@@ -53,6 +53,29 @@ public abstract class BackendTest : EngineTest, IDisposable
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
     }
 
+    /// <summary>
+    /// A first start makes the guest account and marks its tutorial steps done through the game's account service;
+    /// the seeding runs on the server; then the game starts again from Splash to the main menu.
+    /// </summary>
+    protected void StartPastTheTutorial(Action seed = null)
+    {
+        LogIn();
+        var steps = Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "starter_pack", "practice", "deck1", "deck2", "first_game", "packs1", "packs3", "store_reminder" });
+        RunUntil(() => steps.Done);
+        seed?.Invoke();
+        Restart();
+        StartFromSplash();
+    }
+
+    /// <summary>Waits until the screen shows the text, then lets the views' animations end.</summary>
+    protected static void Shows(string text)
+    {
+        RunUntil(() => Engine.Screen().Contains(text));
+        Engine.Run(1);
+    }
+
+    protected static void Click(string name) => Assert.True(Engine.Click(name));
+
     /// <summary>Makes a call through one of the game's REST clients and returns its answer; an error fails the test.</summary>
     protected static T Call<T>(Func<Action<T>, Action<APIError>, IAsyncAPICall<T>> start) where T : class
     {

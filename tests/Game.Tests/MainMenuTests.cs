@@ -17,29 +17,6 @@ public class MainMenuTests : BackendTest
     const string WarmUp = "5d1e0c7a-0001-4b6e-9f2a-7c3b8d1e6f40";   // daily quest: three matches, 100 coins
     const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
 
-    /// <summary>
-    /// A first start makes the guest account and marks its tutorial steps done through the game's account service;
-    /// the seeding runs on the server; then the game starts again from Splash to the main menu.
-    /// </summary>
-    void StartPastTheTutorial(Action seed = null)
-    {
-        LogIn();
-        var steps = Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "starter_pack", "practice", "deck1", "deck2", "first_game", "packs1", "packs3", "store_reminder" });
-        RunUntil(() => steps.Done);
-        seed?.Invoke();
-        Restart();
-        StartFromSplash();
-    }
-
-    /// <summary>Waits until the screen shows the text, then lets the views' animations end.</summary>
-    static void Shows(string text)
-    {
-        RunUntil(() => Engine.Screen().Contains(text));
-        Engine.Run(1);
-    }
-
-    static void Click(string name) => Assert.True(Engine.Click(name));
-
     static void EarnFirstWin() => Call<GoalResponse>((ok, fail) =>
         Registry.Find<IGoalClient>().UpdateGoalProgress(FirstWin, new Dictionary<string, int> { ["match:ranked:win"] = 1 }, true, false, ok, fail));
 
