@@ -125,11 +125,17 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }
 
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Component : Object
     {
         [NonSerialized] internal GameObject _gameObject;
         public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
-        public Transform transform => gameObject.transform;
+        // As in Unity, a destroyed component's transform can't be reached (a tween on it dies at its next step).
+        public Transform transform => destroyed ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.") : gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
