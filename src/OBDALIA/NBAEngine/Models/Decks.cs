@@ -19,6 +19,10 @@ namespace OBDALIA.NBAEngine.Models
         public int Rarity { get { return Card.Rarity; } }
         public string SetId { get { return Card.SetId; } }
         public string Media { get { return Card.Media; } }
+
+        // One owned copy, however often the deck service builds it (the deck manager looks its local deck up in fresh lists).
+        public override bool Equals(object obj) { return obj is CardInstance<TCard> other && other.Id == Id; }
+        public override int GetHashCode() { return Id == null ? 0 : Id.GetHashCode(); }
     }
 
     public class PlayerCardInstance : CardInstance<PlayerCard>, IPlayerCardData
