@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using OBDALIA.Renrevel.Goals;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel;
 using Server;
@@ -85,5 +87,13 @@ public abstract class BackendTest : EngineTest, IDisposable
         RunUntil(() => call.Done);
         Assert.Null(error);
         return result;
+    }
+
+    /// <summary>Earns coins as ranked wins do: the ranked-match goal awards 50 for each.</summary>
+    protected static void EarnRankedWins(int wins)
+    {
+        for (int i = 0; i < wins; i++)
+            Call<GoalResponse>((ok, fail) => Registry.Find<IGoalClient>().UpdateGoalProgress("9299fef4-e739-41cb-b6e5-76b79a1fc3de",
+                new Dictionary<string, int> { ["match:ranked:win"] = 1 }, true, false, ok, fail));
     }
 }

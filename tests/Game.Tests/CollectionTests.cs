@@ -15,7 +15,6 @@ using Xunit;
 /// <summary>The collection's jobs (packs, decks, browsing, market, team logo), played from the game's start.</summary>
 public class CollectionTests : BackendTest
 {
-    const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92";
     const string ClassicPack = "3e2a7c51-5b0d-4c8e-9a61-2f7d0b4c9e13";
 
     /// <summary>
@@ -76,9 +75,9 @@ public class CollectionTests : BackendTest
     [Fact]
     public void APackDroppedOnTheDropZoneOpensIntoTheDefaultCollectionAndItsCardsAreShown()
     {
-        StartWithStarterDecks(() => { Buy(WelcomeCoins); Buy(ClassicPack); });
+        StartWithStarterDecks(() => { EarnRankedWins(2); Buy(ClassicPack); });
         var before = ServerCollection("default").CardReferences.Select(c => c.Id).ToList();
-        Click("MainMenu/PacksButton");
+        Click("PacksContainer/PacksButton");
         Shows("QuantityLabel \"1\"");
         Drag("Static Pack(Clone)", "DropZone");
         var cards = UnityEngine.Object.FindObjectOfType<PackContentsAnimator>();
@@ -148,7 +147,7 @@ public class CollectionTests : BackendTest
 
         Engine.PersistentDataPath = System.IO.Directory.CreateTempSubdirectory("game-tests").FullName;
         Restart();
-        StartWithStarterDecks(() => Buy(WelcomeCoins));
+        StartWithStarterDecks(() => EarnRankedWins(10));
         OpenTheSpareInTheMarket();
         Shows("BuyNowButton [button]\n");
         Click("BuyNowButton");
@@ -165,7 +164,7 @@ public class CollectionTests : BackendTest
     [Fact]
     public void TheFirstTeamChangeIsFreeAndTheNextCosts200Coins()
     {
-        StartWithStarterDecks(() => Buy(WelcomeCoins));
+        StartWithStarterDecks(() => EarnRankedWins(10));
         Click("ManageButton");
         Shows("ADD GUARD");
         Click("TeamLogoButton");
@@ -236,15 +235,15 @@ public class CollectionTests : BackendTest
         Click("PlaybookBasedButton");
         Shows("PLAYBOOK 1");
         Click("Button#1");
-        Shows("ADD DEFENSE");
-        Assert.Equal(new[] { "12", "0" }, Points());
-        DropNew(Action("act-13"), "DeckManagerTraySlot(Clone)#1");
-        Assert.Equal(new[] { "12", "0" }, Points());
+        Shows("ADD OFFENSE");
+        Assert.Equal(new[] { "0", "12" }, Points());
+        DropNew(Action("act-23"), "DeckManagerTraySlot(Clone)#7");
+        Assert.Equal(new[] { "0", "12" }, Points());
 
-        for (int i = 0; i < 5; i++) DropNew(Action("act-23"), "DeckManagerTraySlot(Clone)#7");
-        Assert.Equal(new[] { "12", "25" }, Points());
-        Drag("ActionCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#12");
-        Assert.Equal(new[] { "12", "25" }, Points());
+        for (int i = 0; i < 5; i++) DropNew(Action("act-30"), "DeckManagerTraySlot(Clone)#1");
+        Assert.Equal(new[] { "25", "12" }, Points());
+        Drag("ActionCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#6");
+        Assert.Equal(new[] { "25", "12" }, Points());
     }
 
     static ActionCardInstanceUIController Action(string id) => CardFactory.Instance.CreateActionCard(new ActionCardInstance { Id = Guid.NewGuid().ToString(), CardIds = new[] { id } }, CardViewType.Condensed);

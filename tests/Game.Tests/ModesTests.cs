@@ -17,7 +17,6 @@ public class ModesTests : BackendTest
 
     const string ArenaGoal = "87530f97-161c-4eed-a061-94bf681038b5";
     const string LeagueGoal = "2b8f5c1e-7d4a-4e39-9c6b-0a1d3e5f7b92";
-    const string WelcomeCoins = "cc1aad68-cae2-465d-82af-bc6346cbcb92"; // 500 coins, free
 
     /// <summary>Runs frames of a tenth of a second (a millisecond of real time each, for network replies) until the condition holds.</summary>
     static void Until(Func<bool> done)
@@ -124,7 +123,7 @@ public class ModesTests : BackendTest
         StartPastTheTutorial(() =>
         {
             StarterDecks();
-            Buy(WelcomeCoins);
+            EarnRankedWins(10);
             var step = Registry.Find<IAccountService>().TrackTutorialStep("season_intro");
             RunUntil(() => step.Done);
         });
