@@ -568,7 +568,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
                     LocalActionDeck = tracker.DialogOutput;
                 }
 
-                waitTracker.View.Close();
+                PopupManager.Instance.Clear();
             }
             else
             {
@@ -1178,7 +1178,7 @@ public class DeckManager : MonoBehaviour, IObjectRegistryClient
 
         if (tracker != null)
         {
-            tracker.View.Close();
+            PopupManager.Instance.Clear();
         }
 
         _savingDecks = false;
