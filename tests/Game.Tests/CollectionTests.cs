@@ -102,8 +102,7 @@ public class CollectionTests : BackendTest
         var spare = Spare();
         Click("ManageButton");
         Shows("ADD GUARD");
-        Drag("PlayerCardDeckSlotView(Clone)#1", "DeckPages");
-        Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#1");
+        Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#6");
         Assert.True(Engine.Key("escape"));
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
         var saved = ServerCollection("Roster 1").CardReferences.Select(c => c.Id).ToList();
@@ -141,7 +140,7 @@ public class CollectionTests : BackendTest
         Shows("Would like to make a market ASK for 120?");
         Click("YesButton");
         Shows("SUCCESS");
-        Assert.Contains("RemainingSalaryValue \"$30 m\"", Engine.Screen());
+        Assert.Contains("RemainingSalaryValue \"$59 m\"", Engine.Screen());
         var ask = Call<MarketOffersResponse<MarketOffer, MarketOfferData>>((ok, fail) => Registry.Find<IMarketClient<MarketOffer, MarketOfferData>>().GetOffers(new MarketOfferFilter(), ok, fail)).Offers.Single();
         Assert.Equal((spare.Id, 120, MarketOfferStatus.OPEN), (ask.CardInstanceId, ask.Amount, ask.Status));
 
@@ -207,6 +206,8 @@ public class CollectionTests : BackendTest
     {
         StartWithStarterDecks();
         Click("ManageButton");
+        Shows("RemainingSalaryValue \"$59 m\"");
+        DropNew(Player("mia-06"), "DeckManagerTraySlot(Clone)#6");
         Shows("RemainingSalaryValue \"$30 m\"");
         Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#1");
         Assert.DoesNotContain("C. Osterdrick</b>", Engine.Screen());

@@ -58,6 +58,7 @@ public class TutorialTests : BackendTest
         Shows("Add the new Player to your Team deck.");
         Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#6");
         Shows("ADD ACTIONS TO PLAYBOOK");
+        Assert.Contains("C. Osterdrick</b>", Engine.Screen());
         Click("PlaybookBasedButton");
         Shows("DRAG INTO PLAYBOOK");
         for (int i = 0; i < 6; i++) Drag("ActionCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#1");
