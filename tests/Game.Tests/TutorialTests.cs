@@ -21,10 +21,11 @@ public class TutorialTests : BackendTest
 
     /// <summary>
     /// Plays as a player would until done: closes each message, presses the meter on target, tosses the hand's first card
-    /// toward the court and picks man-to-man defense.
+    /// toward the court once in each card phase and picks man-to-man defense.
     /// </summary>
     static void Play(Func<bool> done, float frame)
     {
+        string tossed = null;
         for (var clock = Stopwatch.StartNew(); !done(); Engine.Tick(frame), System.Threading.Thread.Sleep(1))
         {
             Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
@@ -32,7 +33,9 @@ public class TutorialTests : BackendTest
             var meter = UnityEngine.Object.FindObjectOfType<PracticeManager>()?.Meter ?? GameUI.Instance?.LocalMeter;
             if (meter != null && OnTarget(meter)) Engine.Click(meter.name);
             var hand = GameUI.Instance?.CardHand;
-            if (hand != null && hand.IsEnabled && hand.Items.Count > 0 && hand.Items[0].Events.DragEnabled) Engine.Drag(hand.Items[0].name, "RemoteMeter");
+            if (hand != null && hand.IsEnabled && hand.Items.Count > 0 && hand.Items[0].Events.DragEnabled && StateHandler.Instance.CurrentPhaseId != tossed
+                && StateHandler.Instance.State.Phase == GamePhase.FaceoffStageCards && Engine.Drag(hand.Items[0].name, "RemoteMeter"))
+                tossed = StateHandler.Instance.CurrentPhaseId;
         }
     }
 
