@@ -78,6 +78,13 @@ public abstract class BackendTest : EngineTest, IDisposable
 
     protected static void Click(string name) => Assert.True(Engine.Click(name));
 
+    /// <summary>Drags as soon as the object takes a drag (the deck manager blocks its pages while it refreshes them), then lets the views settle.</summary>
+    protected static void Drag(string from, string to)
+    {
+        RunUntil(() => Engine.Drag(from, to));
+        Engine.Run(1);
+    }
+
     /// <summary>Makes a call through one of the game's REST clients and returns its answer; an error fails the test.</summary>
     protected static T Call<T>(Func<Action<T>, Action<APIError>, IAsyncAPICall<T>> start) where T : class
     {

@@ -45,13 +45,6 @@ public class CollectionTests : BackendTest
 
     static void Click(string name) => Assert.True(Engine.Click(name), name);
 
-    /// <summary>Drags as soon as the object takes a drag (the deck manager blocks its pages while it refreshes them), then lets the views settle.</summary>
-    static void Drag(string from, string to)
-    {
-        RunUntil(() => Engine.Drag(from, to));
-        Engine.Run(1);
-    }
-
     static void Buy(string product) => Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(product, null, 1, ok, fail));
 
     static CardCollection ServerCollection(string name) => Call<CollectionsResponse<CardCollection, CardCollectionProps, CardReference>>((ok, fail) =>

@@ -41,12 +41,6 @@ public class TutorialTests : BackendTest
 
     static bool Loaded(string scene) => SceneManager.GetActiveScene().name == scene && !SceneTransition.InProgress;
 
-    static void Drag(string from, string to)
-    {
-        RunUntil(() => Engine.Drag(from, to));
-        Engine.Run(1);
-    }
-
     [Fact]
     public void ANewGuestPlaysTheTutorialFromTheWarmUpsToItsFirstPackAndReachesTheFreeMainMenu()
     {
