@@ -45,13 +45,6 @@ public class CollectionTests : BackendTest
 
     static void Click(string name) => Assert.True(Engine.Click(name), name);
 
-    /// <summary>Drags as soon as the object takes a drag (the deck manager blocks its pages while it refreshes them), then lets the views settle.</summary>
-    static void Drag(string from, string to)
-    {
-        RunUntil(() => Engine.Drag(from, to));
-        Engine.Run(1);
-    }
-
     static void Buy(string product) => Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(product, null, 1, ok, fail));
 
     static CardCollection ServerCollection(string name) => Call<CollectionsResponse<CardCollection, CardCollectionProps, CardReference>>((ok, fail) =>
@@ -102,8 +95,7 @@ public class CollectionTests : BackendTest
         var spare = Spare();
         Click("ManageButton");
         Shows("ADD GUARD");
-        Drag("PlayerCardDeckSlotView(Clone)#1", "DeckPages");
-        Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#1");
+        Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#6");
         Assert.True(Engine.Key("escape"));
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
         var saved = ServerCollection("Roster 1").CardReferences.Select(c => c.Id).ToList();
@@ -141,7 +133,7 @@ public class CollectionTests : BackendTest
         Shows("Would like to make a market ASK for 120?");
         Click("YesButton");
         Shows("SUCCESS");
-        Assert.Contains("RemainingSalaryValue \"$30 m\"", Engine.Screen());
+        Assert.Contains("RemainingSalaryValue \"$59 m\"", Engine.Screen());
         var ask = Call<MarketOffersResponse<MarketOffer, MarketOfferData>>((ok, fail) => Registry.Find<IMarketClient<MarketOffer, MarketOfferData>>().GetOffers(new MarketOfferFilter(), ok, fail)).Offers.Single();
         Assert.Equal((spare.Id, 120, MarketOfferStatus.OPEN), (ask.CardInstanceId, ask.Amount, ask.Status));
 
@@ -207,6 +199,8 @@ public class CollectionTests : BackendTest
     {
         StartWithStarterDecks();
         Click("ManageButton");
+        Shows("RemainingSalaryValue \"$59 m\"");
+        DropNew(Player("mia-06"), "DeckManagerTraySlot(Clone)#6");
         Shows("RemainingSalaryValue \"$30 m\"");
         Drag("PlayerCardCondensedView(Clone)#1", "DeckManagerTraySlot(Clone)#1");
         Assert.DoesNotContain("C. Osterdrick</b>", Engine.Screen());
