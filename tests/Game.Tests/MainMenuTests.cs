@@ -97,8 +97,8 @@ public class MainMenuTests : BackendTest
         Click("InboxMessageRow(Clone)/ClickButton");
         Shows("Accept [button]");
         Click("Accept");
+        RunUntil(() => Call<MessagesResponse<ServerMessage>>((ok, fail) => Registry.Find<IServerMessageClient<ServerMessage>>().GetMessages(ok, fail)).Messages.Length == 0);
         Shows("CurrencyCount \"100\"");
-        Assert.Empty(Call<MessagesResponse<ServerMessage>>((ok, fail) => Registry.Find<IServerMessageClient<ServerMessage>>().GetMessages(ok, fail)).Messages);
     }
 
     [Fact]
