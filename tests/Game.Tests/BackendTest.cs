@@ -69,6 +69,17 @@ public abstract class BackendTest : EngineTest, IDisposable
         StartFromSplash();
     }
 
+    /// <summary>A new guest starts the game, closes the first tutorial message and picks the first starter team.</summary>
+    protected static void PickTheFirstStarterTeam()
+    {
+        StartFromSplash();
+        Shows("It's time for some warm-ups.");
+        Click("CloseButton");
+        Shows("SELECT STARTER TEAM");
+        Click("Button");
+        Click("YesButton");
+    }
+
     /// <summary>Waits until the screen shows the text, then lets the views' animations end.</summary>
     protected static void Shows(string text)
     {
@@ -76,7 +87,7 @@ public abstract class BackendTest : EngineTest, IDisposable
         Engine.Run(1);
     }
 
-    protected static void Click(string name) => Assert.True(Engine.Click(name));
+    protected static void Click(string name) => Assert.True(Engine.Click(name), name);
 
     /// <summary>Drags as soon as the object takes a drag (the deck manager blocks its pages while it refreshes them), then lets the views settle.</summary>
     protected static void Drag(string from, string to)

@@ -23,12 +23,7 @@ public class CollectionTests : BackendTest
     /// </summary>
     void StartWithStarterDecks(Action seed = null)
     {
-        StartFromSplash();
-        Shows("It's time for some warm-ups.");
-        Click("CloseButton");
-        Shows("SELECT STARTER TEAM");
-        Click("Button");
-        Click("YesButton");
+        PickTheFirstStarterTeam();
         RunUntil(() => SceneManager.GetActiveScene().name == "Practice" && !SceneTransition.InProgress);
         var steps = Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "practice", "deck1", "deck2", "first_game", "packs1", "packs2", "packs3", "store_reminder" });
         RunUntil(() => steps.Done);
@@ -36,14 +31,6 @@ public class CollectionTests : BackendTest
         Restart();
         StartFromSplash();
     }
-
-    static void Shows(string text)
-    {
-        RunUntil(() => Engine.Screen().Contains(text));
-        Engine.Run(1);
-    }
-
-    static void Click(string name) => Assert.True(Engine.Click(name), name);
 
     static void Buy(string product) => Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(product, null, 1, ok, fail));
 

@@ -102,20 +102,12 @@ public class OnlineTests : BackendTest
         return op.Value;
     }
 
-    static void Shows(string text)
-    {
-        RunUntil(() => Engine.Screen().Contains(text));
-        Engine.Run(1);
-    }
-
     /// <summary>Runs the game for that much game time, giving network replies real time as it goes.</summary>
     static void Wait(float seconds)
     {
         var until = Time.time + seconds;
         RunUntil(() => Time.time >= until);
     }
-
-    static void Click(string name) => Assert.True(Engine.Click(name));
 
     static void Play(string mode)
     {

@@ -44,12 +44,7 @@ public class TutorialTests : BackendTest
     [Fact]
     public void ANewGuestPlaysTheTutorialFromTheWarmUpsToItsFirstPackAndReachesTheFreeMainMenu()
     {
-        StartFromSplash();
-        Shows("It's time for some warm-ups.");
-        Click("CloseButton");
-        Shows("SELECT STARTER TEAM");
-        Click("Button");
-        Click("YesButton");
+        PickTheFirstStarterTeam();
         Play(() => Loaded("DeckManager"), 1 / 30f);
 
         Shows("Add the new Player to your Team deck.");
