@@ -11,8 +11,10 @@ namespace Server;
 
 /// <summary>
 /// POST publish?uuid&amp;channel (body = the message JSON) -> [1,"Sent","tt"];
-/// POST subscribe?uuid&amp;channel -> [1,"Connected",channel]; POST leave?uuid&amp;channel -> [1,"Left",channel];
-/// GET poll?uuid&amp;tt -> [[[message,"tt",channel]...],"tt"]: waits up to 10 s for messages newer than tt on the uuid's channels (tt 0 = answer at once).
+/// POST subscribe?uuid&amp;channel&amp;tt -> [1,"Connected",channel]: the channel's messages newer than tt reach the uuid (tt 0 = from now on);
+/// POST leave?uuid&amp;channel -> [1,"Left",channel];
+/// GET poll?uuid&amp;tt -> [[[message,"tt",channel]...],"tt"]: waits up to 10 s for messages newer than tt on the uuid's channels (tt 0 = answer at once);
+/// the answer's tt is that of the last message it delivers (on tt 0 with none, the newest), so a channel subscribed with it gets what was published there since.
 /// Presence events {action join|leave|timeout, timestamp, uuid, occupancy} go to "channel-pnpres"; a uuid that stops polling times out after 30 s.
 /// Timetokens are microseconds since 1970.
 /// </summary>
@@ -45,11 +47,10 @@ sealed class Relay
                 case "publish":
                     return (200, Result("Sent", Append(channel, Json.Parse(body)).ToString()));
                 case "subscribe":
-                    if (!client.Channels.ContainsKey(channel))
-                    {
-                        client.Channels[channel] = _tt;
-                        Presence(channel, "join", uuid);
-                    }
+                    // As the SDK re-subscribes every channel from its last timetoken when one is added, a new session (tt 0) from now on.
+                    bool joined = !client.Channels.ContainsKey(channel);
+                    client.Channels[channel] = long.TryParse(query["tt"], out var from) && from > 0 ? from : _tt;
+                    if (joined) Presence(channel, "join", uuid);
                     return (200, Result("Connected", channel));
                 case "leave":
                     if (client.Channels.Remove(channel)) Presence(channel, "leave", uuid);
@@ -70,7 +71,7 @@ sealed class Relay
                 var client = Visit(uuid);
                 var found = _log.Where(m => m.Tt > since && client.Channels.TryGetValue(m.Channel, out var from) && m.Tt > from).ToList();
                 if (since == 0 || found.Count > 0 || DateTime.UtcNow >= end)
-                    return new JArray(new JArray(found.Select(m => new JArray(m.Message.DeepClone(), m.Tt.ToString(), m.Channel))), _tt.ToString()).ToString(Formatting.None);
+                    return new JArray(new JArray(found.Select(m => new JArray(m.Message.DeepClone(), m.Tt.ToString(), m.Channel))), (found.Count > 0 ? found.Max(m => m.Tt) : since == 0 ? _tt : since).ToString()).ToString(Formatting.None);
                 published = _published.Task;
             }
             var left = end - DateTime.UtcNow;

@@ -146,6 +146,23 @@ public class OnlineTests : BackendTest
         return match;
     }
 
+    /// <summary>The rival in seat 1 sets the game up: both players from the match, the state on the server, then the ready signal; returns its player's id in the game.</summary>
+    static string SetsUpTheGame(Rival rival, JToken match)
+    {
+        var players = new[] { "account_1_data", "account_2_data" }.Select(seat =>
+        {
+            var player = new RGamePlayer();
+            player.Load(new MatchAccountData((string)match[seat]).Player);
+            return player;
+        }).ToArray();
+        var state = new GameState();
+        state.Load((string)match["id"], players[0], players[1]);
+        state.Phase = GamePhase.PreGame;
+        rival.Send("PATCH", "games/" + match["game_id"], new[] { new { op = "replace", path = "/data", value = Registry.Find<ISerializer>("JsonDotNet").SerializeToText(state) } });
+        rival.Publish(Account.Instance.Id, new GameReadyMessageData((string)match["id"]));
+        return players[0].Id;
+    }
+
     [Fact]
     public void AloneInRankedTheServerSeatsAnAIAndTheConcededGameEndsInALossWithItsRewardAndRanking()
     {
@@ -175,6 +192,32 @@ public class OnlineTests : BackendTest
         Shows("OPPONENT CONCEDES");
         Assert.Equal(1, Account.Instance.Ranking.Wins);
         Assert.Equal(0, (int)rival.Send("GET", "me")["account"]["ranking"]["wins"]);
+    }
+
+    [Fact]
+    public void ARankedPlayerWhoJoinsSecondsAfterTheRivalGetsTheSetupItSentBeforeAndTheGameEndsForBoth()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port);
+        rival.Relay("subscribe", rival.Id);
+        var seat = rival.Seat();
+        var waiting = Task.Run(() => rival.Send("POST", "matches", new { game_type = "RANKED", data = seat })["match"]);
+        RunUntil(() => rival.Send("GET", "games")["games"].Any());
+        Wait(3);
+        Play("RankedPVPButton");
+        RunUntil(() => rival.Received<MatchJoinedMessageData>().Any());
+        // The rival is in its game at once: its setup goes out on the game's channel before the player has joined that channel.
+        var gameId = (string)waiting.Result["game_id"];
+        var theirs = SetsUpTheGame(rival, waiting.Result);
+        rival.Act(gameId, new EndTurn { RGamePlayerId = theirs, Phase = GamePhase.Setup });
+        Until<RemoteGameController>();
+        // Less than the silence after which the game fetches the actions from the server.
+        Wait(6);
+        Assert.NotEqual(GamePhase.Setup, StateHandler.Instance.State.Phase);
+        rival.Act(gameId, new PlayerConceded { RGamePlayerId = theirs, Phase = StateHandler.Instance.State.Phase, UserActionIndex = 1 });
+        Shows("OPPONENT CONCEDES");
+        Assert.Equal(1, Account.Instance.Ranking.Wins);
+        Assert.Equal(1, (int)rival.Send("GET", "me")["account"]["ranking"]["losses"]);
     }
 
     [Fact]
@@ -208,20 +251,9 @@ public class OnlineTests : BackendTest
         RunUntil(() => rival.Send("GET", "games")["games"].Any());
         Play("CasualPVPButton");
         RunUntil(() => waiting.IsCompleted);
-        // Seat 1 sets the game up: both players from the match, the state on the server, then the ready signal.
         var match = waiting.Result;
-        var players = new[] { "account_1_data", "account_2_data" }.Select(seat =>
-        {
-            var player = new RGamePlayer();
-            player.Load(new MatchAccountData((string)match[seat]).Player);
-            return player;
-        }).ToArray();
-        var state = new GameState();
-        state.Load((string)match["id"], players[0], players[1]);
-        state.Phase = GamePhase.PreGame;
         var gameId = (string)match["game_id"];
-        rival.Send("PATCH", "games/" + gameId, new[] { new { op = "replace", path = "/data", value = Registry.Find<ISerializer>("JsonDotNet").SerializeToText(state) } });
-        rival.Publish(Account.Instance.Id, new GameReadyMessageData((string)match["id"]));
+        SetsUpTheGame(rival, match);
         Until<CasualGame>();
         Concede();
         RunUntil(() => rival.Send("GET", $"games/{gameId}/actions")["actions"].Any(x => ((string)x).Contains(nameof(PlayerConceded))));

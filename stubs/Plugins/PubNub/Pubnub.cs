@@ -23,6 +23,7 @@ namespace PubNubMessaging.Core
         readonly CancellationTokenSource _stop = new CancellationTokenSource();
         readonly ConcurrentDictionary<string, Action<string>> _listeners = new ConcurrentDictionary<string, Action<string>>();
         int _polling;
+        string _tt = "0"; // the last timetoken the relay answered; new channels are subscribed from it
 
         public Pubnub(string publishKey, string subscribeKey, string secretKey, string cipherKey, bool sslOn)
         {
@@ -87,20 +88,20 @@ namespace PubNubMessaging.Core
         void Listen<T>(string channel, Action<T> userCallback, Action<T> connectCallback, Action<PubnubClientError> errorCallback)
         {
             _listeners[channel] = json => userCallback((T)(object)json);
-            Call("subscribe", channel, null, connectCallback, errorCallback);
+            var subscribed = Call("subscribe", channel, null, connectCallback, errorCallback);
+            // The first poll waits for the subscription, so it reads nothing that an earlier session of this uuid left there.
             if (Interlocked.Exchange(ref _polling, 1) == 0)
-                Task.Run(Poll);
+                subscribed.ContinueWith(_ => Poll());
         }
 
         /// <summary>Long-polls the relay for everything newer than the last timetoken and hands each message to its channel's listener.</summary>
         async Task Poll()
         {
-            string tt = "0";
             while (!_stop.IsCancellationRequested)
             {
                 try
                 {
-                    var reply = JArray.Parse(await Http.GetStringAsync(_relay + "poll?uuid=" + Uri.EscapeDataString(SessionUUID) + "&tt=" + tt, _stop.Token));
+                    var reply = JArray.Parse(await Http.GetStringAsync(_relay + "poll?uuid=" + Uri.EscapeDataString(SessionUUID) + "&tt=" + _tt, _stop.Token));
                     foreach (JArray entry in reply[0])
                     {
                         var channel = (string)entry[2];
@@ -110,7 +111,7 @@ namespace PubNubMessaging.Core
                         var json = new JArray(entry[0], entry[1], channel.EndsWith(PresenceSuffix) ? channel.Substring(0, channel.Length - PresenceSuffix.Length) : channel).ToString(Formatting.None);
                         Callbacks.Enqueue(() => listener(json));
                     }
-                    tt = (string)reply[1];
+                    _tt = (string)reply[1];
                 }
                 catch (Exception)
                 {
@@ -120,9 +121,9 @@ namespace PubNubMessaging.Core
             }
         }
 
-        void Call<T>(string op, string channel, string body, Action<T> callback, Action<PubnubClientError> errorCallback)
+        Task Call<T>(string op, string channel, string body, Action<T> callback, Action<PubnubClientError> errorCallback)
         {
-            Task.Run(async () =>
+            return Task.Run(async () =>
             {
                 try
                 {
@@ -141,7 +142,7 @@ namespace PubNubMessaging.Core
 
         string Url(string op, string channel)
         {
-            return _relay + op + "?uuid=" + Uri.EscapeDataString(SessionUUID) + "&channel=" + Uri.EscapeDataString(channel);
+            return _relay + op + "?uuid=" + Uri.EscapeDataString(SessionUUID) + "&channel=" + Uri.EscapeDataString(channel) + "&tt=" + _tt;
         }
     }
 
