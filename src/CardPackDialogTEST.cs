@@ -67,7 +67,7 @@ public class CardPackDialogTEST : MonoBehaviour, IObjectRegistryClient
         var decks = _deckService.GetActionCardDecks().ToList();
         // Only decks holding exactly 12 items are offered; decks of any other size are left out of
         // the selection popup.
-        PopupManager.Instance.Display<ActionCardDeck[], ActionCardDeck>(PopupManagerViews.PLAYBOOK_SELECT_DIALOG, decks.FindAll(x => x.Items.Count == 12).ToArray());
+        PopupManager.Instance.Display<PlaybookSelectDialogData, ActionCardDeck>(PopupManagerViews.PLAYBOOK_SELECT_DIALOG, new PlaybookSelectDialogData { ActionCardDecks = decks.FindAll(x => x.Items.Count == 12) });
     }
 
     private void SpawnVerifyingPurchasePopup()

@@ -130,7 +130,7 @@ public class OrderedBySubTypeARD : BaseOrderedTypeARD
     }
 
     /// <summary>
-    /// Full means exactly 6 guards or exactly 4 forwards; any other position never counts as full.
+    /// Full means exactly 4 guards or exactly 6 forwards; any other position never counts as full.
     /// </summary>
     protected bool FullPosition(List<PlayerCard> deck, Position position)
     {
@@ -144,8 +144,8 @@ public class OrderedBySubTypeARD : BaseOrderedTypeARD
         }
 
         // A count above the limit is not equal to it, so it reads as not full.
-        if (position == Position.Guard) { return count == 6; }
-        else if (position == Position.Forward) { return count == 4; }
+        if (position == Position.Guard) { return count == FULL_GUARDS_COUNT; }
+        else if (position == Position.Forward) { return count == FULL_FORWARDS_COUNT; }
 
         return false;
     }

@@ -98,6 +98,10 @@ public class RegistryInit : MonoBehaviour
         Registry.Bind<IAchievementService>().ToSingletonGameObject<AchievementService>();
         Registry.Bind<ISeasonsService>().ToSingletonGameObject<SeasonsService>();
         Registry.Bind<IArenaService>().ToSingletonGameObject<ArenaService>();
+        Registry.Bind<IArenaProtoDeckConstructor>("MixedFullRandom").ToSingletonGameObject<MixedFullRandomARD>();
+        Registry.Bind<IArenaProtoDeckConstructor>("MixedAtLeastOne").ToSingletonGameObject<MixedAtLeastOneARD>();
+        Registry.Bind<IArenaProtoDeckConstructor>("OrderedFullRandom").ToSingletonGameObject<OrderedFullRandomARD>();
+        Registry.Bind<IArenaProtoDeckConstructor>("OrderedBySubType").ToSingletonGameObject<OrderedBySubTypeARD>();
         Registry.Bind<IMigrationService>().ToSingletonGameObject<MigrationService>();
 
         

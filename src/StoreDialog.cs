@@ -140,6 +140,7 @@ public partial class StoreDialog : BaseView<StoreDialogData, bool> , IObjectRegi
                         Quantity = i + 1,
                         Currency = (i%2 > 0 ? CurrencyType.COMMON : CurrencyType.IAP),
                         NonLocalizedPrice = i + carouselIndex + 0.23f,
+                        Data = new MiscProductData { CardSeriesId = CardSeries.CLASSIC_SERIES_ID },
                     };
                     tmpList.Add(tmpProduct);
                 }

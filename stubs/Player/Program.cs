@@ -76,7 +76,8 @@ public static class Player
         Scene("Game", "GameUI", "GameCameraRig", "FaceoffManager", "GameTutorialReferences");
         Scene("Restart", "RestartController");
         Scene("Loading", "LoadingSceneController");
-        foreach (var t in types.Where(t => IsScript(t) && new[] { "TEST", "Test", "Sandbox", "Playground" }.Any(t.Name.Contains)))
+        // Any other script starts as a scene of its own name (the developer scenes and tools).
+        foreach (var t in types.Where(t => IsScript(t) && !Engine.Scenes.ContainsKey(t.Name)))
             Engine.Scenes[t.Name] = new[] { t };
     }
 
