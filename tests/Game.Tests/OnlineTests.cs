@@ -281,19 +281,93 @@ public class OnlineTests : BackendTest
         Assert.Contains(StateHandler.Instance.State.Players, x => x.PlayerId == rival.Id);
     }
 
+    /// <summary>Sets the Facebook user that the sign-in's stand-in signs in on this device, with the rivals as its friends.</summary>
+    static void FacebookUser(string id, params Rival[] friends) =>
+        System.IO.File.WriteAllText(System.IO.Path.Combine(Engine.PersistentDataPath, "facebook.json"),
+            JsonConvert.SerializeObject(new { id, name = "Ann Lee", friends = friends.Select(f => new { id = f.Uid, name = "Rival" }) }));
+
+    /// <summary>Links Facebook from the social view, as the player does.</summary>
+    static void LinkFacebook()
+    {
+        Shows("FriendsButton [button]");
+        Click("FriendsButton");
+        Shows("FacebookConnectButton [button]");
+        Click("FacebookConnectButton");
+    }
+
     [Fact]
-    public void AFriendsPresenceOnTheRelayMovesTheMenusOnlineCount()
+    public void LinkingFacebookListsTheFriendsWhoPlayHereAndTheirPresenceMovesTheMenusOnlineCount()
     {
         StartWithStarterDecks();
         var rival = new Rival(Server.Port, "FACEBOOK");
-        Shows("FriendsButton [button]");
-        var friends = Registry.Find<IAccountService>().UpdateFriendProfiles(ProviderType.FACEBOOK, new ISocialNetworkFriendProfile[] { new SocialNetworkFriendProfile(rival.Uid, "Rival", (string)null) });
-        RunUntil(() => friends.Done);
+        FacebookUser("1001", rival, new Rival(Server.Port));
+        LinkFacebook();
+        RunUntil(() => Registry.Find<IAccountService>().FriendAccounts.TryGetValue(ProviderType.FACEBOOK, out var f) && f.Length > 0);
+        Assert.Equal(rival.Id, Registry.Find<IAccountService>().FriendAccounts[ProviderType.FACEBOOK].Single().Id);
+        Assert.True(Call<AccountResponse<Account>>((ok, fail) => Registry.Find<IAccountClient<Account, Peer>>().GetAccount(ok, fail)).Account.HasProvider(ProviderType.FACEBOOK));
         Wait(11);
         Assert.Contains("OnlineFriendCount \"00\"", Engine.Screen());
         rival.Relay("subscribe", rival.Id);
         Shows("OnlineFriendCount \"01\"");
+        Click("FriendsButton");
+        Shows("FRIENDS - <#FF0000>1/1 ONLINE");
+        Click("FriendSection/ClickButton");
+        Engine.Run(1);
+        Assert.Contains("Name \"Guest\"\nStatusText \"ONLINE\"", Engine.Screen());
+        Assert.DoesNotContain("FacebookConnectButton", Engine.Screen());
         rival.Relay("leave", rival.Id);
-        Shows("OnlineFriendCount \"00\"");
+        Shows("FRIENDS - <#FF0000>0/1 ONLINE");
+    }
+
+    [Fact]
+    public void APlayerChallengesAnOnlineFacebookFriendFromTheSocialViewAndWinsOnTheFriendsConcession()
+    {
+        StartWithStarterDecks();
+        var rival = new Rival(Server.Port, "FACEBOOK");
+        FacebookUser("1001", rival);
+        LinkFacebook();
+        rival.Relay("subscribe", rival.Id);
+        Shows("OnlineFriendCount \"01\"");
+        Click("FriendsButton");
+        Shows("FRIENDS - <#FF0000>1/1 ONLINE");
+        Click("FriendSection/ClickButton");
+        Engine.Run(1);
+        Click("InboxFriendRow(Clone)/ClickButton");
+        Shows("Challenge [button]");
+        Click("Challenge");
+        RunUntil(() => rival.Received<ChallengeMessageData>().Any());
+        Wait(1);
+        // The friend accepts as the game's MainMenu.OnChallengeCo does: a match against the challenger, then the acceptance.
+        var match = rival.Send("POST", "matches", new { game_type = "SCRIMMAGE", data = rival.Seat(), opponent_id = Account.Instance.Id })["match"];
+        rival.Publish(Account.Instance.Id, new ChallengeAcceptMessageData(rival.Received<ChallengeMessageData>().Single().ChallengeId, (string)match["id"]));
+        RunUntil(() => rival.Received<MatchJoinedMessageData>().Any());
+        var theirs = SetsUpTheGame(rival, rival.Send("GET", "matches/" + match["id"])["match"]);
+        Until<RemoteGameController>();
+        rival.Act((string)match["game_id"], new PlayerConceded { RGamePlayerId = theirs });
+        Shows("OPPONENT CONCEDES");
+        RunUntil(() => (string)rival.Send("GET", "games/" + match["game_id"])["game"]["status"] == "COMPLETED");
+    }
+
+    [Fact]
+    public void LinkingAFacebookUserOfAnotherAccountAsksToSwitchStaysOnCancelAndRestartsIntoThatAccountOnConfirm()
+    {
+        StartWithStarterDecks();
+        var guest = Account.Instance.Id;
+        var owner = new Rival(Server.Port, "FACEBOOK");
+        FacebookUser(owner.Uid);
+        LinkFacebook();
+        Shows("CancelButton [button]");
+        Click("CancelButton");
+        Shows("AUTHENTICATION ERROR");
+        Click("OKButton");
+        Assert.Equal(guest, Account.Instance.Id);
+        Assert.False(Account.Instance.HasProvider(ProviderType.FACEBOOK));
+        LinkFacebook();
+        Shows("ConfirmButton [button]");
+        Click("ConfirmButton");
+        Shows("Restarting with your other account.");
+        Click("RestartButton");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
+        Assert.Equal(owner.Id, Account.Instance.Id);
     }
 }
