@@ -186,6 +186,7 @@ public partial class ArenaService<TLocalAccount> : AuthenticatedBaseService<TLoc
 		  {
         yield return this.WaitFor(new List<IAsyncOp>()
         {
+          _accountService.RefreshAccount(),
           _inventoryService.RefreshCollection( purchaseAttempt.Value.Result.Collection.Id )
         });
         	

@@ -42,7 +42,7 @@ sealed class Api
         public readonly TaskCompletionSource Paired = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
     }
 
-    const int PackSize = 5, RegularMatches = 10, PlayoffRounds = 4, PlayoffQualifying = 6, PlayoffGames = 3;
+    const int PackSize = 5, RegularMatches = 10, PlayoffRounds = 4, PlayoffQualifying = 6, PlayoffGames = 7;
     static readonly HashSet<string> Words = new HashSet<string> { "authenticate", "me", "accounts", "providers", "friends", "collections", "packs", "products",
         "purchases", "events", "goals", "scheduled_pves", "matches", "games", "actions", "deltas", "marketplace", "offers", "stats", "weekly_sales", "messages" };
 
@@ -465,6 +465,12 @@ sealed class Api
             {
                 ["id"] = NewId(), ["account_id"] = a.J["id"], ["goal_id"] = goalId, ["stats"] = new JObject(), ["created_at"] = Json.Now, ["updated_at"] = Json.Now,
             };
+        // A daily goal's progress is that of one server day: on a later day it starts over.
+        else if (Is(_goals[goalId]["limits"]?["period"], "DAILY") && Day(counter["updated_at"]) < DateTime.UtcNow.Date)
+        {
+            counter["stats"] = new JObject();
+            Touch(counter);
+        }
         return counter;
     }
 
@@ -474,7 +480,7 @@ sealed class Api
         foreach (var op in ops)
         {
             if (Is(op["op"], "ADD")) AddStat(counter, ((string)op["path"]).Substring("/stats/".Length), (int)op["value"]);
-            else if (Is(op["op"], "AWARD")) Award(a, goal);
+            else if (Is(op["op"], "AWARD") && !Award(a, goal)) throw new ApiError(409, "This goal was already awarded in its period.");
             else if (Is(op["op"], "RESET_STATS")) counter["stats"] = new JObject();
         }
         return Touched(counter, new JObject { ["goal_counter"] = counter });
@@ -482,10 +488,15 @@ sealed class Api
 
     static void AddStat(JObject counter, string stat, int amount) => counter["stats"][stat] = ((int?)counter["stats"][stat] ?? 0) + amount;
 
-    /// <summary>Grants every milestone whose criteria the counter meets, queues its reward message, then applies the goal's stat_reset.</summary>
-    void Award(Account a, JObject goal)
+    /// <summary>
+    /// Grants every milestone whose criteria the counter meets, queues its reward message, then applies the goal's stat_reset.
+    /// The goal's limits hold: a ONCE goal is awarded once per account, a DAILY one once per server day; past that it answers false and grants nothing.
+    /// </summary>
+    bool Award(Account a, JObject goal)
     {
         var counter = Counter(a, (string)goal["id"]);
+        var period = Upper(goal["limits"]?["period"]);
+        if (counter["last_rewarded_at"] != null && (period == "ONCE" || period == "DAILY" && Day(counter["last_rewarded_at"]) == DateTime.UtcNow.Date)) return false;
         var stats = (JObject)counter["stats"];
         var done = goal["rewards"].Where(m => ((JObject)m["criteria"]).Properties().All(c => ((JObject)c.Value).Properties()
             .All(t => Meets((int?)stats[c.Name] ?? 0, t.Name, (int)t.Value)))).ToList();
@@ -496,10 +507,11 @@ sealed class Api
                 for (int i = 0; i < (int)p["quantity"]; i++) NewPack(a, (string)p["card_series_id"]);
             Queue(a, (string)m["message_type"], (string)m["message_text"], new JObject { ["goal"] = goal["id"], ["reward"] = m.DeepClone() });
         }
-        if (done.Count == 0) return;
+        if (done.Count == 0) return true;
         counter["last_rewarded_at"] = Json.Now;
         foreach (var reset in goal["stat_reset"] as JObject ?? new JObject()) stats[reset.Key] = reset.Value;
         Touch(a.J);
+        return true;
     }
 
     static bool Meets(int value, string op, int bound) => op switch
@@ -754,6 +766,8 @@ sealed class Api
     static bool Is(JToken t, string value) => string.Equals((string)t, value, StringComparison.OrdinalIgnoreCase);
 
     static void Touch(JObject o) => o["updated_at"] = Json.Now;
+
+    static DateTime Day(JToken time) => DateTime.Parse((string)time).ToUniversalTime().Date;
 
     static JObject Touched(JObject o, JObject reply)
     {

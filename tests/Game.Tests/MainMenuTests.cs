@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using OBDALIA.ObjectRegistry;
+using OBDALIA.Renrevel;
 using OBDALIA.Renrevel.Account;
 using OBDALIA.Renrevel.Goals;
 using OBDALIA.Renrevel.Market;
@@ -14,7 +15,6 @@ using Xunit;
 public class MainMenuTests : BackendTest
 {
     const string FirstWin = "9a3f6b2d-0001-4c8e-a1b5-3e7d9f2c4a60"; // achievement: one ranked win, 100 coins
-    const string WarmUp = "5d1e0c7a-0001-4b6e-9f2a-7c3b8d1e6f40";   // daily quest: three matches, 100 coins
 
     static void EarnFirstWin() => Call<GoalResponse>((ok, fail) =>
         Registry.Find<IGoalClient>().UpdateGoalProgress(FirstWin, new Dictionary<string, int> { ["match:ranked:win"] = 1 }, true, false, ok, fail));
@@ -102,26 +102,41 @@ public class MainMenuTests : BackendTest
     }
 
     [Fact]
-    public void TheDailyQuestButtonShowsAPendingQuestRewardThenTodaysQuest()
+    public void TheDailyQuestButtonShowsAPendingQuestRewardThenTodaysQuestWhichPaysOnlyOnceADay()
     {
         StartPastTheTutorial();
         Shows("DailyQuestButton [button]");
-        var today = Registry.Find<IDailyChallengeService>().CurrentChallenges.Single().Name;
+        var quests = Registry.Find<IDailyChallengeService>();
+        var today = quests.CurrentChallenges.Single();
+        var reward = today.Goal.Milestones.Single();
+        // Games that meet today's quest (Warm Up: three matches), as the quest service sends on their stats to the goal service.
+        var games = reward.Criteria.ToDictionary(c => c.Key, c => c.Value.Single().Value);
+        var goals = Registry.Find<IGoalService>();
         Click("DailyQuestButton");
         Shows("CloseButton [button]");
-        Assert.Contains($"TitleText \"{today}\"", Engine.Screen());
+        Assert.Contains($"TitleText \"{today.Name}\"", Engine.Screen());
         Click("CloseButton");
 
-        Call<GoalResponse>((ok, fail) => Registry.Find<IGoalClient>().UpdateGoalProgress(WarmUp, new Dictionary<string, int> { ["match"] = 3 }, true, false, ok, fail));
+        goals.UpdateProgress(today.Goal, games);
+        RunUntil(() => quests.PendingRewards.Count == 1);
         Shows("DailyQuestButton [button]");
         Click("DailyQuestButton");
         RunUntil(() => UnityEngine.Object.FindObjectOfType<DailyChallengeGameEndView>() != null);
-        Shows("CurrencyCount \"100\"");
-        Assert.Contains("TitleText \"Warm Up\"", Engine.Screen());
-        Assert.Contains("RewardText \"X 100\"", Engine.Screen());
+        var coins = reward.Awards.Currencies.Common;
+        Shows($"CurrencyCount \"{coins}\"");
+        Assert.Contains($"TitleText \"{today.Name}\"", Engine.Screen());
+        Assert.Contains($"RewardText \"X {coins}\"", Engine.Screen());
         Click("ClickCatcher");
         Shows("CloseButton [button]");
-        Assert.Contains($"TitleText \"{today}\"", Engine.Screen());
+        Assert.Contains($"TitleText \"{today.Name}\"", Engine.Screen());
+        Click("CloseButton");
+
+        // The same games again that server day: the server refuses the quest's award.
+        var refused = false;
+        Registry.Find<IServerConnection<ServerMessage>>().CallFailed += e => refused |= e.Url.Contains(today.Goal.Id);
+        goals.UpdateProgress(today.Goal, games);
+        RunUntil(() => refused || quests.PendingRewards.Count > 0);
+        Assert.Empty(quests.PendingRewards);
     }
 
     [Fact]

@@ -72,10 +72,10 @@ public class ModesTests : BackendTest
     }
 
     [Fact]
-    public void TheFreeArenaRunDraftsBothDecksPlaysTheAIAndEndsInARewardWhenRetired()
+    public void TheFreeArenaRunDraftsBothDecksPlaysTheAIAndEndsInARewardWhenRetiredThenAPaidEntryShowsTheBalanceLeft()
     {
         Server.MatchWait = TimeSpan.Zero;
-        StartPastTheTutorial();
+        StartPastTheTutorial(() => EarnRankedWins(3));
         Click("VersusButton");
         Shows("ArenaButton [button]");
         Click("ArenaButton");
@@ -113,12 +113,24 @@ public class ModesTests : BackendTest
         Shows("Text \"+25\"");
         Click("DoneButton");
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
-        Shows("CurrencyCount \"25\"");
+        Shows("CurrencyCount \"175\"");
         Assert.Null(Registry.Find<IInventoryService>().CardCollectionByName("arena"));
+
+        Click("VersusButton");
+        Shows("ArenaButton [button]");
+        Click("ArenaButton");
+        Shows("CurrencyPurchaseButton [button]");
+        Click("CurrencyPurchaseButton");
+        Shows("YesButton [button]");
+        Click("YesButton");
+        Shows("DraftIndex \"1\"");
+        Click("BackButton");
+        RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu");
+        Shows("CurrencyCount \"25\"");
     }
 
     [Fact]
-    public void ASeasonBoughtWithCoinsRecordsAConcededMatchAsALossOnTheServerAndMovesOn()
+    public void ASeasonBoughtWithCoinsRecordsAConcededMatchAsALossOnTheServerAndMovesOnToPlayoffSeriesOfSeven()
     {
         StartPastTheTutorial(() =>
         {
@@ -153,6 +165,22 @@ public class ModesTests : BackendTest
         var played = Call<ScheduledPVEMatchResponse>((ok, fail) => Registry.Find<IScheduledPVEClient>().GetScheduledPVEMatch(season.Id, first.Id, ok, fail)).ScheduledPVEMatch;
         Assert.Equal((ScheduledPVEMatch.StatusType.COMPLETED, false, 1), (played.Status, played.Win, played.Score["concession"]));
         Assert.Equal(1, Stats(Season.GOAL_ID)[Season.REGULAR_LOSSID]);
+
+        // The other nine regular games won, as the game reports them: the playoffs' season view shows the first series' seven games.
+        var seasons = Registry.Find<ISeasonsService>();
+        for (int i = 1; i < season.RegularMatchCount; i++)
+        {
+            var match = seasons.ActiveSeason.CurrentMatch;
+            match.SetScore(100, 90);
+            Wait(seasons.UpdateMatch(match));
+        }
+        Click("BackButton");
+        Shows("SoloButton [button]");
+        Click("SoloButton");
+        Shows("SeasonButton [button]");
+        Click("SeasonButton");
+        Shows("CONFERENCE QUARTERFINALS");
+        Shows("Title \"GAME 7\"");
     }
 
     [Fact]
