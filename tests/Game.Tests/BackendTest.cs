@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using OBDALIA.Renrevel.Goals;
 using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel;
+using OBDALIA.Utils;
 using Server;
 using TC.AppConfig;
 using UnityEngine;
@@ -67,6 +69,27 @@ public abstract class BackendTest : EngineTest, IDisposable
         seed?.Invoke();
         Restart();
         StartFromSplash();
+    }
+
+    protected static void Wait(IAsyncOp op) => RunUntil(() => op.Done);
+
+    /// <summary>The starter playbook and roster, bought and built through the game's store and deck services.</summary>
+    protected static void StarterDecks()
+    {
+        var store = Registry.Find<IStoreService>();
+        var decks = Registry.Find<IDeckService>();
+        RunUntil(() => store.IsReady && decks.IsReady);
+        Wait(store.PurchaseStarterActionPack());
+        Wait(store.PurchaseStarterPlayerPack("BOS"));
+        Wait(Registry.Find<IInventoryService>().RefreshCollections());
+        Wait(decks.CreateActionCardDeck("Playbook 1"));
+        var playbook = decks.GetActionCardDecks()[0];
+        playbook.Load(decks.GetActionCardInstances().ToList());
+        Wait(decks.UpdateActionCardDeck(playbook));
+        Wait(decks.CreatePlayerCardDeck("Roster 1", "BOS"));
+        var roster = decks.GetPlayerCardDecks()[0];
+        roster.Load(decks.GetPlayerCardInstances().ToList());
+        Wait(decks.UpdatePlayerCardDeck(roster));
     }
 
     /// <summary>A new guest starts the game, closes the first tutorial message and picks the first starter team.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,6 +9,7 @@ using OBDALIA.NBAEngine.Models;
 using OBDALIA.NBAEngine.Runtime;
 using OBDALIA.ObjectRegistry;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>A game between two AI controllers through the game's processor, its engine thread and the controllers' moves.</summary>
@@ -65,5 +67,45 @@ public class GameTests : BackendTest
         Assert.Equal(processor.Events.OfType<ShotResolved>().Sum(x => x.Score) + cards, players.Sum(x => x.Score));
         Assert.Equal(players.OrderBy(x => x.Score).Last().Id, state.WinnerRGamePlayerId);
         Assert.NotEqual(players[0].Score, players[1].Score);
+    }
+
+    /// <summary>
+    /// Presses the Game scene's local meter, as a player taps it, once its arrow is in the zone on offense; again while a made
+    /// shot is blocked. Returns the points the local side scored.
+    /// </summary>
+    static int Shoot(Func<MultiHitMeter, Vector3, bool> inZone)
+    {
+        var meter = GameUI.Instance.LocalMeter;
+        var state = StateHandler.Instance.State;
+        var me = StateHandler.Instance.GetLocalPlayer();
+        while (true)
+        {
+            // Tenths of a second until the meter runs, thirtieths while it does: the arrow moves 1.3 degrees a frame.
+            for (var clock = Stopwatch.StartNew(); !(meter.IsRunning && meter.InputEnabled && meter.CanHit && meter.PlayType == PlayType.Offense && inZone(meter, meter.Selector.transform.localEulerAngles)); Engine.Tick(meter.IsRunning ? 1 / 30f : 0.1f))
+                Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
+            var (score, blocked) = (me.Score, state.BlocksUsed);
+            Click("LocalMeter");
+            RunUntil(() => me.Score != score || state.BlocksUsed != blocked);
+            if (me.Score != score) return me.Score - score;
+        }
+    }
+
+    [Fact]
+    public void InAPracticeGameAShotInTheLocalMetersBonusZoneScoresThreeAndOneInItsNormalZoneTwo()
+    {
+        StartPastTheTutorial(StarterDecks);
+        Click("SoloButton");
+        Engine.Run(1);
+        Click("PracticeButton");
+        Shows("TAP AN OPPONENT");
+        Click("Button");
+        Click("YesButton");
+        Shows("PlayButton");
+        Click("PlayButton");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Game" && GameUI.Instance != null);
+
+        Assert.Equal(3, Shoot((m, r) => m.BonusSection.IsHit(r, false) && !m.NormalSection.IsHit(r, false)));
+        Assert.Equal(2, Shoot((m, r) => m.NormalSection.IsHit(r, false)));
+        Shows("LocalScore \"5\"");
     }
 }

@@ -28,8 +28,6 @@ public class ModesTests : BackendTest
         }
     }
 
-    static void Wait(IAsyncOp op) => RunUntil(() => op.Done);
-
     static Dictionary<string, int> Stats(string goal) =>
         Call<GoalResponse>((ok, fail) => Registry.Find<IGoalClient>().GetGoalProgress(goal, ok, fail)).Progress.StatValues;
 
@@ -37,25 +35,6 @@ public class ModesTests : BackendTest
 
     static void Buy(string product, object data = null) =>
         Call<PurchaseResponse<CardPack>>((ok, fail) => Registry.Find<IPurchaseClient<CardPack>>().PurchaseProduct(product, data, 1, ok, fail));
-
-    /// <summary>The starter playbook and roster, bought and built through the game's store and deck services.</summary>
-    static void StarterDecks()
-    {
-        var store = Registry.Find<IStoreService>();
-        var decks = Registry.Find<IDeckService>();
-        RunUntil(() => store.IsReady && decks.IsReady);
-        Wait(store.PurchaseStarterActionPack());
-        Wait(store.PurchaseStarterPlayerPack("BOS"));
-        Wait(Registry.Find<IInventoryService>().RefreshCollections());
-        Wait(decks.CreateActionCardDeck("Playbook 1"));
-        var playbook = decks.GetActionCardDecks()[0];
-        playbook.Load(decks.GetActionCardInstances().ToList());
-        Wait(decks.UpdateActionCardDeck(playbook));
-        Wait(decks.CreatePlayerCardDeck("Roster 1", "BOS"));
-        var roster = decks.GetPlayerCardDecks()[0];
-        roster.Load(decks.GetPlayerCardInstances().ToList());
-        Wait(decks.UpdatePlayerCardDeck(roster));
-    }
 
     /// <summary>Opens the game menu (Escape works while no dialog is up) and concedes; the game ends at its results view.</summary>
     static void Concede()
