@@ -173,6 +173,9 @@ public class OnlineTests : BackendTest
         Shows("Your opponent left.");
         Click("OKButton");
         Shows("OPPONENT CONCEDES");
+        Wait(2);
+        // Rank 20 has three stars; the win's star animates in.
+        Assert.Equal(new[] { false, true, true }, UnityEngine.Object.FindObjectOfType<GameResultsView>().StarIcons.Select(x => x.IsEmpty()));
         Assert.Equal(1, Account.Instance.Ranking.Wins);
         Assert.Equal(0, (int)rival.Send("GET", "me")["account"]["ranking"]["wins"]);
     }
