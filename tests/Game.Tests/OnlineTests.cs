@@ -72,36 +72,6 @@ public class OnlineTests : BackendTest
         }
     }
 
-    /// <summary>A first start makes the guest and its starter decks through the game's services, as the starter-team prompt does; then the game starts again.</summary>
-    void StartWithStarterDecks()
-    {
-        LogIn();
-        Done(Registry.Find<IAccountService>().TrackTutorialSteps(new[] { "starter_pack", "practice", "deck1", "deck2", "first_game", "packs1", "packs3", "store_reminder" }));
-        var store = Registry.Find<IStoreService>();
-        var decks = Registry.Find<IDeckService>();
-        RunUntil(() => store.IsReady && decks.IsReady);
-        Done(store.PurchaseStarterActionPack());
-        Done(store.PurchaseStarterPlayerPack("BOS"));
-        var refresh = Registry.Find<IInventoryService>().RefreshCollections();
-        RunUntil(() => refresh.Done);
-        var playbook = Done(decks.CreateActionCardDeck("Playbook 1"));
-        playbook.Load(decks.GetActionCardInstances().ToList());
-        Done(decks.UpdateActionCardDeck(playbook));
-        var roster = Done(decks.CreatePlayerCardDeck("Roster 1", "BOS"));
-        roster.Load(decks.GetPlayerCardInstances().ToList());
-        Done(decks.UpdatePlayerCardDeck(roster));
-        Restart();
-        StartFromSplash();
-    }
-
-    static void Done(IAsyncOp op) => RunUntil(() => op.Done);
-
-    static T Done<T>(IAsyncOp<T> op)
-    {
-        Done((IAsyncOp)op);
-        return op.Value;
-    }
-
     /// <summary>Runs the game for that much game time, giving network replies real time as it goes.</summary>
     static void Wait(float seconds)
     {
@@ -167,7 +137,7 @@ public class OnlineTests : BackendTest
     public void AloneInRankedTheServerSeatsAnAIAndTheConcededGameEndsInALossWithItsRewardAndRanking()
     {
         Server.MatchWait = TimeSpan.FromSeconds(0.2);
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         Play("RankedPVPButton");
         Concede();
         Shows("YOU  LOSE");
@@ -180,7 +150,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void ARankedOpponentWhoFallsSilentConcedesAfterTheTimeoutAndTheWinIsRanked()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port);
         var match = JoinedByRival(rival, "RankedPVPButton");
         Assert.Equal(Account.Instance.Id, (string)match["account_1_id"]);
@@ -200,7 +170,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void ARankedPlayerWhoJoinsSecondsAfterTheRivalGetsTheSetupItSentBeforeAndTheGameEndsForBoth()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port);
         rival.Relay("subscribe", rival.Id);
         var seat = rival.Seat();
@@ -226,7 +196,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void TheOpponentsActionsArePlayedOnceEachInTheServersOrderWhetherPushedOrFetchedAfterSilence()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port);
         var gameId = (string)JoinedByRival(rival, "RankedPVPButton")["game_id"];
         var played = new List<NBAPlayerAction>();
@@ -247,7 +217,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void InCasualTheGameJoinsAWaitingPlayerAndItsConcessionReachesTheWinnerWhoEndsTheMatch()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port);
         var seat = rival.Seat();
         var waiting = Task.Run(() => rival.Send("POST", "matches", new { game_type = "SCRIMMAGE", data = seat })["match"]);
@@ -269,7 +239,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void AChallengeReceivedOverTheRelayIsAcceptedIntoACasualGameWithTheChallenger()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port);
         rival.Relay("subscribe", rival.Id);
         rival.Publish(Account.Instance.Id, new ChallengeMessageData("challenge-1", GameType.SCRIMMAGE));
@@ -298,10 +268,21 @@ public class OnlineTests : BackendTest
         Click("FacebookConnectButton");
     }
 
+    /// <summary>The friend comes online and the player opens the social view's list of friends.</summary>
+    static void OpenTheFriendsListWith(Rival friend)
+    {
+        friend.Relay("subscribe", friend.Id);
+        Shows("OnlineFriendCount \"01\"");
+        Click("FriendsButton");
+        Shows("FRIENDS - <#FF0000>1/1 ONLINE");
+        Click("FriendSection/ClickButton");
+        Engine.Run(1);
+    }
+
     [Fact]
     public void LinkingFacebookListsTheFriendsWhoPlayHereAndTheirPresenceMovesTheMenusOnlineCount()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port, "FACEBOOK");
         FacebookUser("1001", rival, new Rival(Server.Port));
         LinkFacebook();
@@ -310,12 +291,7 @@ public class OnlineTests : BackendTest
         Assert.True(Call<AccountResponse<Account>>((ok, fail) => Registry.Find<IAccountClient<Account, Peer>>().GetAccount(ok, fail)).Account.HasProvider(ProviderType.FACEBOOK));
         Wait(11);
         Assert.Contains("OnlineFriendCount \"00\"", Engine.Screen());
-        rival.Relay("subscribe", rival.Id);
-        Shows("OnlineFriendCount \"01\"");
-        Click("FriendsButton");
-        Shows("FRIENDS - <#FF0000>1/1 ONLINE");
-        Click("FriendSection/ClickButton");
-        Engine.Run(1);
+        OpenTheFriendsListWith(rival);
         Assert.Contains("Name \"Guest\"\nStatusText \"ONLINE\"", Engine.Screen());
         Assert.DoesNotContain("FacebookConnectButton", Engine.Screen());
         rival.Relay("leave", rival.Id);
@@ -325,16 +301,11 @@ public class OnlineTests : BackendTest
     [Fact]
     public void APlayerChallengesAnOnlineFacebookFriendFromTheSocialViewAndWinsOnTheFriendsConcession()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var rival = new Rival(Server.Port, "FACEBOOK");
         FacebookUser("1001", rival);
         LinkFacebook();
-        rival.Relay("subscribe", rival.Id);
-        Shows("OnlineFriendCount \"01\"");
-        Click("FriendsButton");
-        Shows("FRIENDS - <#FF0000>1/1 ONLINE");
-        Click("FriendSection/ClickButton");
-        Engine.Run(1);
+        OpenTheFriendsListWith(rival);
         Click("InboxFriendRow(Clone)/ClickButton");
         Shows("Challenge [button]");
         Click("Challenge");
@@ -354,7 +325,7 @@ public class OnlineTests : BackendTest
     [Fact]
     public void LinkingAFacebookUserOfAnotherAccountAsksToSwitchStaysOnCancelAndRestartsIntoThatAccountOnConfirm()
     {
-        StartWithStarterDecks();
+        StartPastTheTutorial(StarterDecks);
         var guest = Account.Instance.Id;
         var owner = new Rival(Server.Port, "FACEBOOK");
         FacebookUser(owner.Uid);
