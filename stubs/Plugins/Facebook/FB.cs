@@ -17,13 +17,11 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 
 		/// <summary>Whether the data folder's user is signed in (a token of another folder's user doesn't count).</summary>
-		public static bool IsLoggedIn
+		public static bool IsLoggedIn { get { return SignedIn(User); } }
+
+		static bool SignedIn(JObject user)
 		{
-			get
-			{
-				var user = User;
-				return AccessToken.CurrentAccessToken != null && user != null && (string)user["id"] == AccessToken.CurrentAccessToken.UserId;
-			}
+			return AccessToken.CurrentAccessToken != null && user != null && (string)user["id"] == AccessToken.CurrentAccessToken.UserId;
 		}
 
 		public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
@@ -60,7 +58,7 @@ namespace Facebook.Unity
 		{
 			var user = User;
 			if (user == null) { if (callback != null) callback(new Result(NoSignIn)); return; }
-			var granted = (IsLoggedIn ? AccessToken.CurrentAccessToken.Permissions : new string[0]).Union(permissions ?? new string[0]).ToList();
+			var granted = (SignedIn(user) ? AccessToken.CurrentAccessToken.Permissions : new string[0]).Union(permissions ?? new string[0]).ToList();
 			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + user["id"], UserId = (string)user["id"], Permissions = granted };
 			Debug.Log("Facebook: signed in " + user["name"] + " (" + user["id"] + ")");
 			if (callback != null) callback(new Result(new JObject { ["access_token"] = AccessToken.CurrentAccessToken.TokenString, ["user_id"] = (string)user["id"] }));
@@ -70,7 +68,7 @@ namespace Facebook.Unity
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			var user = User;
-			if (!IsLoggedIn)
+			if (!SignedIn(user))
 			{
 				if (callback != null) callback(new Result("not logged in: " + method + " " + query));
 				return;
