@@ -27,11 +27,11 @@ using Common.Extensions;
 					Label.text = "GET READY";
 					break;
 				case 1:
-					// Each colour and text choice tests PlayType != Defense, so any play that is
-					// not defense gets the first value of each pair.
+					// Each colour and text choice tests PlayType != Defense: any play that is
+					// not defense gets the first value of each pair, and its text is "SHOOT!".
 					Background.color = PlayType != PlayType.Defense ? new Color32( 35, 51, 83, 255 ) : new Color32( 80, 0, 0, 255 );
 					Label.color = PlayType != PlayType.Defense ? new Color32( 0, 234, 255, 255 ) : new Color32( 255, 0, 0, 255 );
-					Label.text = PlayType != PlayType.Defense ? "DEFEND!" : "SHOOT!";
+					Label.text = PlayType != PlayType.Defense ? "SHOOT!" : "DEFEND!";
 					break;
 				case 0:
 					Hide();

@@ -83,6 +83,7 @@ public class GameTests : BackendTest
             // Tenths of a second until the meter runs, thirtieths while it does: the arrow moves 1.3 degrees a frame.
             for (var clock = Stopwatch.StartNew(); !(meter.IsRunning && meter.InputEnabled && meter.CanHit && meter.PlayType == PlayType.Offense && inZone(meter, meter.Selector.transform.localEulerAngles)); Engine.Tick(meter.IsRunning ? 1 / 30f : 0.1f))
                 Assert.True(clock.Elapsed.TotalSeconds < 30, "timed out");
+            Assert.Equal("SHOOT!", meter.Fanfare.Label.text);
             var (score, blocked) = (me.Score, state.BlocksUsed);
             Click("LocalMeter");
             RunUntil(() => me.Score != score || state.BlocksUsed != blocked);
@@ -107,5 +108,8 @@ public class GameTests : BackendTest
         Assert.Equal(3, Shoot((m, r) => m.BonusSection.IsHit(r, false) && !m.NormalSection.IsHit(r, false)));
         Assert.Equal(2, Shoot((m, r) => m.NormalSection.IsHit(r, false)));
         Shows("LocalScore \"5\"");
+        var meter = GameUI.Instance.LocalMeter;
+        RunUntil(() => meter.IsRunning && meter.PlayType == PlayType.Defense);
+        Assert.Equal("DEFEND!", meter.Fanfare.Label.text);
     }
 }
