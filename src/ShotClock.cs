@@ -62,8 +62,16 @@ public class ShotClock : MonoBehaviour
     public void AddSeconds(int seconds)
     {
         // Adds to the remaining time, so 5.4 s left plus 3 gives 8.4 s. When stopped, only the
-        // added seconds run.
-        Reset(_seconds + seconds);
+        // added seconds run. A running clock left with no time runs out: its callback runs once.
+        if (IsRunning && _seconds + seconds <= 0.0f)
+        {
+            StopClock();
+            _completedCallback?.Invoke();
+        }
+        else
+        {
+            Reset(_seconds + seconds);
+        }
     }
 
     /// <summary>

@@ -111,5 +111,11 @@ public class GameTests : BackendTest
         var meter = GameUI.Instance.LocalMeter;
         RunUntil(() => meter.IsRunning && meter.PlayType == PlayType.Defense);
         Assert.Equal("DEFEND!", meter.Fanfare.Label.text);
+
+        // A card that takes two seconds off a card phase's clock with less than that left ends the local turn.
+        var clock = GameUI.Instance.ShotClock;
+        RunUntil(() => clock.IsRunning && clock.TimeLeft < 2 && !UserGameController.Local.CurrentPhaseFinalized);
+        clock.AddSeconds(-2);
+        Assert.True(UserGameController.Local.CurrentPhaseFinalized);
     }
 }
