@@ -94,7 +94,11 @@ public partial class ArenaService<TLocalAccount> : AuthenticatedBaseService<TLoc
     if (_activeArenaSessionGoal == null)
       return 0;
       
-    Dictionary<string, int> stats = _goalService.GetProgress(_activeArenaSessionGoal).StatValues;
+    GoalProgress progress = _goalService.GetProgress(_activeArenaSessionGoal);
+    if (progress == null)
+      return 0;
+    
+    Dictionary<string, int> stats = progress.StatValues;
     return stats.ContainsKey(statId) ? stats[statId] : 0;
 	}
     
