@@ -115,13 +115,18 @@ public class AssetBundles : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Without a callback nothing is requested at all, so a caller that wants only the cached
-	/// texture gets null.
+	/// Without a callback nothing is requested at all; only a texture from an already downloaded
+	/// bundle is returned, otherwise null.
 	/// </summary>
 	public Texture GetPlayerImage(string mediaId, string teamId, ImageSize size, Action<Texture, object> callback, object identifier)
 	{
 		if (callback == null)
 		{
+			BundleReference value = null;
+			if (_bundles.TryGetValue(GetAssetUrl(ImageType.PLAYERS, size, teamId.ToLower()), out value) && value.Bundle != null)
+			{
+				return GetAssetFromBundle<Texture>(value.Bundle, mediaId);
+			}
 			return null;
 		}
 		// Team ids are lowercased so the URL matches the one DownloadImagesForTeam builds for the
