@@ -179,6 +179,13 @@ public class AudioManager : MonoBehaviour
         GameObject newGO = (GameObject)ObjMgr.Instance.Instantiate(go, null, new Vector3());
         newGO.transform.SetParent(this.transform); //assign it to audiomanager
         AudioSource audio = newGO.GetComponent<AudioSource>();
+
+        if (audio.loop && IsPlayingLoopingSound(audio))
+        {
+            Debug.Log("*** Loop already playing. Early out.");
+            ObjMgr.Instance.Destroy(newGO);
+            return _loopingAudioSources.Find(a => a.name == audio.name);
+        }
 		
         // Overwrites any earlier entry, so the fade and stop calls that take an enum act only on
         // this newest instance.
@@ -193,15 +200,6 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     private void PlayAndDestroy(AudioSource audioSource, float delay = 0.0f)
     {
-        // Loops are compared by object name, so a second clone of the same looping prefab is
-        // skipped, but the spawned object is left in place and not destroyed.
-        if (audioSource.loop && IsPlayingLoopingSound(audioSource))
-        {
-            Debug.Log("*** Loop already playing. Early out.");
-            
-            return;
-        }
-
         if (audioSource.loop)
         {
             // Loops start silent and are faded up to 1 over 3 seconds below.
