@@ -89,7 +89,17 @@ public class BallAnimations : MonoBehaviour
 
 	public void CreateParticles(string name)
 	{
-		CreateVfx(name);
+		if (name == "FX_BallTrail")
+		{
+			Trail.enabled = true;
+			return;
+		}
+
+		var vfx = CreateVfx(name);
+		if (vfx != null)
+		{
+			_manualDestroyParticles[name] = vfx;
+		}
 	}
 
 
