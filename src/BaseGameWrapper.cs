@@ -208,9 +208,17 @@ public abstract class BaseGameWrapper : MonoBehaviour, IObjectRegistryClient, IS
                     
                     if (completeMessages.Any(x => x.Type == completeGoalMessageType) && !completeMessages.Any(x => x.Type == awardRewardMessageType))
                     {
-                        // Dictionary.Add throws if the same challenge qualifies for more than one
-                        // reward index.
-                        pendingChallenges.Add(c, completeMessages);
+                        // A challenge that qualifies for more than one reward index keeps the
+                        // messages of every such index.
+                        ServerMessage[] existing;
+                        if (pendingChallenges.TryGetValue(c, out existing))
+                        {
+                            pendingChallenges[c] = existing.Concat(completeMessages).ToArray();
+                        }
+                        else
+                        {
+                            pendingChallenges.Add(c, completeMessages);
+                        }
                     }
                 }
             }
