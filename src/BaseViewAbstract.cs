@@ -36,6 +36,7 @@ public abstract class BaseViewAbstract : MonoBehaviour
     
     protected ViewStack _stack;
     protected bool _closed;
+    private bool _backClosing;
     /// <summary>
     /// NaN means no override; Display then uses the manager's default click-blocker alpha.
     /// </summary>
@@ -65,9 +66,9 @@ public abstract class BaseViewAbstract : MonoBehaviour
     protected void Update()
     {
         // Close if the Android Back button was pressed.
-        if (Input.GetKey(KeyCode.Escape) && DoesAndroidBackButtonForceClose())
+        if (!_backClosing && Input.GetKeyDown(KeyCode.Escape) && DoesAndroidBackButtonForceClose())
         {
-            Close();
+            _backClosing = Close() != null;
         }
     }
     
@@ -78,6 +79,7 @@ public abstract class BaseViewAbstract : MonoBehaviour
     public IEnumerator Display(ViewStack stack)
     {
         _stack = stack;
+        _backClosing = false;
         
         if (!float.IsNaN(_clickBlockerAlphaOverride))
         {
