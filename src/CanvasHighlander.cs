@@ -19,11 +19,11 @@ public class CanvasHighlander : MonoBehaviour
 			if (componentInParent != null)
 			{
 				component.gameObject.name = "Canvas Standin";
-				Object.Destroy(component);
+				Object.DestroyImmediate(component);
 				// Toggling active after Destroy makes the object re-register its graphics now that
 				// it has no Canvas of its own.
-				component.gameObject.SetActive(false);
-				component.gameObject.SetActive(true);
+				base.gameObject.SetActive(false);
+				base.gameObject.SetActive(true);
 			}
 		}
 	}
