@@ -68,7 +68,8 @@ public class CardOfferRow : MonoBehaviour
 
         var date = offer.CreatedAt.ToShortDateString();
         // Shorten the year to two digits
-        date = date.Remove(date.Length - 4, 2);
+        var yearIndex = date.IndexOf(offer.CreatedAt.Year.ToString("D4"));
+        if (yearIndex >= 0) date = date.Remove(yearIndex, 2);
         DateText.text = date;
         Offer = offer;
     }

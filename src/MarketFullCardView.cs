@@ -141,9 +141,9 @@ public class MarketFullCardView : BaseFullCardView<MarketFullCardViewInput, Mark
 			TypeText.text = offer.OfferType.ToString();
 
 			string dateText = offer.CreatedAt.ToShortDateString();
-			// Removes two characters starting four from the end of the short date, which trims the
-			// year's leading digits when the string ends in a four-digit year.
-			dateText = dateText.Remove(dateText.Length - 4, 2);
+			// Removes the four-digit year's two leading digits, wherever the culture puts the year.
+			int yearIndex = dateText.IndexOf(offer.CreatedAt.Year.ToString("D4"));
+			if (yearIndex >= 0) dateText = dateText.Remove(yearIndex, 2);
 			DateText.text = dateText;
 		}
 	}
