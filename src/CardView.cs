@@ -190,12 +190,8 @@ public abstract class CardView<TCardData> : MonoBehaviour, ICardView<TCardData>
         Texture img = Resources.Load<Texture>(path);
         if (img != null)
         {
-            // The previous main texture is destroyed before the new one is assigned; Resources
-            // assets reused elsewhere would be affected.
-            if (mat.mainTexture != null)
-            {
-                Destroy(mat.mainTexture);
-            }
+            // The previous main texture is replaced but not destroyed, since Resources
+            // assets may be reused elsewhere.
             mat.mainTexture = img;
         }
         else if (fallbackPath != null)
@@ -251,7 +247,12 @@ public class VertexTintable : Tintable
         }
         else if (this.Tintable != null && this.Tintable.mesh != null)
         {
+            Mesh previous = this.Tintable.sharedMesh;
             this.Tintable.mesh = _original;
+            if (previous != null && previous != _original)
+            {
+                UnityEngine.Object.Destroy(previous);
+            }
         }
 
         Mesh mesh = this.Tintable.mesh;
