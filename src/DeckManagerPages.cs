@@ -449,9 +449,8 @@ public class DeckManagerPages : MonoBehaviour, IObjectRegistryClient {
         }
         break;
       case PageSort.ALL:
-        // ALL replaces the filtered list with whatever is on screen. This holds only while
-        // _viewableCollection contains action cards; a player card in it makes the cast throw.
-        filteredActionCardData = _viewableCollection.Cast<IActionCardData>().ToList<IActionCardData>();
+        // ALL keeps the filtered list as built above from fresh service data.
+        filteredActionCardData = newList2.ToList<IActionCardData>();
         break;
       case PageSort.ACTION_POINTS:
         if (this._currentSortOrder == SortOrder.DESCENDING) {
