@@ -164,6 +164,7 @@ public class Dragger : MonoBehaviour
 
         // Removal and the zone notification happen whatever the drop outcome.
         _dragging.Remove(item);
+        _enterNotified.Clear();
         NotifyDraggingUpdated();
     }
 
