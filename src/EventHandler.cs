@@ -39,6 +39,10 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 	private float _lastEvent;
 
 	private bool _dragLock;
+
+	private bool _swallowClick;
+
+	private bool _timedDisable;
 	
 	public State CurrentState
 	{
@@ -93,8 +97,9 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 			return;
 		}
 		// A click that ends a long press or a drag is swallowed and only resets the state.
-		if (CurrentState == State.LongPress || CurrentState == State.Dragging)
+		if (_swallowClick || CurrentState == State.LongPress || CurrentState == State.Dragging)
 		{
+			_swallowClick = false;
 			CurrentState = State.None;
 			return;
 		}
@@ -128,6 +133,7 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 	{
 		// Long press monitoring starts only from the idle state, so it cannot begin during a drag
 		// or a pending tap.
+		_swallowClick = false;
 		if (!DisableAll && CurrentState == State.None && LongPressEnabled)
 		{
 			CurrentState = State.MonitorLongPress;
@@ -146,6 +152,8 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 				// The value passed is the time held past the threshold; for example 1.0s held with
 				// a 0.75s threshold gives 0.25.
 				this.LongPressStops(this, Time.time - _lastEvent - LongPressThreshold);
+				CurrentState = State.None;
+				_swallowClick = true;
 			}
 			else if (CurrentState == State.MonitorLongPress)
 			{
@@ -204,6 +212,11 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 	protected void OnDisable()
 	{
 		CurrentState = State.None;
+		if (_timedDisable)
+		{
+			_timedDisable = false;
+			DisableAll = false;
+		}
 	}
 
 	protected void Update()
@@ -252,7 +265,9 @@ public class EventHandler : MonoBehaviour, IPointerClickHandler, IEventSystemHan
 	private IEnumerator StartTimedDisable()
 	{
 		DisableAll = true;
+		_timedDisable = true;
 		yield return new WaitForSeconds(DisabledAfterTapInterval);
 		DisableAll = false;
+		_timedDisable = false;
 	}
 }
