@@ -274,9 +274,9 @@ public class FindingOpponentView : BaseView<FindOppPopupData, bool>
             yield return new WaitForSeconds(1f);
         }
 
-        // If cancel came before the first poll, game is still null here and this dereference
-        // throws.
-        if (game.Status != GameStatus.PLAYING)
+        // If cancel came before the first poll, game is still null here and is treated as not
+        // playing.
+        if (game == null || game.Status != GameStatus.PLAYING)
         {
             Logger.LogWarning(string.Format("Timed out waiting for game status update for match {0}", match.Id));
             yield break;
