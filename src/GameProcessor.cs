@@ -185,13 +185,14 @@ public class GameProcessor : MonoBehaviour
                 ActionWrapper wrappedAction = _actionQueue.Peek();
                 NBAPlayerAction action = wrappedAction.Action;
 
-                // The head of the queue waits if any one of quarter, faceoff index or phase is
-                // ahead of the current state. Each field is checked on its own, so an action with
-                // a later faceoff index waits even if its phase is earlier. Nothing behind the
+                // The head of the queue waits if quarter, faceoff index and phase, compared in
+                // that order, are ahead of the current state. So an action with a later faceoff
+                // index waits even if its phase is earlier. Nothing behind the
                 // head runs while it waits.
                 if (action.Quarter > State.Quarter ||
-                    action.FaceoffIndex > State.FaceoffIndex ||
-                    action.Phase > State.Phase)
+                    (action.Quarter == State.Quarter &&
+                     (action.FaceoffIndex > State.FaceoffIndex ||
+                      (action.FaceoffIndex == State.FaceoffIndex && action.Phase > State.Phase))))
                 {
                     if (EnableLogging)
                         Debug.LogWarning(
