@@ -82,6 +82,7 @@ public class InboxFriendRow : MonoBehaviour
     {
         FriendData = friend;
         StatusData = status;
+        _pictureObtained = false;
 
         // The load is started from here, and the row may still be inactive when this runs.
         StartCoroutine(SetProfilePicture());
