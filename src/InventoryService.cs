@@ -278,6 +278,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
 
         var cardPackRequests = new List<IAsyncAPICall<PacksResponse<TCardPack>>>();
         const int packsPerPage = 20;
+        var pageFailed = false;
 
         // at this point of time we already get count
         // so we start pulling detail packs
@@ -291,7 +292,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
         _cardPacks.Clear();
         for (var i = 1; i <= requestPages; i++)
         {
-            var start = i == 1 ? 0 : ((i - 1) * packsPerPage) + 1;
+            var start = (i - 1) * packsPerPage;
             var option = new PacksRequestOptions {start = start, limit = packsPerPage};
             var cardPackRequest = _packClient.GetPacks(option.start, option.limit,
                 response =>
@@ -311,7 +312,10 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
                         packs.Add(cardPack);
                     }
                 }, error =>
-                { });
+                {
+                    pageFailed = true;
+                    OBDALIA.Utils.Logger.Log("GetPacks failed: " + error);
+                });
 
             cardPackRequests.Add(cardPackRequest);
         }
@@ -347,7 +351,7 @@ public class InventoryService<TLocalAccount, TCardPack, TCardCollection, TCardCo
             PacksUpdated?.Invoke(item.Key, item.Value.Count);
         }
 
-        yield return true;
+        yield return !pageFailed;
     }
 
     public IAsyncAPICall<PackContentsResponse<TCardPack, TCardReference>>

@@ -338,8 +338,6 @@ sealed class Api
     {
         var packs = a.Packs.Where(p => q["status"] == null || Is(p["status"], q["status"])).ToList();
         int limit = int.TryParse(q["limit"], out var l) ? l : packs.Count, offset = int.TryParse(q["offset"], out var o) ? o : 0;
-        // The client asks for later pages at offsets 21, 41, ... (one past each page start); read them as 20, 40, ...
-        if (limit > 0 && offset % limit == 1) offset--;
         if (q["metadata_only"] == "true") return new JObject { ["metadata"] = Meta(offset, limit, 0, packs.Count) };
         var page = packs.Skip(offset).Take(limit).ToList();
         return new JObject { ["metadata"] = Meta(offset, limit, page.Count, packs.Count), ["packs"] = new JArray(page) };
