@@ -28,7 +28,7 @@ public class LeagueChallengeService<TLocalAccount> : AuthenticatedBaseService<TL
     {
         // Before the service is ready this returns null rather than an op, so callers must check
         // for null.
-        if (IsReady)
+        if (IsReady && ActiveChallenge != null)
         {
             var goal = _goalService.GetGoal(ActiveChallenge.Id);
             var resetPromise = _goalService.ResetProgress(goal);
@@ -41,7 +41,7 @@ public class LeagueChallengeService<TLocalAccount> : AuthenticatedBaseService<TL
     public ServerMessage ActiveChallengeRewardMessage
     {
         // The first reward message whose goal id matches the active challenge.
-        get { return !IsReady ? null : AllChallengeRewardMessages.FirstOrDefault(x => x.Data.GoalId == ActiveChallenge.Id); }
+        get { return !IsReady || ActiveChallenge == null ? null : AllChallengeRewardMessages.FirstOrDefault(x => x.Data.GoalId == ActiveChallenge.Id); }
     }
 
     public ServerMessage[] AllChallengeRewardMessages
@@ -98,7 +98,7 @@ public class LeagueChallengeService<TLocalAccount> : AuthenticatedBaseService<TL
 
     protected void OnStatIncremented(System.Collections.Generic.Dictionary<string, int> amounts)
     {
-        if (!IsReady)
+        if (!IsReady || ActiveChallenge == null)
         {
             return;
         }
@@ -127,7 +127,7 @@ public class LeagueChallengeService<TLocalAccount> : AuthenticatedBaseService<TL
 
     protected void OnGoalUpdated(Goal goal)
     {
-        if (!IsReady)
+        if (!IsReady || ActiveChallenge == null)
         {
             return;
         }
@@ -140,7 +140,7 @@ public class LeagueChallengeService<TLocalAccount> : AuthenticatedBaseService<TL
 
     protected void OnNewMessagesReceived(ServerMessage[] messages)
     {
-        if (!IsReady)
+        if (!IsReady || ActiveChallenge == null)
         {
             return;
         }
