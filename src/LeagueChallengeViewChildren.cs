@@ -190,8 +190,8 @@ public class LCRewardsView : MonoBehaviour
 		// Progress is wins out of 30: 15 wins on a 600-wide bar gives 300.
 		var progressAmount = growableAreaWidth * ((float)winCount / 30f);
 
-		// The tip's y is set from the old anchored x, not y.
-		GraphTip.rectTransform.anchoredPosition = new Vector2(progressAmount, GraphTip.rectTransform.anchoredPosition.x);
+		// The tip's y is kept from its old anchored y.
+		GraphTip.rectTransform.anchoredPosition = new Vector2(progressAmount, GraphTip.rectTransform.anchoredPosition.y);
 		// The fill stops one tip width short of the tip: 300 progress, 40 tip and 600 width gives
 		// (300-40)/600 ≈ 0.43.
 		GraphFillBar.fillAmount = (progressAmount - tipWidth) / fillAreaWidth;
