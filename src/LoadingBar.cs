@@ -57,8 +57,8 @@ public class LoadingBar : MonoBehaviour
 
     public IEnumerator FadeOut()
     {
-        // Uses the same FadeIn tween as showing, then deactivates once it completes.
-        yield return BarImage.FadeIn(0.25f).WaitForCompletion();
+        // Fades the bar's alpha to zero, then deactivates once it completes.
+        yield return BarImage.FadeOut(0.25f).WaitForCompletion();
         gameObject.SetActive(false);
     }
 }
