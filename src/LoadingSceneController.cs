@@ -20,6 +20,7 @@ public class LoadingSceneController : MonoBehaviour
 		// The canvas is kept across the scene load so the loading screen stays visible while
 		// "Main" comes up; it is hidden two seconds after the load is requested.
 		DontDestroyOnLoad(LoadingCanvas);
+		DontDestroyOnLoad(gameObject);
 
 		yield return new WaitForSeconds(3f);
 
@@ -28,5 +29,7 @@ public class LoadingSceneController : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 
 		LoadingCanvas.gameObject.SetActive(false);
+
+		Destroy(gameObject);
 	}
 }
