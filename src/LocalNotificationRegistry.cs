@@ -331,5 +331,11 @@ public class LocalNotificationRegistry
     public static void CancelNotification(NotificationType notificationType)
     {
         CancelNotification(notificationType.Key);
+
+        _pendingNotifications = GetPendingNotifs();
+        if (_pendingNotifications.Remove(notificationType.ToString()))
+        {
+            LocalStorage.Instance.StoreObject(LOG_KEY, _pendingNotifications);
+        }
     }
 }
