@@ -242,14 +242,28 @@ public class MatchService<TMatch, TMatchAccountData, TGame, TGameData, TGameActi
 				yield return null;
 			}
 
-			// The cast assumes the response is an acceptance; a decline or a timeout ends in a
-			// failed cast or a null dereference here.
-			var responseData = (ChallengeAcceptMessageData)messageWaitOp.Value.Data;
+			// Only an acceptance continues the challenge; a decline or a timeout ends it here.
+			var responseData = messageWaitOp.Value != null ? messageWaitOp.Value.Data as ChallengeAcceptMessageData : null;
+
+			if (responseData == null)
+			{
+				yield break;
+			}
 			var matchCall = _matchClient.AcceptMatch(responseData.MatchId, matchAccountData, null, null);
 
 			yield return this.WaitFor(matchCall);
 
+			if (matchCall.HasError)
+			{
+				yield break;
+			}
+
 			var match = matchCall.Response.Match;
+
+			if (match == null)
+			{
+				yield break;
+			}
 
 			yield return WaitForOpponent(match);
 
