@@ -27,7 +27,7 @@ public class MixedFullRandomARD : BaseArenaProtoDeckConstructor
             bool validCard = false;
             bool playerCard = randomCard is PlayerCard;
             bool actionCard = randomCard is ActionCard;
-            // A card already chosen is drawn again without being removed, so the loop ends only
+            // Every drawn card is removed from the pool, so the loop ends only
             // when there are three choices or the pool is empty.
             if (!cardChoices.Contains(randomCard))
             {
@@ -54,6 +54,7 @@ public class MixedFullRandomARD : BaseArenaProtoDeckConstructor
                     }
                 }
             }
+            allPossibleCards.Remove(randomCard);
             if (validCard)
             {
                 cardChoices.Add(randomCard);
