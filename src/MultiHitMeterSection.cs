@@ -123,8 +123,9 @@ using Common.Extensions;
 
 		public void Flash()
 		{
-			// Fades from white back to the current colour, so a colour tween still running is not
-			// the target.
+			// Fades from white back to the current colour; a colour tween still running is
+			// completed first so its end colour is the target.
+			Image.DOKill( true );
 			Color c = Image.color;
 			Image.color = Color.white;
 			SetColor( c );
