@@ -59,9 +59,11 @@ namespace OBDALIA.ObjectRegistry {
 			// release all resources if needed
 			if (_root != null) {
 				Logger.Log("Resetting Registry Root");
-				// Destroy is deferred to the end of the frame, so Root can still return the old
-				// object until then.
+				// Destroy is deferred to the end of the frame, so the old object is deactivated
+				// and forgotten to keep Root from returning it until then.
+				_root.SetActive(false);
 				GameObject.Destroy(_root);
+				_root = null;
 			}
 		}
 
@@ -385,7 +387,7 @@ namespace OBDALIA.ObjectRegistry {
 			}
 
 			// inject all components in the hierarchy of the prefab
-			Component[] components = instance.GetComponentsInChildren(typeof(Component));
+			Component[] components = instance.GetComponentsInChildren(typeof(Component), true);
 			foreach (Component component in components) {
 				InjectDependencies(component);
 			}
