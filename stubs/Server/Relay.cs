@@ -16,7 +16,7 @@ namespace Server;
 /// GET poll?uuid&amp;tt -> [[[message,"tt",channel]...],"tt"]: waits up to 10 s for messages newer than tt on the uuid's channels (tt 0 = answer at once);
 /// the answer's tt is that of the last message it delivers (on tt 0 with none, the newest), so a channel subscribed with it gets what was published there since.
 /// Presence events {action join|leave|timeout, timestamp, uuid, occupancy} go to "channel-pnpres"; a uuid that stops polling times out after 30 s.
-/// Timetokens are microseconds since 1970.
+/// Timetokens are tenths of microseconds (100 ns) since 1970, as PubNub's.
 /// </summary>
 sealed class Relay
 {
@@ -33,7 +33,7 @@ sealed class Relay
     readonly List<(long Tt, string Channel, JToken Message, DateTime At)> _log = new List<(long, string, JToken, DateTime)>();
     readonly Dictionary<string, Client> _clients = new Dictionary<string, Client>();
     TaskCompletionSource _published = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-    long _tt = (DateTime.UtcNow - DateTime.UnixEpoch).Ticks / 10;
+    long _tt = (DateTime.UtcNow - DateTime.UnixEpoch).Ticks;
 
     public async Task<(int, string)> Handle(string op, NameValueCollection query, string body)
     {
@@ -105,7 +105,7 @@ sealed class Relay
     long Append(string channel, JToken message)
     {
         var now = DateTime.UtcNow;
-        _tt = Math.Max(_tt + 1, (now - DateTime.UnixEpoch).Ticks / 10);
+        _tt = Math.Max(_tt + 1, (now - DateTime.UnixEpoch).Ticks);
         _log.RemoveAll(m => now - m.At > Keep);
         _log.Add((_tt, channel, message, now));
         var published = _published;

@@ -149,7 +149,7 @@ namespace OBDALIA.Pubsub
 								// [0] = recieved message as object
 								// [1] = timestamp of message
 								// [2] = channel message was received on
-								UnixTimestamp timestamp = long.TryParse((string)parts[1], out long ticks) ? new UnixTimestamp((int)(ticks / 1000000L)) : new UnixTimestamp();
+								UnixTimestamp timestamp = long.TryParse((string)parts[1], out long ticks) ? new UnixTimestamp((int)(ticks / 10000000L)) : new UnixTimestamp();
 								string channel = (string)parts[2];
 								message = new Message(channel, sender, data, timestamp);
 							}
@@ -183,7 +183,7 @@ namespace OBDALIA.Pubsub
 						{
 							// [1] = timestamp of presence message
 							// [2] = channel presence recieved on
-							UnixTimestamp timestamp1 = long.TryParse((string)parts[1], out long ticks) ? new UnixTimestamp((int)(ticks / 1000000L)) : new UnixTimestamp();
+							UnixTimestamp timestamp1 = long.TryParse((string)parts[1], out long ticks) ? new UnixTimestamp((int)(ticks / 10000000L)) : new UnixTimestamp();
 							string channel = (string)parts[2];
 							presence = new Presence(channel, packet.Uuid, packet.Action, new UnixTimestamp(packet.Timestamp), timestamp1);
 						}
