@@ -10,8 +10,7 @@ namespace OBDALIA.Reachability
         /// </summary>
         UNKNOWN,
         OFFLINE,
-        ONLINE,
-        UNCONFIRMED = UNKNOWN, REACHABLE = ONLINE, UNREACHABLE = OFFLINE
+        ONLINE
     }
 
     public interface IReachability

@@ -70,7 +70,7 @@ namespace OBDALIA.Reachability
 			// would throw here.
 			bool connected = status.ToLower ().Equals ("true");
 
-			Status = connected ? NetworkStatus.REACHABLE : NetworkStatus.UNREACHABLE;
+			Status = connected ? NetworkStatus.ONLINE : NetworkStatus.OFFLINE;
 		}
 
 		/// <summary>
