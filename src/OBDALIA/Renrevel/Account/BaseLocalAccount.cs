@@ -21,7 +21,7 @@ namespace OBDALIA.Renrevel.Account
         /// Index built from ProviderEntries by its setter; it is not serialized itself.
         /// </summary>
         [JsonIgnore]
-        protected Dictionary<ProviderType, ProviderEntry> _providerMap;
+        protected Dictionary<ProviderType, ProviderEntry> _providerMap = new Dictionary<ProviderType, ProviderEntry>();
 
         public BaseLocalAccount()
             : base()
