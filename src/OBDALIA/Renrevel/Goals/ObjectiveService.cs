@@ -187,7 +187,9 @@ namespace OBDALIA.Renrevel.Goals
 
 		protected void OnGoalAwarded(Goal goal, GoalMilestone[] completedMilestones)
 		{
-			// No IsReady check here; the dictionary is null until Initialize has run.
+			// The dictionary is null until Initialize has run.
+			if (_objectivesByGoalId == null) return;
+
 			if (_objectivesByGoalId.ContainsKey(goal.Id))
 			{
 				OnObjectiveGoalAwarded(_objectivesByGoalId[goal.Id], completedMilestones);
