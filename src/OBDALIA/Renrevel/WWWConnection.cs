@@ -584,9 +584,9 @@ namespace OBDALIA.Renrevel
 				if (String.IsNullOrEmpty(request.error))
 				{
 					var response = this.GetResponseObject<APIResponse<TPayload>>(json);
-					this._payload = response.Payload;
-					this.Messages = response.Messages;
-					this.ServerTimestamp = response.ServerTimestamp.DateTime;
+					this._payload = response != null ? response.Payload : null;
+					this.Messages = response != null ? response.Messages : null;
+					this.ServerTimestamp = (response != null && response.ServerTimestamp != null) ? response.ServerTimestamp.DateTime : DateTime.MinValue;
 					
 				}
 				else
@@ -600,8 +600,11 @@ namespace OBDALIA.Renrevel
 					else
 					{
 						var response = this.GetResponseObject<APIResponse<ErrorMessage>>(json);
-						this.Error.Message = response.Payload.Error;
-						this.Error.StatusCode = (HttpStatusCode)response.StatusCode;
+						this.Error.Message = (response != null && response.Payload != null) ? response.Payload.Error : request.error;
+						if (response != null)
+						{
+							this.Error.StatusCode = (HttpStatusCode)response.StatusCode;
+						}
 					}
 				}
 			}
@@ -687,10 +690,21 @@ namespace OBDALIA.Renrevel
 			{
 				using (var www = new WWW(this.Url))
 				{
-					yield return www;
+					DateTime deadline = DateTime.UtcNow.AddSeconds(_timeout <= 0 ? DEFAULT_TIMEOUT : _timeout);
+					while (!www.isDone && DateTime.UtcNow < deadline)
+					{
+						yield return null;
+					}
 					Logger.Log(string.Format("\r\nHTTP {0} {1}", Method, Url));
 
-					this.ProcessDownloadRequest(www);
+					if (www.isDone)
+					{
+						this.ProcessDownloadRequest(www);
+					}
+					else
+					{
+						this.ProcessTimeout(www);
+					}
 				}
 
 				IsComplete = true;
