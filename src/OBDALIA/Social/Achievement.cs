@@ -46,11 +46,15 @@ namespace OBDALIA.Social
 
 			// Only the first criterion of the first milestone is read. If Milestones or Criteria
 			// are empty, the stat stays null and the requirement stays 0.
-			foreach (var crit in _goal.Milestones[0].Criteria)
+			foreach (var milestone in _goal.Milestones)
 			{
-				_stat = crit.Key;
-				// The value is truncated to an int, so 2.9 gives 2.
-				_requirement = (int)crit.Value[0].Value;
+				foreach (var crit in milestone.Criteria)
+				{
+					_stat = crit.Key;
+					// The value is truncated to an int, so 2.9 gives 2.
+					_requirement = (int)crit.Value[0].Value;
+					break;
+				}
 				break;
 			}
 
