@@ -73,8 +73,9 @@ public class OrderedBySubTypeARD : BaseOrderedTypeARD
                 return null;
             }
 
-            // If no candidate of the needed position is left, the list is empty and Range(0, 0)
-            // yields 0, so the index lookup throws.
+            // If no candidate of the needed position is left, there is nothing to offer, so no
+            // card is returned.
+            if (pcards.Count == 0) { return null; }
             PlayerCard card = pcards[UnityEngine.Random.Range(0, pcards.Count)];
             // A card already offered this round stays in the list but is drawn again, so repeated
             // draws of it keep looping.
@@ -115,6 +116,7 @@ public class OrderedBySubTypeARD : BaseOrderedTypeARD
                 return null;
             }
 
+            if (pcards.Count == 0) { return null; }
             ActionCard card = pcards[UnityEngine.Random.Range(0, pcards.Count)];
             if (ValidActionAddition(card, currentDeck) && !currentChoices.Contains(card))
             {
