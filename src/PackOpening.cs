@@ -522,6 +522,11 @@ public class PackOpening : MonoBehaviour, IObjectRegistryClient
             packOpeningAnimator.enabled = false;
             packOpeningAnimator.gameObject.SetActive(false);
             TraySlots[pack.TrayIndex].Quantity = TraySlots[pack.TrayIndex].Quantity + 1;
+            DropZone.TakeDraggableItem();
+            DropZone.enabled = true;
+            StoreButton.enabled = true;
+            BackButton.enabled = true;
+            _allowPackDrop = true;
             var popup = new GenericPopupData { YesNo = false, TitleText = "ERROR", MessageText = "An error occurred. Please try again later." };
             PopupManager.Instance.Display<GenericPopupData, bool>(PopupManagerViews.GENERIC_POPUP, popup);
             yield break;
