@@ -10,12 +10,15 @@ public class PlayerMeter : MonoBehaviour
 	public Color DefenseColor;
 	public Color Offense2PtColor;
 	public Color Offense3PtColor;
+	private Color? defaultBackgroundColor;
 
 	/// <summary>
 	/// Bar widths are fractions of the background width.
 	/// </summary>
 	public void Load(IPlayerCardData card, PlayType playType)
 	{
+		if(defaultBackgroundColor == null)
+			defaultBackgroundColor = Background.GetComponent<Image>().color;
 		if(playType == PlayType.Offense)
 		{
 			// On offense the black bar covers the part outside the two-point range, e.g. 0.7
@@ -29,9 +32,11 @@ public class PlayerMeter : MonoBehaviour
 		}
 		else
 		{
-			// On defense only the Normal bar is set, and Bonus keeps whatever size it had before.
+			// On defense only the Normal bar is shown; Bonus is collapsed and the background restored.
 			Normal.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, card.DefenseRange * Background.rect.width);
 			Normal.GetComponent<Image>().color = DefenseColor;
+			Bonus.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 0f);
+			Background.GetComponent<Image>().color = defaultBackgroundColor.Value;
 		}
 	}
 }
