@@ -59,9 +59,9 @@ public class QualityEngine : MonoBehaviour {
             // before quality drops.
             if(belowTarget > ConsecutiveFailuresThreshold) {
                 var call = qualityActions.Dequeue();
-                // Invoke looks the method up by name, so renaming EnableVertexLitRendering
+                // SendMessage looks the method up by name, so renaming EnableVertexLitRendering
                 // silently breaks this step.
-                this.Invoke(call, 0.0f);
+                this.SendMessage(call);
 
                 belowTarget = 0;
 
