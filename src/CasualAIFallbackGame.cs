@@ -27,6 +27,8 @@ public class CasualAIFallbackGame : BaseAIFallbackGame
 
     public static void Launch(Match match, GameState initialState, GameEngineDirectives engineDirectives = null)
     {
+        if (engineDirectives == null)
+            engineDirectives = new GameEngineDirectives();
         var game = InstantiateWrapperObject<CasualAIFallbackGame>();
         game.Initialize(match, initialState, engineDirectives);
         LaunchGameScene();

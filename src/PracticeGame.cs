@@ -4,11 +4,13 @@ using OBDALIA.NBAEngine.Runtime;
 public class PracticeGame : BaseLocalGame
 {
     /// <summary>
-    /// engineDirectives defaults to null, but Initialize reads AiDifficulty from it, so callers
-    /// must pass a value.
+    /// A null engineDirectives is replaced by the defaults, since Initialize reads AiDifficulty
+    /// from it.
     /// </summary>
     public static void Launch(string playbookId, string opposingTeamId, GameEngineDirectives engineDirectives = null)
     {
+        if (engineDirectives == null)
+            engineDirectives = new GameEngineDirectives();
         PracticeGame game = BaseGameWrapper.InstantiateWrapperObject<PracticeGame>();
         game.Initialize(playbookId, opposingTeamId, engineDirectives);
         BaseGameWrapper.LaunchGameScene();

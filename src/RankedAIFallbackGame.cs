@@ -31,6 +31,8 @@ public class RankedAIFallbackGame : BaseAIFallbackGame
 
     public static void Launch(Match match, GameState initialState, GameEngineDirectives engineDirectives = null)
     {
+        if (engineDirectives == null)
+            engineDirectives = new GameEngineDirectives();
         var game = InstantiateWrapperObject<RankedAIFallbackGame>();
         game.Initialize(match, initialState, engineDirectives);
         LaunchGameScene();
