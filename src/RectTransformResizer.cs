@@ -13,8 +13,8 @@ public static class RectTransformResizer{
         rt.anchorMax = new Vector2(1f,.5f);
 
         rt.anchoredPosition = new Vector2(0,0);
-        rt.offsetMax = new Vector3(0,0);
-        rt.offsetMin = new Vector3(0,0);
+        rt.offsetMax = new Vector3(0,rt.offsetMax.y);
+        rt.offsetMin = new Vector3(0,rt.offsetMin.y);
         
         // Set acts on a copy of the struct, so these last lines leave the RectTransform unchanged.
         var sizeDelta = rt.offsetMax;
