@@ -66,7 +66,7 @@ public class ScoreBox : MonoBehaviour
             _score = value;
             if (_punchTween != null)
             {
-                _punchTween.Kill();
+                _punchTween.Kill(true);
             }
             // Punch amount is PunchScale - 1, so 1.2 punches by 0.2. The previous punch is killed
             // first.
