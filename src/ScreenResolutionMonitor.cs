@@ -27,11 +27,14 @@ public class ScreenResolutionMonitor : MonoBehaviour {
         var wait = new WaitForSeconds(.5f);
 
         while(true) {
-            // Compares window size rather than the display mode, while the event reports
-            // Screen.currentResolution, which can differ from Screen.width and height in a window.
+            // Compares window size rather than the display mode, and the event reports
+            // that window size, taking the remaining fields from Screen.currentResolution.
             if(Screen.width != _lastResolution.width || Screen.height != _lastResolution.height) {
                 if(OnResolutionChanged != null) {
-                    OnResolutionChanged(Screen.currentResolution);
+                    var newResolution = Screen.currentResolution;
+                    newResolution.width = Screen.width;
+                    newResolution.height = Screen.height;
+                    OnResolutionChanged(newResolution);
                 }
                 // Stored after firing, so handlers that read the old size see no update yet.
                 _lastResolution.width = Screen.width;
