@@ -62,8 +62,8 @@ public class SeasonContextSlider : MonoBehaviour
                 -750,
                 rt.anchoredPosition.y
             );
-            // DOTween tweens are yield instructions that wait until the tween completes.
-            yield return rt.DOLocalMoveX(0.0F, 0.75F).SetEase(Ease.OutCirc);
+            // WaitForCompletion gives a yield instruction that waits until the tween completes.
+            yield return rt.DOLocalMoveX(0.0F, 0.75F).SetEase(Ease.OutCirc).WaitForCompletion();
         }
         else
         {
@@ -107,7 +107,7 @@ public class SeasonContextSlider : MonoBehaviour
         if (_season.SeasonFinished)
         {
             RectTransform rt = SeasonRewardsSummary.gameObject.GetComponent<RectTransform>();
-            yield return rt.DOLocalMoveX(750.0F, 0.75F).SetEase(Ease.InCirc);
+            yield return rt.DOLocalMoveX(750.0F, 0.75F).SetEase(Ease.InCirc).WaitForCompletion();
         }
         else
         {
