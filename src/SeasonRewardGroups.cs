@@ -64,8 +64,9 @@ public class SeasonRewardGroups : MonoBehaviour
         DoubleRewardGroup[0].gameObject.transform.parent.gameObject.SetActive(false);
         TripleRewardGroup[0].gameObject.transform.parent.gameObject.SetActive(false);
 
-        // With no rewards no group is shown and _currentRewardGroup stays unset, so AnimateIn
-        // would fail on null.
+        // With no rewards no group is shown and _currentRewardGroup stays empty, so AnimateIn
+        // has nothing to animate.
+        _currentRewardGroup = new SeasonRewardIcon[0];
         if (parameterList.Count == 1)
         {
             BindIcons(SingleRewardGroup, parameterList);
