@@ -252,7 +252,7 @@ public class SeasonView : BaseView<SeasonView.Input, bool> {
 			// If it is still pending after the animation, a loading icon is shown while waiting.
 			if (!retireOp.Done) {
 				yield return LoadingIcon.FadeIn();
-				yield return this.WaitFor(_seasonsService.RetireSeason());
+				yield return this.WaitFor(retireOp);
 				yield return LoadingIcon.FadeOut();
 			}
 
