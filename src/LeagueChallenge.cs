@@ -213,7 +213,7 @@ public class LeagueChallenge
   protected int GetStatValue(string statId)
   {
     int value = 0;
-    var stat_values = _goalService.GetProgress(_goal).StatValues;
+    var stat_values = _goalService.GetProgress(_goal)?.StatValues ?? new Dictionary<string, int>();
     
     // A stat missing from progress reads as 0, so a fresh challenge has no wins and no losses.
     if (stat_values.ContainsKey(statId))

@@ -81,6 +81,8 @@ public class SeasonsService<TLocalAccount> : AuthenticatedBaseService<TLocalAcco
             return 0;
 
         var goalProgress = _goalService.GetProgress(_goal);
+        if (goalProgress == null)
+            return 0;
         // Stats that were never recorded read as 0.
         return goalProgress.StatValues.ContainsKey(statId) ?
             goalProgress.StatValues[statId] : 0;
@@ -375,7 +377,7 @@ public class SeasonsService<TLocalAccount> : AuthenticatedBaseService<TLocalAcco
             var goalProgress = _goalService.GetProgress(_goal);
             // A reward given after this season was created means the season is already paid out,
             // so it is marked COMPLETED. After that, ActiveSeasonFilter no longer selects it.
-            if (goalProgress.LastRewardedAt >= ActiveSeason.CreatedAt)
+            if (goalProgress != null && goalProgress.LastRewardedAt >= ActiveSeason.CreatedAt)
             {
                 yield return this.WaitFor(_scheduledPVEService.SetScheduledPVEStatus(ActiveSeason.Id,
                                           ScheduledPVE.StatusType.COMPLETED));
