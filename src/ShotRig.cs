@@ -53,7 +53,18 @@ public class ShotRig : MonoBehaviour
 
     public void CreateParticles(string name)
     {
-        CreateVfx(name);
+        if (name == "FX_BallTrail")
+        {
+            Trail.enabled = true;
+            return;
+        }
+
+        var vfx = CreateVfx(name);
+
+        if (vfx != null)
+        {
+            _manualDestroyParticles[name] = vfx;
+        }
     }
 
     public void KillParticles(string name)
