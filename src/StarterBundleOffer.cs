@@ -28,7 +28,7 @@ public class StarterBundleOffer : BaseView<StarterBundleOfferData, bool>
 	
 	public override void OnDisplay(bool firstAppearance)
 	{
-        // Unlike the rewards popup, this runs on every display, so each one starts another endless
+        // Unlike the rewards popup, this runs on every display, so each one restarts the endless
         // star rotation.
         ConfigureCards();
 	}
@@ -57,6 +57,7 @@ public class StarterBundleOffer : BaseView<StarterBundleOfferData, bool>
 
     private void ShowPack()
     {
+		Star.transform.DOKill();
 		Star.transform.DOBlendableLocalRotateBy(new Vector3(0f, 0f, -360f), 8f, RotateMode.LocalAxisAdd).SetLoops(-1).SetEase(Ease.Linear);
 		Star.gameObject.SetActive(true);
     }
