@@ -231,9 +231,9 @@ public class StateHandler : MonoBehaviour, IEngineEventReceivable
     {
         var local = GetLocalPlayer();
 
-        // Despite the name, this returns the faceoff card owned by the local player; it throws if
-        // a faceoff player has no controller, since the selector yields null.
-        return State.GetPlayersForCurrentFaceoff().Select(x => GetPlayerCardInstanceById(x.Id)).FirstOrDefault(x => x.CardData.Player == local);
+        // Returns the faceoff card owned by the remote player; faceoff players with no controller
+        // are skipped.
+        return State.GetPlayersForCurrentFaceoff().Select(x => GetPlayerCardInstanceById(x.Id)).FirstOrDefault(x => x != null && x.CardData.Player != local);
     }
 
     public RPlayerCardInstanceUIController GetPlayerCardInstanceById(string id)
