@@ -362,7 +362,7 @@ public class StaticDataService : BaseService, IStaticDataService
 
                 if ((next.PlayType == PlayType.Pass && passCount < 6) || (next.PlayType == PlayType.Run && runCount < 6))
                 {
-                    if (next.Cost < maxCost && totalCost + next.Cost <= 25)
+                    if (next.Cost < maxCost && totalCost + next.Cost <= 25 && chosenCards.All(x => x.Id != next.Id))
                     {
                         totalCost += next.Cost;
                         chosenCards.Add(next);
@@ -523,14 +523,21 @@ public class StaticDataService : BaseService, IStaticDataService
                 var gzip = PlayerPrefs.GetString(DL_PREPEND + id);
                 if (!string.IsNullOrEmpty(gzip))
                 {
-                    var data = GZip.Decompress(gzip);
-                    output = JsonFxUtils.GetObjectFromJson<T>(data);
+                    try
+                    {
+                        var data = GZip.Decompress(gzip);
+                        output = JsonFxUtils.GetObjectFromJson<T>(data);
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.LogException(ex);
+                    }
                 }
             }
 
-            // Falls back to the bundled file when there is no downloaded copy or it parsed to
-            // null. If both are missing, or anything throws, the result is null and the caller
-            // gets it.
+            // Falls back to the bundled file when there is no downloaded copy, it failed to load,
+            // or it parsed to null. If both are missing, or the bundled file throws, the result is
+            // null and the caller gets it.
             if (output == null)
             {
                 var textAsset = (TextAsset)Resources.Load(resourceFolder + "/" + id, typeof(TextAsset));
