@@ -146,6 +146,9 @@ public class SceneTransition : MonoBehaviour
     /// </summary>
     private static Stack<string> _sceneStack = new Stack<string>();
     private static string _pendingScene;
+    // Scene names as requested, before ProcessSceneName maps them to the real scene.
+    private static string _pendingAlias;
+    private static string _currentAlias;
     private static string _blankTransitionText = string.Empty;
     private static bool _inProgress = false;
     /// <summary>
@@ -196,9 +199,11 @@ public class SceneTransition : MonoBehaviour
         if (!string.IsNullOrEmpty(sceneName) && Application.CanStreamedLevelBeLoaded(sceneName))
         {
             _pendingScene = scene;
-            if (_sceneStack.Count == 0 || _sceneStack.Peek() != SceneManager.GetActiveScene().name)
+            string activeName = SceneManager.GetActiveScene().name;
+            string previousScene = (_currentAlias != null && _currentScene == activeName) ? _currentAlias : activeName;
+            if (_sceneStack.Count == 0 || _sceneStack.Peek() != previousScene)
             {
-                _sceneStack.Push(SceneManager.GetActiveScene().name);
+                _sceneStack.Push(previousScene);
             }
 
             InitiateSceneTransition(animationPrefabPath, forceGC, waitForScene);
@@ -245,6 +250,7 @@ public class SceneTransition : MonoBehaviour
         _inProgress = true;
 
         // process scene name that may need changing.
+        _pendingAlias = _pendingScene;
         _pendingScene = ProcessSceneName(_pendingScene);
 
         _LogStackTrace();
@@ -376,6 +382,7 @@ public class SceneTransition : MonoBehaviour
         TC.Messenger.Broadcast(BroadcastMessageKey(_pendingScene, true));
 
         _currentScene = _pendingScene;
+        _currentAlias = _pendingAlias;
 
         // The overlay stays up while WaitForScene is set, so AnimateOut waits for the new scene to
         // clear it.
