@@ -134,6 +134,11 @@ public class ViewStack : MonoBehaviour
 		}
 		else
 		{
+			if (view == null)
+			{
+				yield break;
+			}
+
 			yield return StartCoroutine(current.Hide());
 
 			ConfigureRigForSortOrder(view);
