@@ -7,6 +7,7 @@ using OBDALIA.ObjectRegistry;
 using OBDALIA.Renrevel.Account;
 using OBDALIA.Renrevel.Collection;
 using OBDALIA.Renrevel.Market;
+using OBDALIA.Renrevel.Pack;
 using OBDALIA.Renrevel.Purchase;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,6 +17,7 @@ using Xunit;
 public class CollectionTests : BackendTest
 {
     const string ClassicPack = "3e2a7c51-5b0d-4c8e-9a61-2f7d0b4c9e13";
+    const string SeasonPack = "a4c6e8f0-1b3d-4f5a-8c7e-2d4f6a8b0c93";
 
     /// <summary>
     /// A new guest picks the first starter team, so the game buys the starter packs and makes the decks; the rest of the
@@ -72,6 +74,23 @@ public class CollectionTests : BackendTest
         Click("DoneButton");
         RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && !SceneTransition.InProgress);
         Shows("PacksCount \"00\"");
+    }
+
+    [Fact]
+    public void AfterAPackFailsToOpenAnotherPackDroppedStillOpens()
+    {
+        StartWithStarterDecks(() => { EarnRankedWins(7); Buy(ClassicPack); Buy(SeasonPack); });
+        Click("PacksContainer/PacksButton");
+        Shows("QuantityLabel \"1\"");
+        // The first tray's pack is opened elsewhere meanwhile, so dropping it here fails on the server.
+        var gone = Registry.Find<IInventoryService>().CardPacks.Values.First()[0].Id;
+        Call<PackContentsResponse<CardPack, CardReference>>((ok, fail) => Registry.Find<IPackClient<CardPack, CardReference>>().OpenPack(gone, ok, fail));
+        Drag("Static Pack(Clone)#1", "DropZone");
+        Shows("An error occurred. Please try again later.");
+        Click("OKButton");
+        Drag("Static Pack(Clone)#2", "DropZone");
+        var cards = UnityEngine.Object.FindObjectOfType<PackContentsAnimator>();
+        RunUntil(() => cards.CardGameObjects.Count(c => c.activeInHierarchy) == 5);
     }
 
     [Fact]
