@@ -169,19 +169,18 @@ public class AssetBundles : MonoBehaviour
 	/// </summary>
 	public void DownloadPackTextures()
 	{
-		List<CardSeries> list = DataCache.Find<CardSeries>().ToList();
-		List<string> list2 = new List<string>();
-		foreach (CardSeries item in list)
+		List<string> packTypes = new List<string>();
+		foreach (CardSeries series in DataCache.Find<CardSeries>())
 		{
-			if (!string.IsNullOrEmpty(item.PackType) && !list2.Contains(item.PackType))
+			if (!string.IsNullOrEmpty(series.PackType) && !packTypes.Contains(series.PackType))
 			{
-				list2.Add(item.PackType);
+				packTypes.Add(series.PackType);
 			}
 		}
-		foreach (string item2 in list2)
+		foreach (string packType in packTypes)
 		{
 			string platformSpecificBaseUrl = GetPlatformSpecificBaseUrl(ImageType.PACKS);
-			platformSpecificBaseUrl += item2;
+			platformSpecificBaseUrl += packType;
 			StartCoroutine(DownloadAssetCo(platformSpecificBaseUrl, null, null, null));
 		}
 	}
@@ -359,11 +358,10 @@ public class AssetBundles : MonoBehaviour
 			return;
 		}
 		// Keys are copied to an array first because the dictionary is modified inside the loop.
-		string[] array = (from x in _bundles
+		string[] prunedKeys = (from x in _bundles
 			where !x.Value.InUse && Time.time - x.Value.LastTouched > 20f
 			select x.Key).ToArray();
-		string[] array2 = array;
-		foreach (string key in array2)
+		foreach (string key in prunedKeys)
 		{
 			if (_bundles[key].Bundle != null)
 			{

@@ -12,7 +12,7 @@ public class DebugDisplay : MonoBehaviour
 	{
 		// Properties whose names start with any of these prefixes are skipped; matching is by
 		// prefix, so one entry can hide several properties.
-		string[] array = new string[10]
+		string[] skippedPrefixes = new string[10]
 		{
 			"support",
 			"deviceUniqueIdentifier",
@@ -26,28 +26,26 @@ public class DebugDisplay : MonoBehaviour
 			"deviceType"
 		};
 		StringBuilder stringBuilder = new StringBuilder();
-		Type typeFromHandle = typeof(SystemInfo);
-		PropertyInfo[] properties = typeFromHandle.GetProperties();
+		PropertyInfo[] properties = typeof(SystemInfo).GetProperties();
 		foreach (PropertyInfo propertyInfo in properties)
 		{
-			bool flag = true;
-			string[] array2 = array;
-			foreach (string value in array2)
+			bool shown = true;
+			foreach (string prefix in skippedPrefixes)
 			{
-				if (propertyInfo.Name.StartsWith(value))
+				if (propertyInfo.Name.StartsWith(prefix))
 				{
-					flag = false;
+					shown = false;
 					break;
 				}
 			}
-			if (flag)
+			if (shown)
 			{
 				// SystemInfo properties are static, so no instance is passed; null values are left
 				// out.
-				object value2 = propertyInfo.GetValue(null, null);
-				if (value2 != null)
+				object value = propertyInfo.GetValue(null, null);
+				if (value != null)
 				{
-					AddLine(stringBuilder, propertyInfo.Name, value2.ToString());
+					AddLine(stringBuilder, propertyInfo.Name, value.ToString());
 				}
 			}
 		}
