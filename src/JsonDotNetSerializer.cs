@@ -60,7 +60,8 @@ public class JsonDotNetSerializationProvider : ISerializationProvider
         {
             PreserveReferencesHandling = PreserveReferencesHandling.Objects,
             TypeNameHandling = TypeNameHandling.All,
-            ContractResolver = new WritablePropertiesOnlyResolver()
+            ContractResolver = new WritablePropertiesOnlyResolver(),
+            SerializationBinder = new GameTypesBinder()
         };
         return serializer;
     }
@@ -73,5 +74,32 @@ public class WritablePropertiesOnlyResolver : DefaultContractResolver
     {
         IList<JsonProperty> props = base.CreateProperties(type, memberSerialization);
         return props.Where(p => p.Writable).ToList();
+    }
+}
+
+/// <summary>
+/// The data names the types it is built from; only this game's own types, and the arrays,
+/// collections and values that hold them, are accepted, so no data can have another type built.
+/// </summary>
+public class GameTypesBinder : DefaultSerializationBinder
+{
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+        var type = base.BindToType(assemblyName, typeName);
+        if (!IsGameData(type))
+        {
+            throw new JsonSerializationException("Type " + type.FullName + " is not game data.");
+        }
+        return type;
+    }
+
+    private static bool IsGameData(Type type)
+    {
+        if (type.HasElementType)
+        {
+            return IsGameData(type.GetElementType());
+        }
+        return (type.Assembly == typeof(GameTypesBinder).Assembly || type.IsPrimitive || type == typeof(string) || type.Namespace == "System.Collections.Generic")
+            && type.GetGenericArguments().All(IsGameData);
     }
 }

@@ -5,7 +5,8 @@ using OBDALIA.Renrevel.Collection;
 using TC.Serialization;
 using Xunit;
 
-/// <summary>Account and collection payloads as the game's "JsonFx" serializer reads and writes them.</summary>
+/// <summary>Account and collection payloads as the game's "JsonFx" serializer reads and writes them, and game messages
+/// as its "JsonDotNet" serializer does.</summary>
 public class WireTests
 {
     static readonly ISerializer Json = new EncryptedSerializer<JsonFxSerializer>();
@@ -47,5 +48,13 @@ public class WireTests
         Assert.Contains(@"""card_instances"":[{", written);
         Assert.Contains(@"""server_managed"":false", written);
         Assert.Equal("p-1", Json.DeserializeFromText<CardCollection>(written).CardReferences[0].CardId);
+    }
+
+    [Fact]
+    public void AGameMessageComesBackAsItsTypeAndDataNamingATypeOutsideTheGameIsRefused()
+    {
+        var games = new JsonDotNetSerializer();
+        Assert.IsType<GameReadyMessageData>(games.DeserializeFromText<object>(games.SerializeToText(new GameReadyMessageData("m1"))));
+        Assert.Throws<Newtonsoft.Json.JsonSerializationException>(() => games.DeserializeFromText<object>(games.SerializeToText(new System.Text.StringBuilder("x"))));
     }
 }
