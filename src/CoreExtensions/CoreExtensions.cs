@@ -137,7 +137,7 @@ namespace CoreExtensions
             return Mathf.Pow((float)Math.E, Mathf.Log(d) * Time.deltaTime);
         }
 
-        public static void Clamp360(this float d)
+        public static void Clamp360(ref this float d)
         {
             if (d > 360)
             {
