@@ -49,7 +49,7 @@ using UnityEngine.UI;
 		
 	public void Unhighlight()
 	{
-		_isHighlighted = true;
+		_isHighlighted = false;
 			
     ButtonImage.color = new Color(ButtonImage.color.r, ButtonImage.color.g, ButtonImage.color.b, 0f);
     if (BgExtension != null) BgExtension.SetActive(false);
@@ -58,7 +58,7 @@ using UnityEngine.UI;
 		
 	public void Highlight()
 	{
-		_isHighlighted = false;
+		_isHighlighted = true;
 		ButtonImage.color = new Color(ButtonImage.color.r, ButtonImage.color.g, ButtonImage.color.b, 1f);
     if (BgExtension != null) BgExtension.SetActive(true);
     SetFontColorValue(UNHIGHLIGHTED_FONT_VALUE);
