@@ -99,6 +99,7 @@ public class ScrollRectSnap : MonoBehaviour, IEventSystemHandler, IDragHandler, 
 				// The page index is clamped so flicking past either end stays on the first or last
 				// page.
 				nearest = Mathf.Clamp( nearest, 0, points.Length - 1 );// Clamp value between 0 and # of screens
+				TargetScreen = nearest;
 			}
 		}
 
@@ -106,8 +107,6 @@ public class ScrollRectSnap : MonoBehaviour, IEventSystemHandler, IDragHandler, 
 		// itself.
 		if(  scroll.horizontal && snapInH && scroll.horizontalNormalizedPosition > 0 && scroll.horizontalNormalizedPosition < 1 ) // If we should be moving ourselves
 		{
-			// TargetScreen is set before a flick adjusts nearest, so it may not match the page
-			// snapped to.
 			targetH		= points[nearest]; 	// Set new target
 			LerpH		= true;				// Begin lerping to correct position
 		}
