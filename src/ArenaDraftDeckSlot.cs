@@ -60,9 +60,9 @@ public class ArenaDraftDeckSlot : MonoBehaviour
             // Removing the handler first keeps a reconfigured slot from subscribing twice.
             UIController.Events.SingleTap -= OnSingleTap;
             UIController.Events.SingleTap += OnSingleTap;
+            // Non-instant cards stay hidden until EntranceAnimation shows them.
+            UIController.ViewTransform.gameObject.SetActive(instant);
         }
-        // Non-instant cards stay hidden until EntranceAnimation shows them.
-        UIController.ViewTransform.gameObject.SetActive(instant);
     }
 
     public IEnumerator EntranceAnimation()
