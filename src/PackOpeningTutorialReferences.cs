@@ -64,7 +64,11 @@ public class PackOpeningTutorialReferences : TutorialReferences
     private void OnPackDragCancel()
     {
         Messenger.RemoveListener(PACK_DRAG_CANCEL_EVENT, OnPackDragCancel);
-        RestartPointerForPack();
+        // A drop marks packs1 seen; a later drag's cancel then leaves the pointer dismissed.
+        if (!ObjectRegistry.Registry.Find<ITutorialTracker>().HasSeenStep("packs1"))
+        {
+            RestartPointerForPack();
+        }
     }
 
     public void RestartPointerForPack()
