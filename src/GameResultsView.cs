@@ -78,8 +78,8 @@ public class GameResultsView : BaseView<GameResultsPopupData, bool> {
         if (_data.IsCasualGame == false)
         {
             RankLabel.text = "RANK " + data.Rank.ToString();
-            // The rank label shows only when rank is unchanged; AnimateStars reveals the reward
-            // label on a rank change.
+            // The rank label shows at once only when rank is unchanged; AnimateStars reveals it on
+            // a rank change.
             RankLabel.gameObject.SetActive(_data.Rank == _data.PreviousRank);
             ConfigureStars();
         }
@@ -194,14 +194,15 @@ public class GameResultsView : BaseView<GameResultsPopupData, bool> {
         }
 
         RewardLabel.gameObject.SetActive(true);
+        RankLabel.gameObject.SetActive(true);
         if (_data.PreviousRank > _data.Rank) {
-            RewardLabel.FadeIn(1.0f);
+            RankLabel.FadeIn(1.0f);
         }
         else if (_data.Rank > _data.PreviousRank) {
-            RewardLabel.transform.localScale = Vector3.one * 5.0f;
+            RankLabel.transform.localScale = Vector3.one * 5.0f;
 
-            RewardLabel.transform.DOScale(Vector3.one, 0.5f);
-            RewardLabel.FadeIn(0.5f);
+            RankLabel.transform.DOScale(Vector3.one, 0.5f);
+            RankLabel.FadeIn(0.5f);
         }
 
     }

@@ -148,6 +148,19 @@ public class OnlineTests : BackendTest
     }
 
     [Fact]
+    public void ARankedResultThatMovesThePlayerUpARankShowsTheNewRank()
+    {
+        StartPastTheTutorial();
+        // What a ranked game hands its results view after the fourth win at rank 20 (three stars).
+        DialogManager.Instance.Display<GameResultsPopupData, bool>(DialogManagerViews.GAME_RESULTS_VIEW, new GameResultsPopupData
+        {
+            ClientWon = true, Rank = 19, PreviousRank = 20, StarCount = 1, PreviousStarCount = 3,
+            User1Summary = new GameResultsPopupData.UserSummaryData(), User2Summary = new GameResultsPopupData.UserSummaryData()
+        });
+        Shows("RANK 19");
+    }
+
+    [Fact]
     public void ARankedOpponentWhoFallsSilentConcedesAfterTheTimeoutAndTheWinIsRanked()
     {
         StartPastTheTutorial(StarterDecks);
